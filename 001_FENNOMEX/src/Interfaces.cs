@@ -1,0 +1,65 @@
+using System.IO;
+
+/// <summary>
+/// Maps text ids to display strings.
+/// </summary>
+public interface ILocalizer
+{
+    string Translate(string id);
+    string TranslateKey(string id);
+}
+
+public interface IWriter
+{
+    void Write(int value);
+    void Write(byte[] buffer);
+    void Write(byte[] buffer, int offset, int count);
+}
+
+public interface IStreamProvider
+{
+    Stream OpenStream();
+}
+
+public interface IStreamOpener
+{
+    Stream OpenStreamFor(AssetEntry entry, string key);
+}
+
+public interface IStreamFilter
+{
+    Stream GetStream();
+    Stream FilterStream(Stream stream);
+    Stream GetStream(Stream stream);
+}
+
+public interface IBlockWriter
+{
+    void WriteBlock(byte[] buffer, int offset, int count);
+}
+
+/// <summary>
+/// Builds block writers keyed by a short block type.
+/// </summary>
+internal interface IBlockFactory
+{
+    IBlockWriter CreateBlock(short type, byte[] buffer, int offset, int count);
+}
+
+/// <summary>
+/// Each open and read call has an overload with a required flag.
+/// </summary>
+public interface IContentSource
+{
+    AssetEntry OpenFile(string path);
+    AssetEntry OpenFile(string path, bool required);
+    AssetEntry ReadFile(string path);
+    AssetEntry ReadFile(string path, bool required);
+    ILocalizer Localizer();
+    void Localizer(ILocalizer localizer);
+}
+
+public interface IKeyState
+{
+    bool IsBound(string name);
+}

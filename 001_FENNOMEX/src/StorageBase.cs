@@ -1,0 +1,30 @@
+using System.IO;
+
+/// <summary>
+/// Base class for storages that provide the streams of an archive.
+/// </summary>
+public abstract class StorageBase : IStreamFilter
+{
+	private StorageTarget target;
+
+	#region stream methods
+	public abstract Stream GetStream();
+	public abstract Stream CreateTempFile(Stream stream);
+	public abstract Stream GetStream(Stream stream);
+	public abstract Stream GetOutputStream();
+	public abstract void ReleaseStreamResources();
+	#endregion
+
+	/// <summary>
+	/// The target is fixed at construction and exposed through Target.
+	/// </summary>
+	protected StorageBase(StorageTarget target)
+	{
+		this.target = target;
+	}
+
+	public StorageTarget Target
+	{
+		get { return target; }
+	}
+}
