@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Net;
 using System.Security;
-using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
@@ -58,7 +57,7 @@ namespace RendaTro
         public struct PeekMsg
         {
             public IntPtr hWnd;
-            public System.Windows.Forms.Message msg;
+            public uint msg;
             public IntPtr wParam;
             public IntPtr lParam;
             public uint time;

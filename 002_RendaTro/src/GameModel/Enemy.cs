@@ -679,7 +679,7 @@ namespace RendaTro.GameModel
         /// Deals exactly the remaining health, which takes it to 0 and triggers dying if not
         /// already dying.
         /// </summary>
-        public void DoDamageKill(Player whoIsResponsible)
+        public void DoDamageKill(Player whoIsResponsible = null)
         {
             DoDamage(CurrentHealth, whoIsResponsible);
         }
@@ -688,7 +688,7 @@ namespace RendaTro.GameModel
         /// Only the first drop to 0 or below records the killer and raises OnDying. Further damage
         /// while dying or dead only lowers health more. A negative dmg heals.
         /// </summary>
-        public void DoDamage(float dmg, Player whoIsResponsible)
+        public void DoDamage(float dmg, Player whoIsResponsible = null)
         {
             mCurrentHealth -= dmg;
             if (mCurrentHealth <= 0 && !mIsDying && !mIsDead)

@@ -115,7 +115,7 @@ namespace RendaTro.GameModel
     /// </summary>
     public enum EnemyClass
     {
-        Basic = 0,              // Normal Zombies
+        Normal = 0,             // Normal Zombies
         Elite,                  // Bigger, harder zombies
         Special,                // Zombies with special attacks or behavior
         Critter,                // Critter

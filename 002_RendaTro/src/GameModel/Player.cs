@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using RendaTro.ContentModel;
 using Microsoft.Xna.Framework.Graphics;
-using RendaTro.GameModel.View;
 
 namespace RendaTro.GameModel
 {
