@@ -195,7 +195,7 @@ public sealed partial class FlagScene
 
 
 
-		FloorBounds = new BoundingBox(new Vector3(-0.5f, 0.0f, 0.5f), new Vector3(0.5f, 0.01f, 0.5f));
+		FloorBounds = new BoundingBox(new Vector3(-0.5f, 0.0f, -0.5f), new Vector3(0.5f, 0.01f, 0.5f));
 
 		HighlightVertices = new MeshBatch[4];
 		HighlightVertices[0].TextureCoordinate = new Vector2(1.0f, 1.0f);

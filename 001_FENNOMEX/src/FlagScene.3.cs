@@ -2,24 +2,13 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.Xml.Serialization;
-using zfx.XNA.UI;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-using FENNOMEXLib.Core;
 using RendaTro;
 using RendaTro.GameModel;
-using RendaTro.GeometryHelpers;
 using FENNOMEX.Scene;
-using FENNOMEX.Level;
-using ZFLib.Resources;
-using FENNOMEX.Gadgets;
-using ZFLib.Controls;
-using TextFileManager = ZFLib.Resources.TextFileManager;
 
 public sealed partial class FlagScene
 {

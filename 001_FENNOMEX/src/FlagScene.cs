@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
-using System.Windows.Forms;
 
 public sealed partial class FlagScene
 {
@@ -188,6 +187,23 @@ public sealed partial class FlagScene
     public float rotationSpeed;
     public float offsetX;
     public float offsetY;
+
+    // InGameScene's build and placement code reaches the per-player arrays above under these
+    // names. Each returns the array itself, so element writes through it land in that array.
+    public Point[] mMapTilePosition => playerTilePositions;
+    public Vector2[] mPlaceComicLetterStatus => uvCoordinates;
+    public int[] mBuildSelectionIndex => PlayerSlots;
+    public bool[] mIsPlaceMansionTile => isOpponentMarked;
+    public bool[] mIsPlaceMansionDestructor => isPlayerMarked;
+    // False while the player is in the build menu or placing a build; it gates the aim guide.
+    public bool[] InputEnabled => slotStates;
+    // The mouse path writes slot 0 of the same arrays.
+    public Vector2[] ClosestTilePosition => uvCoordinates;
+    public Point[] ClosestTileVector => playerTilePositions;
+    public bool[] CurrentlyHover => enabledSlots;
+    // Set false while a building with a cost is being placed and true otherwise; nothing here
+    // reads it.
+    public bool[] mResetBuildingCostComponetComplete = { true, true, true, true };
 
     public RendaTro.GameModel.Direction6 facingDirection = RendaTro.GameModel.Direction6.NorthEast;
     public RendaTro.GameModel.Direction6 previousDirection = RendaTro.GameModel.Direction6.NorthEast;
@@ -519,6 +535,15 @@ public sealed partial class FlagScene
     public void SetMapShader(ExtendedEffect value)
     {
         effect = value;
+    }
+
+    /// <summary>
+    /// Sets the view on both effects. DrawScene sets it again from its camera every frame.
+    /// </summary>
+    public void UpdateView(Matrix view)
+    {
+        effect.View = view;
+        waterEffect.View = view;
     }
 
     //get the tile texture for a direction in the current animation frame

@@ -108,9 +108,9 @@ public sealed partial class FlagScene
 		waterEffect.View = cam.GetView();
 		waterEffect.SetDistortionEnabled(false);
 		waterEffect.SetDistortionScale(0.1f);
-		waterEffect.SetAmbientColor(Palette.Shadow);
+		waterEffect.SetAmbientColor(Palette.DarkShadowVector);
 		waterEffect.SetTextureEnabled(true);
-		waterEffect.SetDiffuseColor(Palette.White);
+		waterEffect.SetDiffuseColor(Palette.WhiteVector);
 		waterEffect.LightingEnabled = true;
 		waterEffect.SetPerPixelLighting(true);
 
@@ -157,7 +157,7 @@ public sealed partial class FlagScene
 			}
 		}
 
-		effect.SetDiffuseColor(Palette.Shadow);
+		effect.SetDiffuseColor(Palette.DarkShadowVector);
 		effect.SetVertexColorEnabled(true);
 		effect.SetSpecular(false);
 		effect.SetDiffuseIntensity(0.6f);
@@ -187,7 +187,7 @@ public sealed partial class FlagScene
 		}
 
 		effect.SetVertexColorEnabled(false);
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 		effect.SetDiffuseIntensity(1f);
 
 		game.GraphicsDevice.SetVertexBuffer(WallBuffer);
@@ -457,7 +457,7 @@ public sealed partial class FlagScene
 		effect.SetVertexColorEnabled(true);
 		effect.World = groundOffsets[(int) level.GameMap.AreaType];
 		effect.SetDiffuseIntensity(0.7f);
-		effect.SetDiffuseColor(Palette.Shadow);
+		effect.SetDiffuseColor(Palette.DarkShadowVector);
 		effect.ApplyChanges();
 		effect.GetCurrentTechnique().Passes[0].Apply();
 		game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
@@ -472,7 +472,7 @@ public sealed partial class FlagScene
 		effect.SetVertexColorEnabled(false);
 
 		effect.SetDiffuseIntensity(1f);
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 		game.GraphicsDevice.SetVertexBuffer(WallBuffer);
 
 		effect.World = LeftPostTransform;
@@ -549,7 +549,7 @@ public sealed partial class FlagScene
 		}
 		else
 		{
-			effect.SetDiffuseColor(Palette.White);
+			effect.SetDiffuseColor(Palette.WhiteVector);
 		}
 
 		effect.SetSecondTexture(GameAssets.PickupHealth);
@@ -608,7 +608,7 @@ public sealed partial class FlagScene
 		game.GraphicsDevice.SetVertexBuffer(FloorBuffer);
 
 		effect.World = LeftBaseTransform;
-		effect.SetDiffuseColor(Palette.Shadow);
+		effect.SetDiffuseColor(Palette.DarkShadowVector);
 		effect.SetDiffuseIntensity(0.7f);
 		effect.SetSpecular(true);
 		effect.SetSecondTexture(BackgroundTexture);
@@ -672,7 +672,7 @@ public sealed partial class FlagScene
 
 		effect.FogEnabled = false;
 		effect.SetVertexColorEnabled(false);
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 		effect.SetDiffuseIntensity(1f);
 		game.GraphicsDevice.SetVertexBuffer(WallBuffer);
 
@@ -726,6 +726,7 @@ public sealed partial class FlagScene
 		effect.World = TopLampTransform;
 		effect.SetSecondTexture(GameAssets.SmokeSprites[smokeFrame]);
 		effect.ApplyChanges();
+		effect.GetCurrentTechnique().Passes[0].Apply();
 		game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
 		// This is the fixed skull tile at column 27, row 1. The props and the defender portraits
@@ -810,7 +811,7 @@ public sealed partial class FlagScene
 			lookTarget.Z = -18.6f;
 			idleTransform = Matrix.CreateScale(1.2f, 1.2f, 0.8f) * Matrix.CreateTranslation(lookTarget);
 			effect.World = idleTransform;
-			effect.SetDiffuseColor(Palette.Shadow);
+			effect.SetDiffuseColor(Palette.DarkShadowVector);
 			// The shadow is capped at 0.7 intensity. A lower value left from the fade is kept, so
 			// the shadow fades together with its prop.
 			if (effect.GetDiffuseIntensity() > 0.7f)
@@ -829,7 +830,7 @@ public sealed partial class FlagScene
 			lookTarget.Z = -19f;
 			idleTransform = Matrix.CreateScale(1f, 1f, 1f) * Matrix.CreateTranslation(lookTarget);
 			effect.World = idleTransform;
-			effect.SetDiffuseColor(Palette.White);
+			effect.SetDiffuseColor(Palette.WhiteVector);
 
 			if (scene.CurrentGameStatus == InGameStatus.PrepareStatus)
 			{
@@ -852,7 +853,7 @@ public sealed partial class FlagScene
 			lookTarget.Z = -21.6f;
 			idleTransform = Matrix.CreateScale(1f, 1f, 0.5f) * Matrix.CreateTranslation(lookTarget);
 			effect.World = idleTransform;
-			effect.SetDiffuseColor(Palette.Shadow);
+			effect.SetDiffuseColor(Palette.DarkShadowVector);
 			if (effect.GetDiffuseIntensity() > 0.7f)
 			{
 				effect.SetDiffuseIntensity(0.7f);
@@ -910,7 +911,7 @@ public sealed partial class FlagScene
 			effect.SetDiffuseIntensity(1f);
 		}
 
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 		effect.SetDiffuseIntensity(1f);
 
 		if (GetLevel().MansionExtensionGrandMa > 0)
@@ -1184,7 +1185,7 @@ public sealed partial class FlagScene
 		EffectPass flagPass = effect.GetCurrentTechnique().Passes[0];
 		flagPass.Apply();
 		game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 		effect.SetDiffuseIntensity(1f);
 
 		effect.World = identityScale * Matrix.CreateTranslation(-260f, 30f, -20f);
@@ -1192,7 +1193,7 @@ public sealed partial class FlagScene
 		effect.ApplyChanges();
 		flagPass.Apply();
 		game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 		effect.SetDiffuseIntensity(1f);
 
 		effect.World = identityScale * Matrix.CreateTranslation(-280f, 30f, -20f);
@@ -1231,7 +1232,7 @@ public sealed partial class FlagScene
 					effect.SetAlpha(0.15f + (float) Math.Sin(cameraFov));
 					effect.SetEmissiveColor(Palette.Lerp(Palette.Immunity, Palette.Immunity,
 						(float) Math.Sin(cameraFov)));
-					effect.SetDiffuseColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
 				}
 				else if (player.IsPowerUpAtom > 0f || player.IsPowerUpMini > 0f ||
 				         player.IsPowerUpNapalm > 0f ||
@@ -1241,34 +1242,34 @@ public sealed partial class FlagScene
 					effect.SetAlpha(0.15f + (float) Math.Sin(cameraFov));
 					effect.SetEmissiveColor(Palette.Lerp(Palette.PowerUpA, Palette.PowerUpB,
 						(float) Math.Sin(cameraFov)));
-					effect.SetDiffuseColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
 				}
 				else if (player.IsPowerUpGun > 0f)
 				{
 					effect.SetAlpha(0.1f);
 					effect.SetEmissiveColor(Palette.Lerp(Palette.GunPowerA, Palette.GunPowerB,
 						(float) Math.Sin(cameraFov)));
-					effect.SetDiffuseColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
 				}
 				else if (player.IsRageTime > 0f)
 				{
 					effect.SetAlpha(0.1f);
 					effect.SetEmissiveColor(Palette.Lerp(Palette.RageA, Palette.RageB,
 						(float) Math.Sin(cameraFov)));
-					effect.SetDiffuseColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
 				}
 				else if (player.IsUnstoppableTime > 0f)
 				{
 					effect.SetAlpha(0.1f);
 					effect.SetEmissiveColor(Palette.Lerp(Palette.UnstoppableA, Palette.UnstoppableB,
 						(float) Math.Sin(cameraFov)));
-					effect.SetDiffuseColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
 				}
 				else
 				{
 					effect.SetAlpha(0f);
-					effect.SetDiffuseColor(Palette.White);
-					effect.SetEmissiveColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
+					effect.SetEmissiveColor(Palette.WhiteVector);
 				}
 
 				effect.SetDiffuseIntensity(1f);
@@ -1488,8 +1489,8 @@ public sealed partial class FlagScene
 					currentExtra++;
 				}
 
-				effect.SetEmissiveColor(Palette.White);
-				effect.SetDiffuseColor(Palette.White);
+				effect.SetEmissiveColor(Palette.WhiteVector);
+				effect.SetDiffuseColor(Palette.WhiteVector);
 
 				effect.SetSpecular(player.IsNeedMirrorTexture());
 
@@ -1506,7 +1507,7 @@ public sealed partial class FlagScene
 				{
 					effect.SetAlpha(0.15f + (float) Math.Sin(cameraFov));
 					effect.SetEmissiveColor(Palette.Lerp(Palette.GunGlowA, Palette.GunGlowB, (float) Math.Sin(cameraFov)));
-					effect.SetDiffuseColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
 				}
 
 				switch (player.Direction6)
@@ -1558,7 +1559,7 @@ public sealed partial class FlagScene
 					effect.SetAlpha(0.15f + (float) Math.Sin(cameraFov));
 					effect.SetEmissiveColor(Palette.Lerp(Palette.GunGlowA, Palette.GunGlowB,
 						(float) Math.Sin(cameraFov)));
-					effect.SetDiffuseColor(Palette.White);
+					effect.SetDiffuseColor(Palette.WhiteVector);
 				}
 				else if (player.IsPowerUpNapalm > 0f)
 				{
@@ -1631,7 +1632,7 @@ public sealed partial class FlagScene
 				effect.SetVertexColorEnabled(true);
 				effect.SetSpecular(player.IsNeedMirrorTexture());
 				effect.SetSecondTexture(player.GetCurrentShadowTexture());
-				effect.SetDiffuseColor(Palette.Shadow);
+				effect.SetDiffuseColor(Palette.DarkShadowVector);
 				effect.SetDiffuseIntensity(0.7f);
 				game.GraphicsDevice.SetVertexBuffer(FloorBuffer);
 				effect.ApplyChanges();
@@ -1649,7 +1650,7 @@ public sealed partial class FlagScene
 				effect.SetSecondTexture(CapTexture);
 				effect.SetSpecular(false);
 				effect.SetDiffuseIntensity(1f);
-				effect.SetDiffuseColor(Palette.White);
+				effect.SetDiffuseColor(Palette.WhiteVector);
 				effect.SetLighting(false);
 				effect.ApplyChanges();
 				effect.GetCurrentTechnique().Passes[0].Apply();
@@ -1665,7 +1666,7 @@ public sealed partial class FlagScene
 				                Matrix.CreateTranslation(shadowPosition);
 
 				effect.World = idleTransform;
-				effect.SetDiffuseColor(Palette.Shadow);
+				effect.SetDiffuseColor(Palette.DarkShadowVector);
 				effect.SetDiffuseIntensity(0.7f);
 				game.GraphicsDevice.SetVertexBuffer(FloorBuffer);
 				effect.ApplyChanges();
@@ -1677,7 +1678,7 @@ public sealed partial class FlagScene
 			effect.SetVertexColorEnabled(false);
 		}
 
-		effect.SetEmissiveColor(Palette.White);
+		effect.SetEmissiveColor(Palette.WhiteVector);
 
 		var tilePoint = new Point();
 
@@ -1717,7 +1718,7 @@ public sealed partial class FlagScene
 				effect.SetVertexColorEnabled(false);
 				effect.SetSecondTexture(sceneObject.GetCurrentTexture());
 				effect.SetDiffuseIntensity(1f);
-				effect.SetDiffuseColor(Palette.White);
+				effect.SetDiffuseColor(Palette.WhiteVector);
 				effect.World = idleTransform;
 				effect.ApplyChanges();
 				effect.GetCurrentTechnique().Passes[0].Apply();
@@ -1865,7 +1866,7 @@ public sealed partial class FlagScene
 				}
 				else
 				{
-					effect.SetEmissiveColor(Palette.White);
+					effect.SetEmissiveColor(Palette.WhiteVector);
 				}
 
 				if (!enemy.IsDying && !enemy.IsDead)
@@ -1925,10 +1926,10 @@ public sealed partial class FlagScene
 			}
 		}
 		effect.SetLighting(false);
-		effect.SetDiffuseColor(Palette.Shadow);
+		effect.SetDiffuseColor(Palette.DarkShadowVector);
 		effect.SetDiffuseIntensity(0.7f);
 		effect.SetVertexColorEnabled(true);
-		effect.SetEmissiveColor(Palette.Shadow);
+		effect.SetEmissiveColor(Palette.DarkShadowVector);
 		game.GraphicsDevice.SetVertexBuffer(FloorBuffer);
 		for (int x = 0; x < activeEnemies.Count; x++)
 		{
@@ -1962,7 +1963,7 @@ public sealed partial class FlagScene
 			game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 		}
 		effect.SetVertexColorEnabled(false);
-		effect.SetEmissiveColor(Palette.White);
+		effect.SetEmissiveColor(Palette.WhiteVector);
 		effect.SetFogParam(false);
 		effect.SetLighting(false);
 		effect.SetDiffuseIntensity(1f);
@@ -2022,7 +2023,7 @@ public sealed partial class FlagScene
 				lookTarget.Y = 0.035f;
 				idleTransform = growScale * PoleOffset * Matrix.CreateTranslation(lookTarget);
 				effect.World = idleTransform;
-				effect.SetDiffuseColor(Palette.Shadow);
+				effect.SetDiffuseColor(Palette.DarkShadowVector);
 				effect.SetDiffuseIntensity(0.7f);
 				effect.ApplyChanges();
 				effect.GetCurrentTechnique().Passes[0].Apply();
@@ -2034,14 +2035,14 @@ public sealed partial class FlagScene
 		// Depth testing stays off for bullets, muzzle flashes and aim lines, so all of them draw
 		// over the scene in list order.
 		game.GraphicsDevice.DepthStencilState = DepthStencilState.None;
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 		effect.SetDiffuseIntensity(1f);
 		game.GraphicsDevice.SetVertexBuffer(FloorBuffer);
 
 		Vector3 bulletPosition = Vector3.Zero;
-		for (int k = 0; k < ProjectileSystem.Bullets.Count; k++)
+		for (int k = 0; k < buildings.Bullets.Count; k++)
 		{
-			Bullet bullet3D = ProjectileSystem.Bullets[k];
+			Bullet bullet3D = buildings.Bullets[k];
 
 			if (!bullet3D.IsActive || bullet3D.Frame < GameAssets.ObjectFrameCounts[(int) bullet3D.Type])
 			{
@@ -2492,7 +2493,7 @@ public sealed partial class FlagScene
 
 				effect.World = idleTransform;
 
-				if (SaveStorage.Data.AimCursor == CursorKind.Double)
+				if (SaveStorage.Data.AimCursor == CursorKind.Direction)
 				{
 					effect.SetSecondTexture(DoorTexture);
 					idleTransform = Matrix.CreateScale(1f, 1f, 2f) *
@@ -2531,7 +2532,7 @@ public sealed partial class FlagScene
 				}
 
 				effect.World = idleTransform;
-				effect.SetDiffuseColor(Palette.Shadow);
+				effect.SetDiffuseColor(Palette.DarkShadowVector);
 				effect.SetDiffuseIntensity(0.8f);
 				effect.ApplyChanges();
 				effect.GetCurrentTechnique().Passes[0].Apply();
@@ -2539,13 +2540,13 @@ public sealed partial class FlagScene
 
 				effect.SetDiffuseIntensity(1f);
 				effect.World = hoverTransform;
-				effect.SetDiffuseColor(Palette.White);
+				effect.SetDiffuseColor(Palette.WhiteVector);
 				effect.ApplyChanges();
 				effect.GetCurrentTechnique().Passes[0].Apply();
 				game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 			}
 		}
 		effect.SetDiffuseIntensity(1f);
-		effect.SetDiffuseColor(Palette.White);
+		effect.SetDiffuseColor(Palette.WhiteVector);
 	}
 }
