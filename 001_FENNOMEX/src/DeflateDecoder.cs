@@ -1,5 +1,4 @@
 using System;
-using RendaTro.Exceptions;
 
 /// <summary>
 /// Reads the code-length section of a dynamic deflate block and builds its two trees. State

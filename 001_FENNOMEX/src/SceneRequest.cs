@@ -393,7 +393,7 @@ public sealed class SceneRequest : IDisposable
 	}
 
 	/// <summary>
-	/// Sets whether the underlying archive stream is compressed.
+	/// Sets whether closing the archive also closes the stream beneath it.
 	/// </summary>
 	public void SetCompressed(bool compressed)
 	{
@@ -609,7 +609,7 @@ public sealed class SceneRequest : IDisposable
 		{
 			target.SetNumber(entryNumber);
 			target.SetDate(entryDate);
-			target.SetSize(entryFlags);
+			target.SetTime(entryFlags);
 			target.SetComment(entryComment);
 		}
 

@@ -13,6 +13,14 @@ public abstract class StorageBase : IStreamFilter
 	public abstract Stream GetStream(Stream stream);
 	public abstract Stream GetOutputStream();
 	public abstract void ReleaseStreamResources();
+
+	/// <summary>
+	/// The filtering step of IStreamFilter is CreateTempFile.
+	/// </summary>
+	public Stream FilterStream(Stream stream)
+	{
+		return CreateTempFile(stream);
+	}
 	#endregion
 
 	/// <summary>

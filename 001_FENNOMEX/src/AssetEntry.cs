@@ -1,0 +1,2 @@
+// One entry of the content archive (AssetArchive): SharpZipLib's ZipEntry.
+global using AssetEntry = ICSharpCode.SharpZipLib.Zip.ZipEntry;
