@@ -4,7 +4,6 @@ namespace FENNOMEX.Scene
     using System.Collections.Generic;
     using System.Linq;
     using RendaTro.GameModel;
-    using ZFLib.Scene;
     using RendaTro;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
@@ -14,7 +13,7 @@ namespace FENNOMEX.Scene
 
     public partial class InGameScene : GameSceneBase
     {
-        private void InGamePlayerIntersectDroppedItems()
+        private void SnowWalkerRoutine()
         {
             // Items picked up this frame are collected in csr and removed only after both loops
             // finish, so indices into DroppedItems stay valid while scanning.
@@ -354,7 +353,7 @@ namespace FENNOMEX.Scene
         /// Spawns six smoke puffs near the house window and drops one ammo pack, the big one when
         /// the wind wheel level is above 1, otherwise the small one.
         /// </summary>
-        private void InGameSplatterCollectCashAtHouseWindow()
+        private void StartFlyZwarm()
         {
             Vector3 tempV3 = flagPosition;
             // The X offset is drawn between the two bounds given. Z is always moved back by 5 to
@@ -394,7 +393,7 @@ namespace FENNOMEX.Scene
         /// Empties the team's brain count, then spawns splatter and smoke and drops one random
         /// power-up whose pool depends on the current day.
         /// </summary>
-        private void InGameSplatterCollectsBrainAtBrainTube()
+        private void StartPowerUpZwarm()
         {
             SoundPlayer.Play2DSfx(SfxType.Tube);
 
@@ -519,7 +518,7 @@ namespace FENNOMEX.Scene
         /// resolves one attack against its target player, any player at a hand slot, a targeted
         /// tile, or the house.
         /// </summary>
-        private void InGameEnemiesIntersectPlayersAndMapAttackAI()
+        private void SnowBossRoutine()
         {
             bool biteAttack = false;
 
@@ -916,7 +915,7 @@ namespace FENNOMEX.Scene
         /// Updates every flying object and handles its landing. Objects to drop are gathered in csv
         /// and removed after the loop so the index walk stays valid.
         /// </summary>
-        private void UpdateBullets(float dt)
+        private void UpdateSceneEffects(float dt)
         {
             for (int i = 0; i < this.GameObjects.Count; ++i)
             {

@@ -8,7 +8,6 @@ using FENNOMEX.Gfx;
 using FENNOMEX.Gfx.ParticleEx;
 using RendaTro;
 using RendaTro.GameModel;
-using ZFLib.Gfx;
 
 namespace FENNOMEX.Scene
 {

@@ -3,12 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.GamerServices;
-using ZFLib.Core;
-using ZFLib.Localization;
-using ZFLib.UI;
 using RendaTro;
 using RendaTro.GameModel;
 

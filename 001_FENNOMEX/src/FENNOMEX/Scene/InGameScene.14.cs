@@ -8,7 +8,6 @@ namespace FENNOMEX.Scene
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
 	using System;
-	using System.Windows.Forms;
 
 	public partial class InGameScene : GameSceneBase
 	{
@@ -571,7 +570,7 @@ namespace FENNOMEX.Scene
 				enemy.MaxHealth = (int)(enemy.EnemyType.HitpointsFactor * (((int)GameUtilities.RandomFloat(this.baseEventHealth - (this.baseEventHealth * 0.1f), this.baseEventHealth + (this.baseEventHealth * 0.1f))) * this.playerTeam.DifficultyBasicFactor) * levelFactor);
 			}
 			enemy.SetHealthToMaxHealth();
-			enemy.AttackCoolDownGen = GameUtilities.RandomFloat(this.ctx - (this.ctx * 0.2f), this.ctx + (this.ctx * 0.2f));
+			enemy.AttackCoolDownGen = GameUtilities.RandomFloat(this.baseEventCoolDown - (this.baseEventCoolDown * 0.2f), this.baseEventCoolDown + (this.baseEventCoolDown * 0.2f));
 			enemy.MinBrains = (int)(enemy.EnemyType.MinBrainsFactor * 1f);
 			enemy.MaxBrains = (int)(enemy.EnemyType.MaxBrainsFactor * 2f);
 			enemy.MinFlies = (int)(enemy.EnemyType.MinFliesFactor * 1f);

@@ -5,23 +5,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
-using ZFPublished;
-using FENNOMEX.Gfx.BgFx;
-using FENNOMEX.Menu;
-using FENNOMEX.Menu.BasicMenu;
 using Microsoft.Xna.Framework.Input;
-using FENNOMEX.Gfx.FancyParticleSystem;
 using FENNOMEX.Gfx.ParticleEx;
 using FENNOMEX.Gfx.StaticParticleEx;
 using System.Collections.Generic;
 using StickyParticles = FENNOMEX.Gfx.StaticParticleEx;
 using RendaTro;
-using RendaTro.GameOptions;
-using RendaTro.GameUtilities;
 using RendaTro.GameModel;
-using RendaTro.GameModel.Weapons;
 using RendaTro.Engine2D.ParticleEngine;
-using BRS = RendaTro.GameModel.BuildOrder.ResourceStatus; 
 
 namespace FENNOMEX.Scene
 {
@@ -62,7 +53,7 @@ namespace FENNOMEX.Scene
             DayNightColorV3 = Vector3.Zero;
             DayColorV3 = Color.White.ToVector3();
             NightColorV3 = new Color(0.15f, 0.15f, 0.15f).ToVector3();
-            activeSpawns = new List<ActiveSpawn>(Max_EnemyHandSlots);
+            SpawnEventList = new List<ActiveSpawn>(Max_EnemyHandSlots);
             mIsShowGameLevel40EndTimer = -1f;
             mIsShowGameLevel40EndTimer_2 = -1f;
             mIsShowGameLevel40EndTimer_3 = -1f;
@@ -118,7 +109,7 @@ namespace FENNOMEX.Scene
             pendingBuildOrders = new List<BuildOrder>(Max_EnemyHandSlots);
             aimDirection = Vector3.Zero;
             popupText = string.Empty;
-            playerFlashTimers = new float[4];
+            mPlayerControlTimes = new float[4];
             //difficulty tables
             normalEventHealthFactors = new float[] { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1.25f, 1.5f, 1.75f, 2f, 2.25f, 2.5f, 2.75f, 3f, 3.25f, 3.5f, 3.85f, 4.2f, 4.55f, 4.9f, 5.25f, 5.6f, 5.95f, 6.3f, 6.65f, 7.1f, 7.55f, 8f, 8.45f, 8.9f, 9.35f, 9.9f, 10.35f, 10.8f, 11.25f, 11.7f, 12.15f, 12.6f };
             normalCritterSpeedFactors = new float[] { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1.02f, 1.04f, 1.06f, 1.08f, 1.1f, 1.12f, 1.14f, 1.16f, 1.18f, 1.2f, 1.22f, 1.24f, 1.26f, 1.28f, 1.3f, 1.32f, 1.34f, 1.36f, 1.38f, 1.4f, 1.42f, 1.44f, 1.46f, 1.48f, 1.5f, 1.52f, 1.54f, 1.56f, 1.58f, 1.6f, 1.62f, 1.64f, 1.66f };
@@ -133,24 +124,24 @@ namespace FENNOMEX.Scene
             hardZombieSpeedFactors = new float[] { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1.25f, 1.5f, 1.75f, 2f, 2.25f, 2.5f, 2.75f, 3f, 3.25f, 3.5f, 3.75f, 4f, 4.25f, 4.5f, 4.75f, 5f, 5.25f, 5.5f, 5.75f, 6f, 6.25f, 6.5f, 6.75f, 7f, 7.25f, 7.5f, 7.75f, 8f, 8.25f, 8.5f, 8.75f, 9f };
             hardEventSpeedFactors = new float[] { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1.25f, 1.5f, 1.75f, 2f, 2.25f, 2.5f, 2.75f, 3f, 3.25f, 3.5f, 3.75f, 4f, 4.25f, 4.5f, 4.75f, 5f, 5.25f, 5.5f, 5.75f, 6f, 6.25f, 6.5f, 6.75f, 7f, 7.25f, 7.5f, 7.75f, 8f, 8.25f, 8.5f };
             enemiesToRemove = new List<EffectParticle>(Max_EnemyHandSlots);
-            freeSplashIndices = new List<int>(MaxSplashes);
-            itemsToRemove = new List<DroppedItem>(Max_EnemyHandSlots);
-            smallTileScale = Matrix.CreateScale(2f, 1f, 2f);
-            mansionScale = Matrix.CreateScale(9f, 1f, 7f);
-            largeTileScale = Matrix.CreateScale(4f, 1f, 4f);
-            objectsToRemove = new List<InGameObject>();
+            mBulletsToRemove = new List<int>(MaxSplashes);
+            csr = new List<DroppedItem>(Max_EnemyHandSlots);
+            css = Matrix.CreateScale(2f, 1f, 2f);
+            cst = Matrix.CreateScale(9f, 1f, 7f);
+            csu = Matrix.CreateScale(4f, 1f, 4f);
+            csv = new List<InGameObject>();
             enemiesToRemove2 = new List<Enemy>();
             CurrentDay_EnemySlots = new int[] { 1, 1, 1, 1, 1 };
             CurrentDay_UsedEnemySlots = new int[5];
             CurrentDay_EnemyBigFatSlot_SpawnChance = 100f;
             CurrentDay_EnemyFlyingSlot_SpawnChance = 100f;
-            spawnsToRemove = new List<ActiveSpawn>(Max_EnemyHandSlots);
+            DelayedRemoveNewEventList = new List<ActiveSpawn>(Max_EnemyHandSlots);
             scratchRect = Rectangle.Empty;
-            scratchVector = Vector2.Zero;
-            scratchVector2 = Vector2.Zero;
-            scratchPosition = Vector3.Zero;
-            scratchPosition2 = Vector3.Zero;
-            scratchTile = Point.Zero;
+            vTempPos1 = Vector2.Zero;
+            vTempPos2 = Vector2.Zero;
+            vTempPos3 = Vector3.Zero;
+            vTempPos5 = Vector3.Zero;
+            vTempPoint_1 = Point.Zero;
             enemiesInBlast = new List<Enemy>(200);
             spawnPos3D = default(Vector3);
             //base enemy stats
@@ -182,7 +173,7 @@ namespace FENNOMEX.Scene
             savedEnemySlots = new int[] { 7, 7, 7, 7, 7 };
             savedBaitsUnlocked = new bool[7];
             savedPlantsUnlocked = new bool[7];
-            savedTrapsUnlocked = new bool[7];
+            savedExplosivesUnlocked = new bool[7];
             savedLightsUnlocked = new bool[7];
             savedAmmoUnlocked = new bool[7];
             savedHouseUnlocked = new bool[7];
@@ -261,7 +252,7 @@ namespace FENNOMEX.Scene
             mComicLetterParticleSystemEx = new FENNOMEX.Gfx.ParticleEx.ComicLettersParticleSystem(game);
             mComicLetterParticleSystemEx.Setup();
             //level
-            level = level;
+            this.level = level;
             countdownTotal = 120f;
             nightDuration = 120f;
             //sampler
@@ -271,7 +262,7 @@ namespace FENNOMEX.Scene
             TextureSampler = ss;
             //timed effects
             fogRenderer = new TimedEffect(2f, 7f, 3f);
-            flashEffect = new TimedEffect(0.4f, 3.2f, 0.4f);
+            summaryStateResetter = new TimedEffect(0.4f, 3.2f, 0.4f);
             mainStateResetter = new TimedEffect(1f, 3f, 1f);
             //init the viewports
             ScreenViewport = game.GraphicsDevice.Viewport;

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 
 using RendaTro;
 using RendaTro.GameModel;
@@ -569,7 +568,7 @@ namespace FENNOMEX.Scene
             FaceRect.Y = 0;
             BarRect.Y = pYPos;
             BarRect.Width = pBarWidth;
-            // The background uses the cpu texture but takes its source size from GroundTexture, so
+            // The background uses BackdropTexture but takes its source size from GroundTexture, so
             // the two textures are expected to match in size.
             FaceRect.Width = GroundTexture.Width;
             BarRect.Height = pBarHeight;
@@ -577,11 +576,11 @@ namespace FENNOMEX.Scene
 
             if (pValue >= 1)
             {
-                game.dlh().Draw(cpu, BarRect, FaceRect, Color.LightGray);
+                game.dlh().Draw(BackdropTexture, BarRect, FaceRect, Color.LightGray);
             }
             else
             {
-                game.dlh().Draw(cpu, BarRect, FaceRect, Color.Gray);
+                game.dlh().Draw(BackdropTexture, BarRect, FaceRect, Color.Gray);
             }
 
             FaceRect.X = 0;

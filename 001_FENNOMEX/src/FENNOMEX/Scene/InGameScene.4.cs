@@ -243,7 +243,7 @@ namespace FENNOMEX.Scene
                     // When no buttons are shown, any key jumps the game-over timer near its end
                     // and fills in the results. displayedDays is CurrentDay minus 1, so dying on
                     // day 5 shows 4 days. The score is computed for the current player count.
-                    gameOverTimer = 7.99f;
+                    resultsShownTimer = 7.99f;
                     displayedDays = level.CurrentDay - 1;
                     displayedKills = level.KilledEnemiesTotal;
                     displayedCash = level.CashCollectedTotal;
@@ -391,14 +391,13 @@ namespace FENNOMEX.Scene
                                     int cost = (int)(level.MaxHouseHitPoints - level.HouseHitpoints);
                                     cost *= 4;
                                     // If the team cannot pay in full, all cash is spent and
-                                    // MaxHouseHitPoints goes up by Cash / 4 with integer division.
-                                    // 50 cash gives +12 and leaves 0 cash. Current hit points are
-                                    // not changed in this case.
+                                    // HouseHitpoints goes up by Cash / 4 with integer division,
+                                    // as in RepairMansion. 50 cash gives +12 and leaves 0 cash.
                                     if (cost > playerTeam.Cash)
                                     {
                                         int nSegments = playerTeam.Cash / 4;
                                         playerTeam.Cash = 0;
-                                        level.MaxHouseHitPoints += nSegments;
+                                        level.HouseHitpoints += nSegments;
                                     }
                                     else if (cost > 0)
                                     {

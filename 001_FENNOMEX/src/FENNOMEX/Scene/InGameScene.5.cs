@@ -142,7 +142,7 @@ namespace FENNOMEX.Scene
 			}
 		}
 
-		public InGameScene.InGameStatus CurrentGameStatus
+		public InGameStatus CurrentGameStatus
 		{
 			get
 			{
@@ -189,7 +189,7 @@ namespace FENNOMEX.Scene
 			{
 				this.Team.Players[i].IsShowBuildMenu = false;
 				this.Team.Players[i].IsPlaceBuild = false;
-				this.playerActive[i] = false;
+				this.playerActive[this.Team.Players[i].Index] = false;
 			}
 			if (this.Controller != null)
 			{
@@ -385,7 +385,7 @@ namespace FENNOMEX.Scene
 			// Outside combat a death is undone by setting health to 1, and no revive timer,
 			// cleanup or sound follows. The effect particle above has already been spawned by
 			// then.
-			if (this.gameStatus == InGameScene.InGameStatus.SummaryStatus || this.gameStatus == InGameScene.InGameStatus.SetupStatus || this.gameStatus == InGameScene.InGameStatus.PrepareStatus)
+			if (this.gameStatus == InGameStatus.SummaryStatus || this.gameStatus == InGameStatus.SetupStatus || this.gameStatus == InGameStatus.PrepareStatus)
 			{
 				player.CurrentHealth = 1f;
 				return;
@@ -446,7 +446,7 @@ namespace FENNOMEX.Scene
 				this.LightDistanceNight = 10200f;
 				float num5 = 0f;
 				float num6 = 0f;
-				if (this.gameStatus == InGameScene.InGameStatus.FightStatus)
+				if (this.gameStatus == InGameStatus.FightStatus)
 				{
 					if (this.CurrentGameStatusTime < 112f && !this.isCountdownEnding)
 					{
@@ -473,14 +473,14 @@ namespace FENNOMEX.Scene
 						this.DayNightColorV3 = this.DayColorV3;
 					}
 				}
-				else if (this.gameStatus == InGameScene.InGameStatus.SummaryStatus)
+				else if (this.gameStatus == InGameStatus.SummaryStatus)
 				{
 					this.CurrentLightDistance = this.LightDistanceDay;
 					num5 = 1f;
 					num6 = 0.05f;
 					this.DayNightColorV3 = this.DayColorV3;
 				}
-				else if (this.gameStatus == InGameScene.InGameStatus.PrepareStatus)
+				else if (this.gameStatus == InGameStatus.PrepareStatus)
 				{
 					this.CurrentLightDistance = MathHelper.SmoothStep(this.LightDistanceDay, this.LightDistanceNight, this.fadeTimer / 5f);
 					num5 = 1f;
@@ -592,11 +592,11 @@ namespace FENNOMEX.Scene
 		{
 			Vector2 v = Vector2.Zero;
 			Vector2 v2 = Vector2.Zero;
-			if (this.gameStatus == InGameScene.InGameStatus.FightStatus || this.gameStatus == InGameScene.InGameStatus.SummaryStatus)
+			if (this.gameStatus == InGameStatus.FightStatus || this.gameStatus == InGameStatus.SummaryStatus)
 			{
 				this.CurrentLightDistance = this.LightDistanceNight;
 			}
-			else if (this.gameStatus == InGameScene.InGameStatus.PrepareStatus)
+			else if (this.gameStatus == InGameStatus.PrepareStatus)
 			{
 				this.CurrentLightDistance = MathHelper.SmoothStep(this.LightDistanceDay, this.LightDistanceNight, this.fadeTimer / 5f);
 			}

@@ -17,6 +17,13 @@ namespace FENNOMEX.Scene
         /// </summary>
         public override void Load() 
         {
+            // Loaded once: the saved-game ctor loads before Restart, and SetScene's Initialize
+            // must not build the scene again over the restored state.
+            if (isLoaded)
+            {
+                return;
+            }
+            isLoaded = true;
             // Centres each label across the back button's width: X = (buttonWidth - textWidth) /
             // 2. For example, a 200 px button and a 120 px label give X = 40. The Y values are
             // fixed rows.

@@ -420,9 +420,9 @@ namespace FENNOMEX.Scene
 
                 // The view matrix is pushed to the controller and both effects together, so they
                 // all draw with the same camera.
-                Controller.UpdateView(viewMatrix);
-                SoldierEffect.SetView(viewMatrix);
-                VehicleEffect.SetView(viewMatrix);
+                Controller.UpdateView(camera.GetViewMatrix());
+                SoldierEffect.SetView(camera.GetViewMatrix());
+                VehicleEffect.SetView(camera.GetViewMatrix());
             }
 
             if (isPaused)
@@ -648,9 +648,9 @@ namespace FENNOMEX.Scene
                         }
                         // All spawn event cooldowns tick down together and are not clamped at
                         // zero.
-                        for (int i = 0; i < spawnEvents.Count; i++)
+                        for (int i = 0; i < SpawnEventList.Count; i++)
                         {
-                            spawnEvents[i].Cooldown -= elapsed;
+                            SpawnEventList[i].Countdown -= elapsed;
                         }
 
                         // The night holds the night fog until nightDuration. The build radius is
@@ -772,15 +772,15 @@ namespace FENNOMEX.Scene
                 {
                     if (gameStatus == InGameStatus.FightStatus)
                     {
-                        mainStateResetter.Update(elapsed);
+                        mainStateResetter.Advance(elapsed);
                     }
                     else if (gameStatus == InGameStatus.PrepareStatus)
                     {
-                        fogRenderer.Update(elapsed);
+                        fogRenderer.Advance(elapsed);
                     }
                     else if (gameStatus == InGameStatus.SummaryStatus)
                     {
-                        summaryStateResetter.Update(elapsed);
+                        summaryStateResetter.Advance(elapsed);
                     }
                 }
 

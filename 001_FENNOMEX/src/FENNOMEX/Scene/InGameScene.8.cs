@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using RendaTro;
 using RendaTro.GameModel;
-using RendaTro.Io;
 using FENNOMEX.Gfx.ParticleEx;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
-using ZFGameLib;
 using Enemy = RendaTro.GameModel.Enemy;
 
 namespace FENNOMEX.Scene

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using RendaTro;
 using RendaTro.GameModel;
 using FENNOMEX;
-using RendaTro.GameParticles;
 
 namespace FENNOMEX.Scene
 {

@@ -88,10 +88,10 @@ namespace FENNOMEX.Scene
         private int HeaderLine;
         private string TitleText;
         private Vector2 BannerOffset;
-        private Vector3 markerPosition;
+        private Vector3 cmd;
         private Vector3 AnchorPosition;
         private RendaTro.GameModel.Team playerTeam;
-        private int playerIndex;
+        private int InGameHIDSpaceSize;
         public Color DayColor;
         public Color NightColor;
         public Vector3 DayNightColorV3;
@@ -107,7 +107,7 @@ namespace FENNOMEX.Scene
         private List<Enemy> enemies;
         private List<InGameObject> GameObjects;
         private BulletPool Splashes2;
-        private List<ActiveSpawn> activeSpawns;
+        private List<ActiveSpawn> SpawnEventList;
         /// <summary>
         /// These three public timers share one declaration, so all three are float and all start at
         /// 0.
@@ -136,22 +136,22 @@ namespace FENNOMEX.Scene
         private Vector2 LabelPosition, iconPos;
         private Vector2 HudOffset, headerPosition2;
         private Rectangle BarRect, FaceRect;
-        private Vector2 scorePosition;
+        private Vector2 counterPosition;
         private Texture2D BuildIconTexture, MenuFrameTexture;
         private int dayElapsedCounter;
         private float dayTimer, splatterTimer, hintTimer, fightTickTimer;
-        private Camera camera;
+        private SceneCamera camera;
         private float CameraHeight;
         private Vector3 CameraOffset;
         public Texture2D mBuildSelTexture, mBuildSelTexture2, mBuildCoolDownTexture;
         public Texture2D mCloudParticleT2D, mIIconT2D, mGunInfoBackT2D, mSep541x30, mHomeBarT2D, mCashBarT2D, mBrainsBarT2D;
         private Texture2D[] CardTextures;
-        Vector2 cardPosition;
+        Vector2 iconSize;
         float cardScale;
         private bool arePlayersSuspended;
         private bool isEndingLevel;
         private float FadeAmount;
-        private bool isFadingIn;
+        private bool mFadeOut;
         private bool isCountdownEnding;
         private float sfxTimer;
         public bool mIsPaused;
@@ -165,15 +165,15 @@ namespace FENNOMEX.Scene
         /// Array fields start out null rather than empty. A length check on them throws until they
         /// are assigned.
         /// </summary>
-        private Color[] cornerColors;
+        private Color[] playerTintColors;
 
-        private Color tintColor1;
+        private Color shadowColor;
 
-        private Color tintColor2;
+        private Color outlineColor;
 
-        private Color tintColor3;
-        private float fadeOffset;
-        private float fadeSpeed;
+        private Color disabledColor;
+        private float fadeInSpeed;
+        private float fadeOutSpeed;
         private float buildRadius;
         private float lightRadius;
 
@@ -181,10 +181,10 @@ namespace FENNOMEX.Scene
         /// Matrix is a value type, so an unassigned matrix field is all zeros rather than Identity.
         /// Multiplying by it collapses every transformed point to the origin.
         /// </summary>
-        private Matrix alphaOverlay;
-        private Matrix viewMatrixXZ;
-        private Matrix viewMatrixXZInverted;
-        private Matrix screenMatrix;
+        private Matrix smallScale;
+        private Matrix mediumScale;
+        private Matrix splatterScale;
+        private Matrix splatterScale2;
         private float zoomLevel;
         private InGameStatus gameStatus;
         private float fadeTimer;
@@ -212,7 +212,7 @@ namespace FENNOMEX.Scene
         private float elapsedTime;
 
         private Texture2D GroundTexture;
-        private Texture2D WallTexture;
+        private Texture2D BackdropTexture;
         private Texture2D GateTexture;
         private Texture2D[] BlastFrames;
         private Texture2D[] SmokeFrames;
@@ -250,7 +250,7 @@ namespace FENNOMEX.Scene
         private Texture2D bannerIcon;
         private TimedEffect mainStateResetter;
         private TimedEffect fogRenderer;
-        private TimedEffect hintEffect;
+        private TimedEffect summaryStateResetter;
         private EffectSource SoldierEffect;
         private EffectSource VehicleEffect;
         private EffectSource AircraftEffect;
@@ -294,8 +294,8 @@ namespace FENNOMEX.Scene
         #region ####> Variable declarations #####################################################
         private List<Point> blockedTiles;
         private Vector3 SplashTarget;
-        private float playerHealing;
-        private List<BuildOrder> toLevelPosOrders;
+        private float splashScale;
+        private List<BuildOrder> pendingBuildOrders;
         private float defaultZoomSpeed;
         private float screenShakeTimer;
         private bool isTimerSet;
@@ -305,7 +305,7 @@ namespace FENNOMEX.Scene
         private float screenShakeZoomOffset;
         private string popupText;
         private float explosionTimer;
-        private float[] powerUpOrbCircleTimer;
+        private float[] mPlayerControlTimes;
         /// <summary>
         /// The easy, normal and hard factor arrays come in matching sets of health and speed. Each
         /// stays null until it is assigned, so indexing a difficulty's set earlier throws.
@@ -324,13 +324,13 @@ namespace FENNOMEX.Scene
         private float[] hardEventSpeedFactors;
         private List<EffectParticle> enemiesToRemove;
         private float sfxCooldown;
-        private List<int> spawnIntervalsInSec;
-        private BoundingSphere circleToBlockPath;
-        private List<DroppedItem> curPowerUpParticlePositionsOLD;
-        private Matrix ViewMatrix;
-        private Matrix ProjectionMatrix;
-        private Matrix ModelMatrix;
-        private List<InGameObject> spawnedWatchTowers;
+        private List<int> mBulletsToRemove;
+        private BoundingSphere mBulletBoundingSphere;
+        private List<DroppedItem> csr;
+        private Matrix css;
+        private Matrix cst;
+        private Matrix csu;
+        private List<InGameObject> csv;
         private List<Enemy> enemiesToRemove2;
         /// <summary>
         /// These slot arrays are public and null until assigned. Any caller reading them before
@@ -345,15 +345,15 @@ namespace FENNOMEX.Scene
         public int CurrentDayBossSpawnCounter;
         public int mCrazyGeneralOverfly;
         public int mCurrentlyUsedEnemyHand;
-        private List<ActiveSpawn> pendingSpawns;
-        private Rectangle clippingRectangle;
-        private Vector2 mapRectPos;
-        private Vector2 screenShakeRectPos;
-        private Vector3 mapMove;
-        private Vector3 mapRotate;
-        private Point screenCenter;
+        private List<ActiveSpawn> DelayedRemoveNewEventList;
+        private Rectangle scratchRect;
+        private Vector2 vTempPos1;
+        private Vector2 vTempPos2;
+        private Vector3 vTempPos3;
+        private Vector3 vTempPos5;
+        private Point vTempPoint_1;
         private Viewport ScreenViewport;
-        private Vector3 mViewMatrixCamPos;
+        private Vector3 vTempPos4;
         private List<Enemy> enemiesInBlast;
         private Vector2 spawnPos2D;
         private Vector3 randomPos;
@@ -394,7 +394,7 @@ namespace FENNOMEX.Scene
         private float savedBigFatSpawnChance;
         private bool[] savedBaitsUnlocked;
         private bool[] savedPlantsUnlocked;
-        private bool[] savedGunsUnlocked;
+        private bool[] savedExplosivesUnlocked;
         private bool[] savedLightsUnlocked;
         private bool[] savedAmmoUnlocked;
         private bool[] savedHouseUnlocked;
@@ -419,8 +419,8 @@ namespace FENNOMEX.Scene
         private int savedWindWheel;
         private Vector2[] PlayerAnchors;
         private Matrix wallWorld;
-        private Matrix gateWorld;
-        private Matrix houseWorld;
+        private Matrix wallWorld2;
+        private Matrix wallWorld3;
         private Matrix armorWorld;
         private Color labelColor;
         private string labelText;
@@ -470,7 +470,7 @@ namespace FENNOMEX.Scene
         private float[] messageOffsetsX;
         private float[] messageTimers;
         private string[] messages;
-        private int[] messageIds;
+        private int[] messageKinds;
         private int CurrentItemId;
         private float PulseTimer;
         private Vector2 ScreenOrigin;
@@ -511,6 +511,44 @@ namespace FENNOMEX.Scene
         private Rectangle DestRect;
         private float flashPhase;
         private bool flashingUp;
+
+        /// <summary>
+        /// Scratch tile and splash positions for the bullet collisions.
+        /// </summary>
+        private Point m_TilePosCalc;
+        private Vector3 mSplashPos;
+        /// <summary>
+        /// Day fog, one colour per AreaType (Montana, Arizona, Kansas, LA), and the night fog pair,
+        /// dark as NightColor and NightColorV3. Update blends Level.FogColor and FogColor2 between
+        /// them at dusk and dawn.
+        /// </summary>
+        private Color[] areaFogColors = new Color[] { new Color(190, 210, 230), new Color(230, 205, 165), new Color(205, 220, 185), new Color(210, 195, 180) };
+        private Color nightFogColor = new Color(0.11f, 0.11f, 0.11f);
+        private Color nightFogColor2 = new Color(0.15f, 0.15f, 0.15f);
+        /// <summary>
+        /// The light radius in tiles around each player (buildRadius): wide by day, one tile by
+        /// night, blended at dusk and dawn.
+        /// </summary>
+        private float dayBuildRadius = 3f;
+        private float nightBuildRadius = 1f;
+        /// <summary>
+        /// Frame timers of Update, in seconds. The pulse flags are true for the one frame in which
+        /// their timer runs out.
+        /// </summary>
+        private float mFlyStarterTimer;
+        private float tileEffectTimer;
+        private float playerTileEffectTimer;
+        private float resultsShownTimer;
+        private float ambientTimer;
+        private float mGunAttackTimer;
+        private float mForceInventorHoleSmokeParticleTimer;
+        private float mGlobalPulseTimer;
+        private bool mGlobalPulse;
+        private float mGlobalFastPulseTimer;
+        private bool mGlobalFastPulse;
+        private float mLastElapsed;
+        private int mSnowWalkersCounter;
+        private bool isDayStarting;
         #endregion ####< Variable declarations >#############################################
     }
 }

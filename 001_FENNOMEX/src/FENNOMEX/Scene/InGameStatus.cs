@@ -12,6 +12,22 @@ namespace FENNOMEX.Scene
         BuildStatus,
         PrepareStatus,
         FightStatus,
-        SummaryStatus
+        SummaryStatus,
+
+        /// <summary>
+        /// Other names of the build phase: the build countdown (CountdownStatus), the set-up
+        /// between fights (SetupStatus, IntroStatus) and the running game in which the build
+        /// cursor is shown (Game, GameRunningStatus).
+        /// </summary>
+        CountdownStatus = BuildStatus,
+        SetupStatus = BuildStatus,
+        IntroStatus = BuildStatus,
+        Game = BuildStatus,
+        GameRunningStatus = BuildStatus,
+
+        /// <summary>
+        /// The fight phase is the night.
+        /// </summary>
+        NightStatus = FightStatus
     }
 }
