@@ -197,9 +197,9 @@ namespace FENNOMEX.Scene
 
                 SelectionRotation += dt * 3;
 
-                if (gameStatus == InGameStatus.FightStatus)
+                if (gameStatus == InGameStatus.BuildStatus)
                 {
-                    // Reset every fight frame, so isDayEnded stays true only while some marked
+                    // Reset every build frame, so isDayEnded stays true only while some marked
                     // player still stands on a tile with Id 3000.
                     isDayEnded = false;
                     game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
@@ -463,12 +463,12 @@ namespace FENNOMEX.Scene
                     if (isWarningPhase)
                     {
                         game.dlh().DrawString(game.bur, prepareWarning, drawPosition,
-                                                                      new Color(255, 77, 22, (byte) (255 * cc)));
+                                                                      new Color(255, 77, 22, (int) (255 * cc)));
                     }
                     else
                     {
                         game.dlh().DrawString(game.bur, prepareMessage, drawPosition,
-                                                                      new Color(66, 255, 66, (byte) (255 * cc)));
+                                                                      new Color(66, 255, 66, (int) (255 * cc)));
                     }
                 }
 
@@ -652,7 +652,7 @@ namespace FENNOMEX.Scene
                     DrawCountdownHeader(dt);
                 }
             }
-            if (gameStatus == InGameStatus.FightStatus)
+            if (gameStatus == InGameStatus.BuildStatus)
             {
                 DrawDayHeader(dt);
                 DrawHud();

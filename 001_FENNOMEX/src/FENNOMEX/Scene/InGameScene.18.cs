@@ -17,8 +17,8 @@ namespace FENNOMEX.Scene
         private void DrawBuildMenu(Player player, float effectAlpha)
         {
             // determine position of this portion
-            int maxHouseHitPoints = level.MaxHouseHitPoints;
-            int houseHitPoints = level.HouseHitpoints;
+            int maxHouseHitPoints = (int)level.MaxHouseHitPoints;
+            int houseHitPoints = (int)level.HouseHitpoints;
             int indexPlayerBuildIndex = player.BuildButSelIndex;
             string moneyString = null;
             Vector2 moneyPos=Vector2.Zero;

@@ -304,7 +304,6 @@ namespace FENNOMEX.Scene
                 ReadData(r);
                 r.Close();
                 Restart(loadedFromControllerIndex);
-                InitLevel(false);
             }
             else
             {

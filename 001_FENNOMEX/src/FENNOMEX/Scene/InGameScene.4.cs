@@ -229,7 +229,6 @@ namespace FENNOMEX.Scene
                             // Restart and InitLevel run only after ReadData returns without
                             // throwing and the reader and stream are closed.
                             Restart(-1);
-                            InitLevel(false);
                             return;
                         }
                         catch

@@ -534,10 +534,10 @@ namespace FENNOMEX.Scene
                 // isWarningPhase is set.
                 if (isWarningPhase)
                 {
-                    GameApp.dlh().DrawString(GameApp.bur, failureMessage, drawPosition, new Microsoft.Xna.Framework.Color(255, 77, 22, (byte)(255f * alpha)));
+                    GameApp.dlh().DrawString(GameApp.bur, failureMessage, drawPosition, new Microsoft.Xna.Framework.Color(255, 77, 22, (int)(255f * alpha)));
                     return;
                 }
-                GameApp.dlh().DrawString(GameApp.bur, successMessage, drawPosition, new Microsoft.Xna.Framework.Color(66, 255, 66, (byte)(255f * alpha)));
+                GameApp.dlh().DrawString(GameApp.bur, successMessage, drawPosition, new Microsoft.Xna.Framework.Color(66, 255, 66, (int)(255f * alpha)));
             }
         }
 
