@@ -73,6 +73,19 @@ namespace FENNOMEX.Tests
         }
 
         [Fact]
+        public void CloneHasItsOwnCopyOfTheBulletHitBoxesAndCanBeSaved()
+        {
+            GameMap map = NewMap(2, 2, new MapTileType());
+            map.BulletHitBox[1, 0] = new BoundingBox(Vector3.One, new Vector3(2f));
+
+            GameMap clone = map.MakeClone();
+
+            Assert.NotSame(map.BulletHitBox, clone.BulletHitBox);
+            Assert.Equal(map.BulletHitBox[1, 0], clone.BulletHitBox[1, 0]);
+            Assert.Equal(Save(map), Save(clone));
+        }
+
+        [Fact]
         public void SaveAndLoadRoundTripKeepsTheMap()
         {
             GameMap map = NewMap(3, 2, new MapTileType { Id = 7 });

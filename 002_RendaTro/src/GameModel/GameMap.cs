@@ -677,6 +677,7 @@ namespace RendaTro.GameModel
 			gm.MarksTimer = new float[mWidthInTiles, mHeightInTiles];
 			gm.TranslationMat = new Matrix[mWidthInTiles, mHeightInTiles];
 			gm.ScaleMats = new Matrix[mWidthInTiles, mHeightInTiles];
+			gm.BulletHitBox = new BoundingBox[mWidthInTiles, mHeightInTiles];
 			
 
 			// Used to reconstruct Matrices
@@ -701,6 +702,7 @@ namespace RendaTro.GameModel
 					gm.CurrentCleanUpTime[x, y] = CurrentCleanUpTime[x, y];
 					gm.Marks[x, y] = Marks[x, y];
 					gm.MarksTimer[x, y] = MarksTimer[x, y];
+					gm.BulletHitBox[x, y] = BulletHitBox[x, y];
 
 					// construct Matricies
 					vectorXYZ.X = -x * TileSize;
