@@ -1,4 +1,3 @@
-using FENNOMEX.Engine;
 using FENNOMEX.Scene;
 using RendaTro;
 using RendaTro.Engine2D.ParticleEngine;
@@ -17,6 +16,20 @@ using System.Threading;
 
 public sealed partial class MainMenuScreen : Screen2
 {
+    /// <summary>
+    /// The menu's screens. Main is the name the in-game scene uses for MainMenu when it returns
+    /// to the menu.
+    /// </summary>
+    public enum ScreenState
+    {
+        MainMenu,
+        Main = MainMenu,
+        Options,
+        LevelSelect,
+        LoadGame,
+        Help
+    }
+
     private ObjectHandler focusChangedHandler;
     private Texture2D backgroundTexture;
     private Texture2D titleTexture;
@@ -761,8 +774,8 @@ public sealed partial class MainMenuScreen : Screen2
             // The stored full-screen flag is read from the graphics device, not from the toggle.
             // This records the mode actually in effect.
             SaveStorage.Data.FullScreen = game.GetGraphics().IsFullScreen;
-            // Here the step is truncated, not rounded up: 10 * (1 - 0.75) = 2.5 gives 2.
-            SaveStorage.Data.ResolutionStep = (int)(10f * (1f - resolutionSlider.GetValue()));
+            // Same step mapping as when the mode was applied: 10 * (1 - 0.75) = 2.5 gives 3.
+            SaveStorage.Data.ResolutionStep = (int)Math.Ceiling(10f * (1f - resolutionSlider.GetValue()));
             SaveStorage.Data.SetPlayerName(GameUtilities.SafeNameString(nameBox.GetText()));
             // Values under 0.05 are stored as silence, so a slider left near the bottom mutes
             // fully.
@@ -1301,14 +1314,14 @@ public sealed partial class MainMenuScreen : Screen2
             float alpha = deleteMessageTime / 4f;
             if (deleteFailed)
             {
-                batch.DrawString(game.BodyFont, deleteFailedText, textPos, new Color(255, 77, 22, (byte)(255f * alpha)));
+                batch.DrawString(game.BodyFont, deleteFailedText, textPos, new Color(255, 77, 22, (int)(255f * alpha)));
             }
             else
             {
                 // Colour, position and alpha come from the shared countdown: at deleteMessageTime
                 // 4 the text sits at (500, 500) and is fully opaque. At 1 it has moved to (710,
                 // 290) with alpha 0.25.
-                batch.DrawString(game.BodyFont, deleteDoneText, textPos, new Color(66, 255, 66, (byte)(255f * alpha)));
+                batch.DrawString(game.BodyFont, deleteDoneText, textPos, new Color(66, 255, 66, (int)(255f * alpha)));
             }
             deleteMessageTime -= elapsed;
         }
@@ -2070,7 +2083,7 @@ public sealed partial class MainMenuScreen : Screen2
 
     public override void OnKeyDown2(Keys key, int playerIndex, bool repeated)
     {
-        game.GetScreens().HandleKey(key, playerIndex, repeated);
+        game.GetScreens().HandleKeyDown(key, playerIndex, repeated);
     }
 
     public override void OnKeyUp(InputAction action, int playerIndex, bool repeated)

@@ -488,6 +488,14 @@ public sealed class TeamSelectScene : Screen2
         game.GetBatch().End();
     }
 
+    /// <summary>
+    /// True once Load has run, so the menu can switch to this screen.
+    /// </summary>
+    public bool IsReady()
+    {
+        return isLoaded;
+    }
+
     private void UpdateGotoPreviousMenu()
     {
         game.GetScreens().Initialize();
@@ -719,27 +727,27 @@ public sealed class TeamSelectScene : Screen2
         bool passWins = false;
         for (int i = 0; i < 10; i++)
         {
-            if (i == 2 && !SaveStorage.Data.BossSlot1)
+            if (i == 2 && SaveStorage.Data.BossSlot1)
             {
                 passWins = true;
             }
-            else if (i == 3 && !SaveStorage.Data.BossSlot2)
+            else if (i == 3 && SaveStorage.Data.BossSlot2)
             {
                 passWins = true;
             }
-            else if (i == 6 && !SaveStorage.Data.BossSlot3)
+            else if (i == 4 && SaveStorage.Data.BossSlot3)
             {
                 passWins = true;
             }
-            else if (i == 7 && !SaveStorage.Data.BossSlot4)
+            else if (i == 7 && SaveStorage.Data.BossSlot4)
             {
                 passWins = true;
             }
-            else if (i == 8 && !SaveStorage.Data.BossSlot5)
+            else if (i == 8 && SaveStorage.Data.BossSlot5)
             {
                 passWins = true;
             }
-            else if (i == 9 && !SaveStorage.Data.BossSlot6)
+            else if (i == 9 && SaveStorage.Data.BossSlot6)
             {
                 passWins = true;
             }

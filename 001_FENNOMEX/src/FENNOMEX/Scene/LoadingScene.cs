@@ -3,7 +3,6 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -339,24 +338,24 @@ namespace FENNOMEX.Scene
 
             srcRect.X = 0;
             srcRect.Y = 0;
-            srcRect.Width = game.GetWinForm().Width;
-            srcRect.Height = game.GetWinForm().Height;
+            srcRect.Width = game.Window.ClientBounds.Width;
+            srcRect.Height = game.Window.ClientBounds.Height;
 
             Vector2 continueMsgSize = game.ErrorFont.MeasureString(LocalizedText.Get(184334392));
-            int continueMsgPositionX = (int)((game.GetWinForm().Width - continueMsgSize.X) / 2f);
-            int continueMsgPositionY = (int)(game.GetWinForm().Height * 0.9f);
+            int continueMsgPositionX = (int)((game.Window.ClientBounds.Width - continueMsgSize.X) / 2f);
+            int continueMsgPositionY = (int)(game.Window.ClientBounds.Height * 0.9f);
 
             m_SplashRect.X = 0;
             // Overdraws 25 pixels above and below the window so the backdrop covers the full
             // height.
             m_SplashRect.Y = srcRect.Y - 25;
-            m_SplashRect.Width = game.GetWinForm().Width;
+            m_SplashRect.Width = game.Window.ClientBounds.Width;
             m_SplashRect.Height = srcRect.Height + 50;
 
             game.GetBatch().Draw(
                 game.WhiteTexture,
                 m_SplashRect,
-                new Color(71, 1, 1, currentColor2.A));
+                new Color(71, 1, 1, (int)currentColor2.A));
 
             game.GetBatch().Draw(GameAssets.SplashBackground, m_SplashRect, currentColor2);
 
