@@ -856,11 +856,9 @@ namespace RendaTro
             float absX = Math.Abs(aimX);
             float absY = Math.Abs(aimYorZ);
 
-            // Degrees are measured from +Y (0, 1) and grow toward +X. Example: (1, 0) gives 90,
-            // which falls in the Right band.
+            // Degrees are measured from +Y (0, 1) and grow toward -X. Example: (-1, 0) gives 90,
+            // which falls in the Right band, and (1, 0) gives 269, in the Left band.
             float deg = DegreeFromDirection(new XVector2(aimX, aimYorZ));
-            // The bands leave 255 to 295 with no case, and directions there fall through to Down.
-            // Left is never returned.
             if (deg > 25 && deg < 75) return Direction6.UpRight;
             else if (deg < 335 && deg > 295) return Direction6.UpLeft;
             else if (deg >= 335 || deg <= 25) return Direction6.Up;
@@ -868,6 +866,7 @@ namespace RendaTro
             else if (deg >= 75 && deg <= 115) return Direction6.Right;
             else if (deg > 205 && deg <= 255) return Direction6.DownLeft;
             else if (deg > 115 && deg < 155) return Direction6.DownRight;
+            else if (deg > 255 && deg <= 295) return Direction6.Left;
 
             // Fallback for angles in no band, including NaN from a zero vector.
             return Direction6.Down;
