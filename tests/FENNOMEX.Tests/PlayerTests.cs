@@ -35,6 +35,25 @@ namespace FENNOMEX.Tests
         }
 
         [Fact]
+        public void HealingIsCappedAndLowHealthIsSignalledOnceOnEnteringTheLowQuarter()
+        {
+            Player p = NewPlayer();
+            int low = 0;
+            p.OnLowHealth += (s, d) => low++;
+
+            p.CurrentHealth = 150;
+            Assert.Equal(100f, p.CurrentHealth);
+            p.CurrentHealth = 20;
+            p.CurrentHealth = 15;
+            p.CurrentHealth = 10;
+            Assert.Equal(1, low);
+
+            p.CurrentHealth = 60;
+            p.CurrentHealth = 5;
+            Assert.Equal(2, low);
+        }
+
+        [Fact]
         public void OnlyOnePowerUpRunsAndPowerUpsOrImmunityShieldFromDamage()
         {
             Player mini = NewPlayer();

@@ -689,7 +689,7 @@ namespace RendaTro.GameModel
                     }
                     IsLowHealth = true;
                 }
-                else
+                else if (mCurrentHealth > mCharType.MaxHealth/4 || mCurrentHealth <= 0f)
                 {
                     IsLowHealth = false;
                 }
