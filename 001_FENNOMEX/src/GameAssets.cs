@@ -223,11 +223,11 @@ public static class GameAssets {
     }
 
 	/// <summary>
-	/// Loads one sound per SfxType name from "Sounds/&lt;name&gt;", but only when SoundPlayer.apz
+	/// Loads one sound per SfxType name from "Sounds/&lt;name&gt;", but only when SoundPlayer.AudioAvailable
 	/// is set. Otherwise every slot stays null, and CreateSoundInstance returns null for it.
 	/// </summary>
 	public static void LoadSoundEffects(ContentManager c_m){
-		if(SoundPlayer.apz){
+		if(SoundPlayer.AudioAvailable){
 			string[] sfx=GameUtilities.GetEnumNames<SfxType>();
 			for(int i=0;i<sfx.Length;i++)
 			{
@@ -669,7 +669,7 @@ public static class GameAssets {
                     item.Sprite=LoadTexture("Sprites/"+item.SpriteAssetName);
                     // The drop sound is loaded without the retry wrapper. When sounds are
                     // disabled, DropSound stays unset.
-                    if(SoundPlayer.apz)
+                    if(SoundPlayer.AudioAvailable)
                         item.DropSound=c_m.Load<SoundEffect>("Sounds/"+item.DropSoundAssetName);
                 }
                 SetLoadProgress(0.3f);

@@ -348,7 +348,7 @@ public sealed partial class MainMenuScreen : Screen2
         hintPos = new Vector2(game.GetTargetWidth() - (270 + game.SafeLeft), game.GetTargetHeight() - (75 + game.SafeTop));
         creditsTitlePos = new Vector2((game.GetTargetWidth() - game.TitleFont.MeasureString(creditsTitle).X) / 2f, 100f);
         CreateControls();
-        SoundPlayer.PlayMusic(GameAssets.MenuMusic, true);
+        SoundPlayer.PlayMusicRepeating(GameAssets.MenuMusic, true);
         SoundEffect.MasterVolume = GameUtilities.SafeRange01(SaveStorage.Data.SfxVolume);
         MediaPlayer.Volume = GameUtilities.SafeRange01(SaveStorage.Data.MusicVolume);
         game.SetPostProcessing(true);
@@ -489,7 +489,7 @@ public sealed partial class MainMenuScreen : Screen2
         lineCursorToggle.SetToggledHandler(new ObjectHandler(OnCursorToggled));
         crosshairCursorToggle.SetToggledHandler(new ObjectHandler(OnCursorToggled));
         // The handler is kept in a field so Dispose can remove the same instance.
-        game.GetScreens().AddFocusChangedHandler(focusChangedHandler = new ObjectHandler(OnFocusChanged));
+        game.GetScreens().AddChangedHandler(focusChangedHandler = new ObjectHandler(OnFocusChanged));
         game.GetScreens().Focus(playButton);
         hintsToggle.SetColor(Palette.TabColor());
         fullScreenToggle.SetColor(Palette.TabColor());
@@ -899,9 +899,9 @@ public sealed partial class MainMenuScreen : Screen2
         hardButton.SetHighlighted(false);
         normalButton.SetHighlighted(false);
         easyButton.SetHighlighted(false);
-        hardButton.GetStyle().SetFade(0f);
-        normalButton.GetStyle().SetFade(0f);
-        easyButton.GetStyle().SetFade(0f);
+        hardButton.GetFadeState().SetProgress(0f);
+        normalButton.GetFadeState().SetProgress(0f);
+        easyButton.GetFadeState().SetProgress(0f);
         game.GetScreens().Focus(normalButton);
     }
 
@@ -1066,7 +1066,7 @@ public sealed partial class MainMenuScreen : Screen2
         teamSelect.Load();
         // The scene is switched only when the team selection reports it is ready. Otherwise the
         // menu stays with its controls cleared.
-        if (teamSelect != null && teamSelect.IsReady())
+        if (teamSelect != null && teamSelect.IsSceneLoaded())
         {
             game.SetScene(teamSelect);
         }
@@ -1207,7 +1207,7 @@ public sealed partial class MainMenuScreen : Screen2
         // top of the panel.
         if (!showingHighScores)
         {
-            game.GetScreens().Draw(gameTime);
+            game.GetScreens().DrawScreens(gameTime);
         }
         batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
         if (state == ScreenState.MainMenu && !showingHighScores && !showingCredits)
@@ -1333,7 +1333,7 @@ public sealed partial class MainMenuScreen : Screen2
         batch.End();
         if (showingHighScores)
         {
-            game.GetScreens().Draw(gameTime);
+            game.GetScreens().DrawScreens(gameTime);
             textPos = cursorPos;
             textPos.X += 36f;
             textPos.Y -= 20f;
@@ -2014,12 +2014,12 @@ public sealed partial class MainMenuScreen : Screen2
             logoEmitter.Update(elapsed);
             if (showingHighScores)
             {
-                game.GetScreens().Update(gameTime);
+                game.GetScreens().UpdateScreens(gameTime);
             }
         }
         else
         {
-            game.GetScreens().Update(gameTime);
+            game.GetScreens().UpdateScreens(gameTime);
             foreach (RendaTro.Engine2D.SpriteEngine.SpriteEntity entity in animatedEntities)
             {
                 entity.Update(elapsed);
@@ -2041,7 +2041,7 @@ public sealed partial class MainMenuScreen : Screen2
         // use design units.
         int scaledX = (int)(x * game.GetWidthRatio());
         int scaledY = (int)(y * game.GetHeightRatio());
-        game.GetScreens().MouseMove(scaledX, scaledY);
+        game.GetScreens().HandleMouse(scaledX, scaledY);
         // Hovering these strips above and below the list scrolls one entry per mouse-move event.
         // Scrolling speed therefore depends on how often the mouse moves.
         Rectangle scrollUpArea = new Rectangle(180, 148, 950, 24);
@@ -2083,7 +2083,7 @@ public sealed partial class MainMenuScreen : Screen2
 
     public override void OnKeyDown2(Keys key, int playerIndex, bool repeated)
     {
-        game.GetScreens().HandleKeyDown(key, playerIndex, repeated);
+        game.GetScreens().HandleKey(key, playerIndex, repeated);
     }
 
     public override void OnKeyUp(InputAction action, int playerIndex, bool repeated)
@@ -2103,13 +2103,13 @@ public sealed partial class MainMenuScreen : Screen2
             if (action == InputAction.Left || action == InputAction.Up)
             {
                 game.GetScreens().FocusPrevious();
-                game.GetScreens().GetFocused().Press(InputAction.Fire, 0);
+                game.GetScreens().GetFocused().OnTextInput(InputAction.Fire, 0);
                 return;
             }
             if (action == InputAction.Right || action == InputAction.Down)
             {
                 game.GetScreens().FocusNext();
-                game.GetScreens().GetFocused().Press(InputAction.Fire, 0);
+                game.GetScreens().GetFocused().OnTextInput(InputAction.Fire, 0);
                 return;
             }
             // Tabs are removed by clearing the whole control list. ShowMainMenu then adds the main
@@ -2447,7 +2447,7 @@ public sealed partial class MainMenuScreen : Screen2
     {
         // The focus handler lives on the shared screen manager. It must be removed here, or it
         // would keep firing into a disposed menu.
-        game.GetScreens().RemoveFocusChangedHandler(focusChangedHandler);
+        game.GetScreens().RemoveChangedHandler(focusChangedHandler);
         base.Dispose();
     }
 

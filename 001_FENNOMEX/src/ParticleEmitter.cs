@@ -114,7 +114,7 @@ public sealed class ParticleEmitter
             p.fadeColor = tint;
             p.fadeColor.A = (byte)(tint.A * alpha);
         }
-        // Time is not banked while every slot is busy, so a burst of deaths does not respawn at once.
+        // Time is not banked while every slot is busy, so several deaths do not respawn at once.
         if (elapsed > spawnInterval)
         {
             elapsed = spawnInterval;

@@ -478,7 +478,7 @@ public sealed class TeamSelectScene : Screen2
 
         // Screen entities are drawn between batches because the screen manager runs its own Begin
         // and End.
-        game.GetScreens().Draw(gameTime);
+        game.GetScreens().DrawScreens(gameTime);
 
         game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
         game.DrawLabel(UberStrings.CharacterSelectHint1, GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], GameAssets.MenuIcons[9], 200, 600, Palette.Default);
@@ -488,22 +488,14 @@ public sealed class TeamSelectScene : Screen2
         game.GetBatch().End();
     }
 
-    /// <summary>
-    /// True once Load has run, so the menu can switch to this screen.
-    /// </summary>
-    public bool IsReady()
-    {
-        return isLoaded;
-    }
-
     private void UpdateGotoPreviousMenu()
     {
-        game.GetScreens().Initialize();
+        game.GetScreens().ClearScreens();
         game.GetScreens().GetEntities().Clear();
         MainMenuScreen menuScreen = new MainMenuScreen(game);
         menuScreen.Load();
         game.SetScene(menuScreen);
-        game.GetScreens().SetFocus(menuScreen.StartButton);
+        game.GetScreens().SetCurrentScreen(menuScreen.StartButton);
     }
     
     private void UpdateNewGame()
@@ -582,7 +574,7 @@ public sealed class TeamSelectScene : Screen2
                 this.arrowTimer = 0.25f;
             }
         }
-        game.GetScreens().Update(gameTime);
+        game.GetScreens().UpdateScreens(gameTime);
         foreach (SpriteEntity e in this.ScrollingSprites)
         {
             e.Update(milliseconds);
@@ -636,7 +628,7 @@ public sealed class TeamSelectScene : Screen2
         }
         if (key == InputAction.MouseLeft || key == InputAction.MouseRight)
         {
-            game.GetScreens().OnKeyPressed(key, deviceIndex);
+            game.GetScreens().HandleKey(key, deviceIndex);
         }
         // Fire, X or a left click confirms the character under the controller's cursor.
         if (key == InputAction.Fire || key == InputAction.X || key == InputAction.MouseLeft)
@@ -890,7 +882,7 @@ public sealed class TeamSelectScene : Screen2
         int nx = (int)(x * game.GetWidthRatio());
         int ny = (int)(y * game.GetHeightRatio());
 
-        game.GetScreens().OnMouseMove(nx, ny);
+        game.GetScreens().HandleMouse(nx, ny);
 
         bool hasFound = false;
         int min = 0;

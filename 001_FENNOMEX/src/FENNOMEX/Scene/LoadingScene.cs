@@ -227,7 +227,7 @@ namespace FENNOMEX.Scene
                         // Plays the sound once, on the first frame that reaches 80%.
                         if (!m_FinishedLoading)
                         {
-                            SoundPlayer.MakeSoundEffect(SfxType.BUILDSTAR);
+                            SoundPlayer.PlaySfx(SfxType.BUILDSTAR);
                             m_FinishedLoading = true;
                         }
 
@@ -371,7 +371,7 @@ namespace FENNOMEX.Scene
             // After 6 seconds of story, about one frame in 120 plays a random sound.
             if (m_StoryOpacity > 6.0f && GameUtilities.Rand.Next(0, 120) == 0)
             {
-                SoundPlayer.MakeRandomSoundEffect();
+                SoundPlayer.PlayRandomSfx();
             }
 
             game.DrawLabel(
