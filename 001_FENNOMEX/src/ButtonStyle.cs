@@ -150,4 +150,12 @@ public sealed class ButtonStyle
 	{
 		return Palette.LerpColor(_fromColor, _toColor, _progress);
 	}
+	// Other names the scenes use.
+	public Color GetColor() => GetCurrentColor();
+	public Color ReturnColor() => GetCurrentColor();
+	public void ProceedTime(float gameTime) => Advance(gameTime);
+	/// <summary>
+	/// Restarts the fade back and forth, as the in-game pulse uses it.
+	/// </summary>
+	public void Reset() => StartPingPong();
 }

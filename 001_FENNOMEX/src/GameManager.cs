@@ -7,7 +7,7 @@ public delegate void ItemHandler(object sender, PathEventArgs e);
 public delegate void FrameHandler(object sender, InputEvent e);
 public delegate void PacketHandler(object sender, DataPacket packet);
 public delegate void ValueHandler(object sender, DataPacket packet);
-public delegate void ErrorHandler(SceneRequest request, CommunicationErrors error, string message);
+public delegate void ErrorHandler(SceneRequest request, ArchiveEntry entry, string message);
 public delegate void StatusHandler(Bullet bullet);
 public delegate void MessageHandler(ProgressBase sender, string message);
 public delegate void ProgressHandler(GameScreen screen, object data, int value);

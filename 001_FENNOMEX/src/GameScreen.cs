@@ -379,4 +379,11 @@ public class GameScreen
 			spriteEntity.Update(gameTime);
 		}
 	}
+	/// <summary>
+	/// Other names the menus use: a click handler is a text input handler, since OnTextInput
+	/// passes every action on to it.
+	/// </summary>
+	public void SetClickHandler(ProgressHandler value) => AddTextInputHandler(value);
+	public void SetHighlighted(bool value) => SetFocused(value);
+	public void SetColor(ButtonStyle value) => SetFadeState(value);
 }

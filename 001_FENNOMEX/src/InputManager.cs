@@ -374,12 +374,12 @@ public static class InputManager {
         // stored. No mouse press events are raised then, and the later mouse release, wheel and
         // move checks see no change.
         if (window != null) {
-            System.Windows.Forms.Form form = (System.Windows.Forms.Form)window;
+            Game game = (Game)window;
             Mouse.GetState();
-            // The mouse state is only refreshed while the form has focus and the mouse is bound to
-            // this form's handle. Otherwise CurrentMouse keeps its last value, so every mouse
-            // edge, wheel and move check below compares equal states and raises nothing.
-            if (form.Focused && Mouse.WindowHandle.ToInt32() == form.Handle.ToInt32()) { CurrentMouse = Mouse.GetState(); }
+            // The mouse state is only refreshed while the game window has focus. Otherwise
+            // CurrentMouse keeps its last value, so every mouse edge, wheel and move check below
+            // compares equal states and raises nothing.
+            if (game.IsActive) { CurrentMouse = Mouse.GetState(); }
             // Mouse buttons are reported as player 0 with false as the last argument, the same
             // flag the keyboard uses, while gamepad events pass true.
             if (CurrentMouse.LeftButton == ButtonState.Pressed && PreviousMouse.LeftButton == ButtonState.Released && buttonPressed != null) { buttonPressed(InputAction.MouseLeft, 0, false); }

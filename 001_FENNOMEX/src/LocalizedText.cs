@@ -1,3 +1,4 @@
+global using TextLookup = LocalizedText;
 /// <summary>
 /// Static string table that decodes entries from an embedded resource on demand. All work runs
 /// under the cache lock, so only one caller at a time moves the shared reader's position.
@@ -21,6 +22,14 @@ internal static class LocalizedText
    /// reopens the resource, because the reader is null again.
    /// </summary>
    private static readonly System.Collections.Generic.Dictionary<int, string> cache = new System.Collections.Generic.Dictionary<int, string>(1100);
+
+   /// <summary>
+   /// Other names of DecodeString used across the game.
+   /// </summary>
+   internal static string Get(int id) => DecodeString(id);
+   internal static string byx(int id) => DecodeString(id);
+   internal static string GetString(int id) => DecodeString(id);
+   internal static string GetName(int id) => DecodeString(id);
 
    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
    internal static string DecodeString(int id)

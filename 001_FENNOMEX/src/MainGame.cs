@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using System.Windows.Forms;
 using RendaTro;
 using FENNOMEX.Scene;
 using Microsoft.Xna.Framework;
@@ -50,11 +49,10 @@ public sealed class MainGame : Game
 		this.Window.Title = LocalizedText.Get(184338684);
 
 		// Sets the window form reference.
-		this.wForm = (Form)Form.FromHandle(this.Window.Handle);
-		this.wForm.StartPosition = FormStartPosition.Manual;
+		this.wForm = this.Window;
 		// Resizing can push the form past the top-left corner, so every size change clamps its
 		// location back to the screen.
-		this.wForm.SizeChanged += new EventHandler(this.EnsureWindowOnScreen);
+		this.wForm.ClientSizeChanged += new EventHandler<EventArgs>(this.EnsureWindowOnScreen);
 
 		SaveStorage.Load();
 
@@ -186,7 +184,7 @@ public sealed class MainGame : Game
 	public bool HasFailed;
 	public Exception FailureException;
 
-	private Form wForm;
+	private GameWindow wForm;
 	private RenderTarget2D sceneTarget;
 	public new ContentLoader Content;
 	private static StreamWriter logWriter;
@@ -280,7 +278,7 @@ public sealed class MainGame : Game
 		this.postProcessing = value;
 	}
 
-	public System.Windows.Forms.Form GetWinForm()
+	public GameWindow GetWinForm()
 	{
 		return this.wForm;
 	}
@@ -372,9 +370,9 @@ public sealed class MainGame : Game
 	// Keeps the window from moving past the top left of the screen.
 	private void EnsureWindowOnScreen(object o, EventArgs e)
 	{
-		int x = this.wForm.Location.X >= 0 ? this.wForm.Location.X : 0;
-		int y = this.wForm.Location.Y < 0 ? 0 : this.wForm.Location.Y;
-		this.wForm.Location = new System.Drawing.Point(x, y);
+		int x = this.wForm.Position.X >= 0 ? this.wForm.Position.X : 0;
+		int y = this.wForm.Position.Y < 0 ? 0 : this.wForm.Position.Y;
+		this.wForm.Position = new Point(x, y);
 	}
 
 	private void MainGame_OnKeyPressed(InputAction key, int modifier, bool isPressed)
@@ -424,7 +422,7 @@ public sealed class MainGame : Game
 
 		// Write debug info.
 		MainGame.Log(MainGame.VersionString ?? string.Empty);
-		MainGame.Log(LocalizedText.Get(184338616) + GraphicsAdapter.DefaultAdapter.DeviceName + LocalizedText.Get(184338614) + GraphicsAdapter.DefaultAdapter.Description);
+		MainGame.Log(LocalizedText.Get(184338616) + GraphicsAdapter.DefaultAdapter.Description + LocalizedText.Get(184338614) + GraphicsAdapter.DefaultAdapter.Description);
 
 		MainGame.Log(LocalizedText.Get(184338574) + GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width + LocalizedText.Get(184338577) + GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height + LocalizedText.Get(184340502) + GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Format);
 
@@ -494,7 +492,7 @@ public sealed class MainGame : Game
 				MainGame.UpdateRate = (int)(1f / elapsedSeconds);
 
 				// Poll input from the window.
-				InputManager.PollInput(this.wForm);
+				InputManager.PollInput(this);
 
 				// Update the current scene.
 				if (this.scene != null)
@@ -738,10 +736,10 @@ public sealed class MainGame : Game
 	{
 		// Size comes from the monitor that currently holds the window, so on a multi-monitor setup
 		// it follows that screen.
-		Screen screen = Screen.FromControl(this.wForm);
+		DisplayMode screen = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
 
-		this.WindowSize.X = screen.Bounds.Width;
-		this.WindowSize.Y = screen.Bounds.Height;
+		this.WindowSize.X = screen.Width;
+		this.WindowSize.Y = screen.Height;
 		// i indexes ResolutionScales and must be between 0 and 11, or an IndexOutOfRangeException
 		// is thrown. For example, a 1920x1080 screen at index 1 (0.95) gives a 1824x1026 window.
 		this.ScaledWindowSize.X = (int)((this.ResolutionScales[i] * this.WindowSize.X));
@@ -750,14 +748,12 @@ public sealed class MainGame : Game
 		// Update window with preferred.
 		if (useFullScreen)
 		{
-			this.wForm.Size = new System.Drawing.Size(this.WindowSize.X, this.WindowSize.Y);
 			this.graphics.PreferredBackBufferWidth = this.WindowSize.X;
 			this.graphics.PreferredBackBufferHeight = this.WindowSize.Y;
 			this.graphics.IsFullScreen = true;
 		}
 		else
 		{
-			this.wForm.Size = new System.Drawing.Size(this.ScaledWindowSize.X, this.ScaledWindowSize.Y);
 			this.graphics.PreferredBackBufferWidth = this.ScaledWindowSize.X;
 			this.graphics.PreferredBackBufferHeight = this.ScaledWindowSize.Y;
 			this.graphics.IsFullScreen = false;
@@ -794,7 +790,7 @@ public sealed class MainGame : Game
 		o.Height = r.Height;
 	}
 
-	protected override void OnExiting(object sender, EventArgs e)
+	protected override void OnExiting(object sender, ExitingEventArgs e)
 	{
 		Log(LocalizedText.Get(184339378));
 
@@ -882,19 +878,73 @@ public sealed class MainGame : Game
 	public void DrawLabel(string text, Texture2D icon1, Texture2D icon2, Texture2D icon3, int x, int y, Color c)
 	{
 		// Pass default transparent color
-		this.DrawLabelWithIcons(text, icon1, icon2, icon3, x, y, Palette.Transparent, c);
+		this.DrawLabelWithIcons(text, icon1, icon2, icon3, x, y, c, Palette.Transparent);
 	}
 
 	public float GetWidthRatio()
 	{
 		// The ratio converts window client pixels into scene-target pixels, for example 1280 / 640
 		// = 2 for a half-size window. A minimized window with a client width of 0 gives infinity.
-		return (float)this.sceneTarget.Width / (float)this.wForm.ClientSize.Width;
+		return (float)this.sceneTarget.Width / (float)this.wForm.ClientBounds.Width;
 	}
 
 	public float GetHeightRatio()
 	{
-		return (float)this.sceneTarget.Height / (float)this.wForm.ClientSize.Height;
+		return (float)this.sceneTarget.Height / (float)this.wForm.ClientBounds.Height;
+	}
+
+	// Other names the scenes use for the members above.
+	public SpriteBatch GetSpriteBatch() => this.GetBatch();
+	public SpriteBatch dlh() => this.GetBatch();
+	public int dlr() => this.GetTargetWidth();
+	public int dlv() => this.GetTargetHeight();
+	public RenderTarget2D dlq() => this.GetSceneTarget();
+	public RenderTarget2D GetScreenTexture() => this.GetSceneTarget();
+	public Renderer GetBloomSettings() => this.GetRenderer();
+	public void ResetViewport(bool value) => this.SetPostProcessing(value);
+	public Vector2 GetScreenCenter() => this.GetCenter();
+	public ScreenManager GetScreenManager() => this.GetScreens();
+	public GraphicsDevice GetGraphicsDevice() => this.GraphicsDevice;
+	public void ChangeScreen(Screen2 newScene) => this.SetScene(newScene);
+	public int GetScreenWidth() => this.GetTargetWidth();
+	public int GetWindowWidth() => this.GetTargetWidth();
+	public int GetScreenHeight() => this.GetTargetHeight();
+	public void bwl(string text, Texture2D icon1, Texture2D icon2, Texture2D icon3, int x, int y, Color c) => this.DrawLabel(text, icon1, icon2, icon3, x, y, c);
+	public ContentLoader mContent => this.Content;
+	public Texture2D bva => this.WhiteTexture;
+	public Texture2D PixelTexture => this.WhiteTexture;
+	/// <summary>
+	/// The HUD margins: the left and top title-safe padding.
+	/// </summary>
+	public int bvq => this.SafeLeft;
+	public int bvs => this.SafeTop;
+	public int HudOffsetX => this.SafeLeft;
+	public int HudOffsetY => this.SafeTop;
+	public SpriteFont buq => this.TitleFont;
+	public SpriteFont bur => this.BodyFont;
+	public SpriteFont bus => this.MenuFont;
+	public SpriteFont HUDFont => this.HudFont;
+	public SpriteFont mTextFont => this.HudFont;
+	public SpriteFont monoFontSmall => this.HudFont;
+	public SpriteFont HUDOutlineFont => this.MenuFont;
+	public SpriteFont SmallFont => this.TooltipFont;
+	public SpriteFont mImpactFont => this.BodyFont;
+	public SpriteFont mImpactFontBig => this.TitleFont;
+
+	/// <summary>
+	/// Applies the stored display mode: full screen or the stored window size.
+	/// </summary>
+	public void ApplySettings(SaveData settings)
+	{
+		this.ApplyResolution(settings.FullScreen, settings.ResolutionIndex);
+	}
+
+	/// <summary>
+	/// The button texture that the in-game labels are centred across.
+	/// </summary>
+	public Texture2D GetBackButtonT2D()
+	{
+		return GameAssets.ButtonIdle;
 	}
 }
 
@@ -970,13 +1020,13 @@ public sealed class ScreenManager
 		// If an active element exists, set Is Active to false.
 		if (this.activeElement != null && this.activeElement != element)
 		{
-			this.activeElement.SetActive(false);
+			this.activeElement.SetFocused(false);
 		}
 
 		// Set element to active.
-		if (!element.IsActive())
+		if (!element.IsFocused())
 		{
-			element.SetActive(true);
+			element.SetFocused(true);
 		}
 
 		this.activeElement = element;
@@ -1093,9 +1143,9 @@ public sealed class ScreenManager
 			{
 				// Mouse clicks only reach the active screen when the pointer is inside it; a click
 				// elsewhere is dropped and the key is not forwarded.
-				if (this.game.GetScreens().activeElement != null && this.game.GetScreens().activeElement.Contains(this.mosXPos, this.mosYPos))
+				if (this.game.GetScreens().activeElement != null && this.game.GetScreens().activeElement.ContainsPoint(this.mosXPos, this.mosYPos))
 				{
-					this.activeElement.HandleInput(key, modifier); // Perform normal key input on highlighted object.
+					this.activeElement.OnTextInput(key, modifier); // Perform normal key input on highlighted object.
 					return;
 				}
 			}
@@ -1103,7 +1153,7 @@ public sealed class ScreenManager
 			{
 				if (this.activeElement != null)
 				{
-					this.activeElement.HandleInput(key, modifier);
+					this.activeElement.OnTextInput(key, modifier);
 				}
 			}
 		}
@@ -1119,7 +1169,7 @@ public sealed class ScreenManager
 		foreach (GameScreen element in this.elementMenu)
 		{
 			// Check if mouse is over the element and it supports the mouse. Then set it active.
-			if (element.Contains(x, y) && element.AcceptsMouse())
+			if (element.ContainsPoint(x, y) && element.IsSelected())
 			{
 				this.SetCurrentScreen(element);
 				break;
@@ -1135,11 +1185,28 @@ public sealed class ScreenManager
 		this.elementMenu.Clear();
 	}
 
-	public void HandleKeyDown(Keys k, int modifier, bool isPressed)
+	public void HandleKey(Keys k, int modifier, bool isPressed)
 	{
 		if (this.activeElement != null)
 		{
-			this.activeElement.HandleKey(k);
+			this.activeElement.OnKeyDown(k);
 		}
 	}
+
+	// Other names the menus use for the members above.
+	public LinkedList<GameScreen> GetControls() => this.GetScreenList();
+	public LinkedList<GameScreen> GetEntities() => this.GetScreenList();
+	public LinkedList<GameScreen> GetScreens() => this.GetScreenList();
+	public void SetFocus(GameScreen element) => this.SetCurrentScreen(element);
+	public GameScreen GetFocused() => this.GetCurrentScreen();
+	public void Focus(GameScreen element) => this.SetCurrentScreen(element);
+	public void Deactivate() => this.ClearScreens();
+	public void HandleInput(InputAction key, int modifier) => this.HandleKey(key, modifier);
+
+	/// <summary>
+	/// Controls are added with AddFirst, so the list runs opposite to the screen order: the next
+	/// control on screen is the previous node, as HandleKey already does for Up and Down.
+	/// </summary>
+	public void FocusNext() => this.SelectPreviousScreen();
+	public void FocusPrevious() => this.SelectNextScreen();
 }

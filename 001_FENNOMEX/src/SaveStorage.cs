@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 
@@ -17,7 +16,7 @@ static class SaveStorage
 	/// <summary>
 	/// Settings live next to the executable, so saving needs write access to that folder.
 	/// </summary>
-	private static String SettingsFilePath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), SettingsFileName);
+	private static String SettingsFilePath = Path.Combine(AppContext.BaseDirectory, SettingsFileName);
 
 	public static SaveData Data = new SaveData ();
 
@@ -80,7 +79,7 @@ static class SaveStorage
 		{
 			for (Int32 ctr = 0; ctr < 4; ctr++)
 			{
-				String PlayerFileName = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "PlayerPicture" + ctr + ".png");
+				String PlayerFileName = Path.Combine(AppContext.BaseDirectory, "PlayerPicture" + ctr + ".png");
 
 				if (File.Exists(PlayerFileName))
 				{
@@ -118,7 +117,7 @@ static class SaveStorage
 
 			for (Int32 ctr = 0; ctr < 4; ctr++)
 			{
-				String PlayerFileName = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "PlayerPicture" + ctr + ".png");
+				String PlayerFileName = Path.Combine(AppContext.BaseDirectory, "PlayerPicture" + ctr + ".png");
 
 				// Deleting first means a player whose picture was cleared loses the old file on
 				// disk.

@@ -1,5 +1,7 @@
+global using GameSceneBase = Screen2;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 
 public class Screen2
 {
@@ -86,5 +88,38 @@ public class Screen2
 
     public virtual void OnMouseMove(int x, int y)
     {
+    }
+
+    /// <summary>
+    /// Raw key presses, also used for text entry.
+    /// </summary>
+    public virtual void OnKeyDown2(Keys key, int playerIndex, bool repeated)
+    {
+    }
+
+    /// <summary>
+    /// Whether SetScene may dispose this screen when it is replaced.
+    /// </summary>
+    public virtual bool CanDispose()
+    {
+        return true;
+    }
+
+    public bool IsSceneLoaded()
+    {
+        return isLoaded;
+    }
+
+    /// <summary>
+    /// The game, under the names the in-game pieces use.
+    /// </summary>
+    protected MainGame GameApp
+    {
+        get { return game; }
+    }
+
+    protected MainGame dbb()
+    {
+        return game;
     }
 }

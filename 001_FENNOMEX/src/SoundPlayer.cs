@@ -1,15 +1,7 @@
 using System;
 using System.Collections.Generic;
-using RendaTro.GraphicsUtilities;
-using RendaTro.Collections;
-using RendaTro.Exceptions;
 using RendaTro.GameModel;
-using RendaTro.GameUtilities;
-using RendaTro.IO;
-using RendaTro.MemoryStreams;
-using RendaTro.Model3D;
-using RendaTro.Primitives;
-using RendaTro.Textures;
+using static RendaTro.GameUtilities;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -291,4 +283,53 @@ public static class SoundPlayer {
                 break;
         }
     }
+
+    /// <summary>
+    /// Stops every tracked sound effect; CleanupFinishedInstances then frees their slots.
+    /// </summary>
+    public static void StopAllSfx() {
+        foreach (SoundEffectInstance instance in activeInstances) {
+            if (!instance.IsDisposed) instance.Stop();
+        }
+    }
+
+    // Other names the scenes use for the members above.
+    public static Boolean IsAvailable => AudioAvailable;
+    public static void Refresh() => CleanupFinishedInstances();
+    public static void play_soundfx(SfxType sfx) => PlaySfx(sfx);
+    public static void play_soundfx(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
+    public static void Play(SfxType sfx) => PlaySfx(sfx);
+    public static void Play(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
+    public static void Play(Song song) => PlayMusic(song);
+    public static void Play2DSfx(SfxType sfx) => PlaySfx(sfx);
+    public static void Play2DSfx(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
+    public static void Play2DSfx(SoundEffect effect) => PlayEffect(effect);
+    public static void PlaySound(SfxType sfx) => PlaySfx(sfx);
+    public static void PlaySound(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
+    public static void TriggerSfx(SfxType sfx) => PlaySfx(sfx);
+    public static void TriggerSfx(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
+    public static void PlayCrossFading(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
+    public static void aqc(SfxType sfx) => PlaySfx(sfx);
+    public static void StartSfx(SfxType sfx) => PlaySfx(sfx);
+    public static void PlayCue(SfxType sfx) => PlaySfx(sfx);
+    public static void PlaySoundEffect_NonLooping(SfxType sfx) => PlaySfx(sfx);
+    public static void PlaySFXOnce(SfxType sfx) => PlaySfx(sfx);
+    public static void PlaySFXOnce(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
+    public static SoundEffectInstance PlayInstance(SfxType sfx, Single volume) => PlaySfxInstanceAtVolume(sfx, volume);
+    public static SoundEffectInstance PlayLoop(SfxType sfx) => PlaySfxInstance(sfx);
+    public static void aqe() => PlayRandomSfx();
+    public static void PauseAllSfx() => StopAllSfx();
+    public static void stop_all_soundfx() => StopAllSfx();
+    public static void StopWoosh() => StopAllSfx();
+    public static Boolean InGameSfxRequestsAllowed(SfxType sfx, Single cooldown) => HasSfxCooldownPassed(sfx, cooldown);
+    public static Boolean UpdateDynamicTrack(Boolean categoryThree, Single cooldown) => HasCategoryCooldownPassed(categoryThree, cooldown);
+    public static Boolean MakeShuffle(Single cooldown) => HasCategoryOneCooldownPassed(cooldown);
+    public static Boolean MakeNightShuffle(Single cooldown) => HasCategoryTwoCooldownPassed(cooldown);
+
+    /// <summary>
+    /// The two tracked dynamic tracks: category three plays by day, category four by night.
+    /// </summary>
+    public static SoundEffectInstance sfx_GameLoop => CategoryThreeInstance;
+    public static SoundEffectInstance CurrentMusic => CategoryFourInstance;
+    public static Double MusicFade { get { return LastCategoryFourTime; } set { LastCategoryFourTime = value; } }
 }

@@ -145,7 +145,7 @@ public sealed class TextInputBox : GameScreen
 				_cursorRectangle.Y = (int)_driverPosition.Y;
 				_cursorRectangle.Width = 3;
 				_cursorRectangle.Height = (int)_spaceCharacter.Y;
-				screen.GetGame().GetSpriteBatch().Draw(screen.GetGame().TextureWhiteFlat, _cursorRectangle, _cursorColor);
+				screen.GetGame().GetSpriteBatch().Draw(screen.GetGame().WhiteTexture, _cursorRectangle, _cursorColor);
 			}
 
 			screen.GetGame().GetSpriteBatch().End();

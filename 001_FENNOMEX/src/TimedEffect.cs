@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using zfx.XNA.UI;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework.Content;
 
 /// <summary>

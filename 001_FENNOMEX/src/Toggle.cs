@@ -227,7 +227,7 @@ public sealed class Toggle : GameScreen
 
 	public override void Update(float elapsed)
 	{
-		fadeState.Update(elapsed);
+		fadeState.Advance(elapsed);
 	}
 
 	public override void OnTextInput(InputAction input, int player)
@@ -240,4 +240,9 @@ public sealed class Toggle : GameScreen
 			SetActive(GetActive() ? false : true);
 		}
 	}
+
+	// Other names the menus use.
+	public bool IsChecked() => GetActive();
+	public void SetChecked(bool value) => SetActive(value);
+	public void SetToggledHandler(ObjectHandler handler) => SubscribeActiveChanged(handler);
 }

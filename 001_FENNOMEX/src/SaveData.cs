@@ -1,0 +1,171 @@
+using System;
+using RendaTro.GameModel;
+using Microsoft.Xna.Framework.Graphics;
+
+/// <summary>
+/// The settings, high-score tables and record slots that SaveStorage writes to and reads from
+/// Settings.dat, plus the values the game keeps for the session only. The fields are named as
+/// SaveStorage writes them; the properties below give the names the menus and scenes use.
+/// </summary>
+public sealed class SaveData
+{
+	/// <summary>
+	/// The storage container the saved games would be read from. The saves live in the folder
+	/// named by MainGame.TitleText.
+	/// </summary>
+	public static String ContainerName
+	{
+		get { return MainGame.TitleText; }
+	}
+
+	// Kept in Settings.dat, in SaveStorage.WriteTo order.
+	public Boolean GamepadConnected;
+	public Boolean MusicOn = true;
+	public Boolean SoundOn = true;
+	public Single MaxMusicLevel = 1f;
+	public Single MaxSoundLevel = 1f;
+	public Boolean Fullscreen;
+	public CursorKind DifficultyLevel = CursorKind.Direction;
+	public Int32 HighScore;
+	private String deviceStorage;
+	public Boolean Kinect;
+	public Boolean AimAssist;
+	public Boolean ShootingMethod;
+	public Boolean ShootingButton;
+	public Boolean CoOp;
+	public Boolean FPS;
+	public Boolean Weapon;
+	public Boolean AutoWeaponPickup;
+	public Boolean LimitedColors;
+
+	/// <summary>
+	/// Four tables of eight ranks, indexed [table, rank]. Names start empty, because the writer
+	/// cannot write a null string.
+	/// </summary>
+	public String[,] HSName = new String[4, 8];
+	public DateTime[,] UTC = new DateTime[4, 8];
+	public Int32[,] HSScore = new Int32[4, 8];
+	public Int32[,] HSWave = new Int32[4, 8];
+	public Int32[,] HSKills = new Int32[4, 8];
+	public Int32[,] HSZKills = new Int32[4, 8];
+
+	/// <summary>
+	/// The four record slots: the best value, when it was set, and the snapshot taken then. The
+	/// snapshots are saved as PlayerPicture0..3.png, not in Settings.dat.
+	/// </summary>
+	public Int32[] playerColors = new Int32[4];
+	public DateTime[] WearableUnlocked = new DateTime[4];
+	public Texture2D[] hPlayerTexture = new Texture2D[4];
+
+	// Kept for the session only; Settings.dat has no place for these.
+	public Int32 ResolutionIndex = 2;
+	public Boolean HintsEnabled = true;
+	public Boolean Level2Locked;
+	public Boolean Level3Locked;
+	public Boolean Level4Locked;
+	public Boolean BossSlot4;
+
+	/// <summary>
+	/// Content still to be unlocked; each flag is cleared when its day is reached.
+	/// </summary>
+	public Boolean UnlockDesert = true;
+	public Boolean UnlockPirate = true;
+	public Boolean UnlockSnow = true;
+	public Boolean UnlockPunker = true;
+	public Boolean UnlockElsaFrost = true;
+	public Boolean UnlockIceman = true;
+	public Boolean UnlockSoldier = true;
+	public Boolean UnlockHalloween = true;
+
+	public SaveData()
+	{
+		for (Int32 table = 0; table < 4; table++)
+			for (Int32 rank = 0; rank < 8; rank++)
+				HSName[table, rank] = String.Empty;
+	}
+
+	/// <summary>
+	/// The player name, stored in the file's name slot.
+	/// </summary>
+	public String DeviceStorage()
+	{
+		return deviceStorage;
+	}
+
+	public void DeviceStorage(String value)
+	{
+		deviceStorage = value;
+	}
+
+	/// <summary>
+	/// Enters the team's result into the table for its number of players, if it beats a rank
+	/// there; the lower ranks move down one place.
+	/// </summary>
+	public void DoCheck(Team team, Level level)
+	{
+		Int32 table = team.Players.Count - 1;
+		Int32 points = level.CalculateTotalScore(team.Players.Count);
+		for (Int32 rank = 0; rank < 8; rank++)
+		{
+			if (points > HSScore[table, rank])
+			{
+				for (Int32 lower = 7; lower > rank; lower--)
+				{
+					HSName[table, lower] = HSName[table, lower - 1];
+					UTC[table, lower] = UTC[table, lower - 1];
+					HSScore[table, lower] = HSScore[table, lower - 1];
+					HSWave[table, lower] = HSWave[table, lower - 1];
+					HSKills[table, lower] = HSKills[table, lower - 1];
+					HSZKills[table, lower] = HSZKills[table, lower - 1];
+				}
+
+				HSName[table, rank] = GetPlayerName() ?? String.Empty;
+				UTC[table, rank] = DateTime.Now;
+				HSScore[table, rank] = points;
+				HSWave[table, rank] = level.CurrentDay;
+				HSKills[table, rank] = level.KilledEnemiesTotal;
+				HSZKills[table, rank] = team.Players.FindAll(p => p.IsDead).Count;
+				return;
+			}
+		}
+	}
+
+	// Other names the game uses for the values above.
+	public SaveData Settings => this;
+	public String GetPlayerName() => DeviceStorage();
+	public void SetPlayerName(String value) => DeviceStorage(value);
+	public String GetResolution() => DeviceStorage();
+	public void SetResolution(String value) => DeviceStorage(value);
+	public Boolean zk { get { return MusicOn; } set { MusicOn = value; } }
+	public Boolean AudioEnabled { get { return MusicOn; } set { MusicOn = value; } }
+	public Single zm { get { return MaxMusicLevel; } set { MaxMusicLevel = value; } }
+	public Single MusicVolume { get { return MaxMusicLevel; } set { MaxMusicLevel = value; } }
+	public Single SfxVolume { get { return MaxSoundLevel; } set { MaxSoundLevel = value; } }
+	public Single SoundVolume { get { return MaxSoundLevel; } set { MaxSoundLevel = value; } }
+	public Boolean FullScreen { get { return Fullscreen; } set { Fullscreen = value; } }
+	public CursorKind Cursor { get { return DifficultyLevel; } set { DifficultyLevel = value; } }
+	public CursorKind AimCursor { get { return DifficultyLevel; } set { DifficultyLevel = value; } }
+	public Int32 ResolutionStep { get { return ResolutionIndex; } set { ResolutionIndex = value; } }
+	public String[,] HighScoreNames => HSName;
+	public DateTime[,] HighScoreDates => UTC;
+	public Int32[,] HighScorePoints => HSScore;
+	public Int32[,] HighScoreWaves => HSWave;
+	public Int32[,] HighScoreKills => HSKills;
+	public Int32[,] HighScoreDeaths => HSZKills;
+	public Int32[] SlotScores => playerColors;
+	public Int32[] LeaderBoardScores => playerColors;
+	public DateTime[] SlotDates => WearableUnlocked;
+	public DateTime[] LeaderBoardDates => WearableUnlocked;
+	public Texture2D[] SlotThumbnails => hPlayerTexture;
+	public Texture2D[] LeaderBoardScreenShots => hPlayerTexture;
+
+	/// <summary>
+	/// The team-select locks of the characters that DoCheckUnlock frees: characters 2, 3, 4, 8
+	/// and 9 are the Pirate, Punker, Soldier, ElsaFrost and Iceman of the unlock flags.
+	/// </summary>
+	public Boolean BossSlot1 { get { return UnlockPirate; } set { UnlockPirate = value; } }
+	public Boolean BossSlot2 { get { return UnlockPunker; } set { UnlockPunker = value; } }
+	public Boolean BossSlot3 { get { return UnlockSoldier; } set { UnlockSoldier = value; } }
+	public Boolean BossSlot5 { get { return UnlockElsaFrost; } set { UnlockElsaFrost = value; } }
+	public Boolean BossSlot6 { get { return UnlockIceman; } set { UnlockIceman = value; } }
+}
