@@ -23,5 +23,13 @@ namespace RendaTro
         /// </summary>
         AttackTile = 9,
         StandAndHurtAnyoneInRange,
+
+        // 001_FENNOMEX's names for the same actions.
+        PlayerAttackNormal = FollowPlayer,          // bites its PrimaryTarget
+        PlayerAttackHandSlot = StandAndHurtAnyoneInRange, // hurts every player in reach
+        PlayerAttackTile = AttackTile,              // with IsAttackTileNear
+        AttackHouseBase = GoToHouse,                // with IsHouseNear
+        Attacking = GoToHouse,                      // bursts against the house when it dies there
+        Bored = Stand,                              // what a given-up tile attack falls back to
     }
 }

@@ -32,10 +32,23 @@ namespace RendaTro.GameModel
 
     public enum AreaType
     {
+        // 001_FENNOMEX's names follow each area. Areas 1 to 3 are unlocked on days 4, 13 and 40
+        // (Desert, Snow, Halloween) and drawn with markers 0 to 2 (Ruins, Forest, SkyBridge); the
+        // save list colours all four areas. Keeping the members in value order lets ToString
+        // print the first name.
         Montana=0,
+        Suburbs = Montana,
         Arizona,
+        Desert = Arizona,
+        Ruins = Arizona,
+        Wasteland = Arizona,
         Kansas,
+        Snow = Kansas,
+        Forest = Kansas,
         LA,
+        Halloween = LA,
+        SkyBridge = LA,
+        Downtown = LA,
     }
 
     /// <summary>
@@ -88,6 +101,105 @@ namespace RendaTro.GameModel
         BallonYellow = 38,
         BallonPurple = 39,
         MiniGun = 40,
+        /// <summary>
+        /// 001_FENNOMEX's names. Its per-bullet tables hold these 41 values in this order, so each
+        /// name is one of them; BulletPool's FireType* methods name the value they launch.
+        /// </summary>
+        SmartBullet = Pistol,
+        Pistols = Pistol,
+        Bullet = Rifle,                         // FireFastShotOne
+        BmpFrnBullet = Shot,                    // FireTypeTwo
+        SawedOffShotgun = Shot,
+        BmpFrnBullet1 = RangedRifle,            // FireTypeThree
+        BmpBullet = Fork,                       // FireTypeFour
+        Homing4 = Fork,                         // guns without muzzle smoke: the two melee guns
+        Lightning = Fork,
+        Armor = Grenade,                        // FireTypeFive; fuse from ObjectArmor
+        Granade = Grenade,
+        Star = Grenade,
+        ElectricityAmmoAttackSparks = Fire1,    // always named together, never hit enemies
+        ElectricityAmmoAttackCircle = Fire2,
+        MoneyLaserBlue = Fire3,
+        NapalmGrenade = Fire1,
+        NapalmGrenadeFlare = Fire2,
+        NapalmGrenadeBullet = Fire3,
+        BmpFrnBullet3 = Chainsaw,               // FireTypeNine
+        Homing2 = Chainsaw,
+        FireBullet = Chainsaw,                  // the gun bullet drawn with no muzzle flash
+        Sword = Chainsaw,
+        SmokeParticleGs = Poison,               // FireTypeTen
+        Mist = Poison,
+        SpawnHandsBullet = Poison,              // Poison spawns the baby zombie
+        BrtsmCas = Molotov,                     // FireTypeEleven
+        Tornado = Molotov,
+        SmokePuff1 = ToxicFart,
+        ToxinCloud = ToxicFart,
+        VenomBlob = ToxicFart,
+        AcidBlob = Acid1,                       // always named together
+        BulletAcid = Acid2,
+        Venom = Acid3,
+        ToxinGrenade = Acid1,
+        ToxinGrenadeFlare = Acid2,
+        ToxinGrenadeBullet = Acid3,
+        SmokeParticle2 = Freeze,                // FireTypeSixteen
+        IceBlast = Freeze,
+        Bolt = Freeze,
+        LongSword = Shrapnel1,
+        LongFlameSword = Shrapnel2,
+        LongPoisonSword = Shrapnel3,
+        BulletLaser = Shrapnel1,
+        BulletLaserFlare = Shrapnel2,
+        BulletLaserBullet = Shrapnel3,
+        Armor2 = HolyAura,                      // FireRandomDirectionTypeTwenty
+        Beam = HolyAura,
+        BulletInk = HolyAura,
+        M16Cas = HandGrenade,                   // FireTypeTwentyOne
+        InkRainBolt = HandGrenade,
+        SawBlade = HandGrenade,
+        MeatSliver = ExplodingZombiePice1,
+        VomitThrowerAmmoFire = ExplodingZombiePice1,
+        VomitThrowerAmmoPoison = ExplodingZombiePice2,
+        VomitThrowerAmmoVomit = ExplodingZombiePice3,
+        Boomerang = ExplodingZombiePice1,
+        BoomerangFlare = ExplodingZombiePice2,
+        BoomerangBullet = ExplodingZombiePice3,
+        SlugCas = Knife,                        // FireTypeTwentyFive
+        Shuriken = Knife,
+        MechanCas = ToxicGrenade,               // FireTypeTwentySix
+        ChemicalBomb = ToxicGrenade,
+        Spark = ToxicGrenade,
+        IntenseDirtyInk = Claymore,
+        Arrow = Claymore,
+        SwordImpact = Skull1,
+        _357SilverStar = Skull1,
+        _357Silver = Skull2,
+        _357SilverFlare = Skull3,
+        MtrS = AtomicNade,                      // FireTypeThirtyOne
+        RocketLauncher = AtomicNade,
+        SawBladeFast = AtomicNade,
+        ExplTest = Napalm,                      // FireTypeThirtyTwo
+        FlameThrower = Napalm,
+        InkFlamethrower = Napalm,
+        BlowtorchAmmo = Napalm,
+        Flame = Napalm,
+        Giblet3 = AtomicShrapnel,               // FireTypeThirtyThree
+        FlameSword = AtomicShrapnel,
+        Explosion = AtomicShrapnel,
+        TankProjectile = ThrowedZombiePiece1,   // thrown by enemies at players, one of three at random
+        SbfProjectile = ThrowedZombiePiece2,
+        BfgBeam = ThrowedZombiePiece3,
+        Disc = ThrowedZombiePiece1,
+        DiscFlare = ThrowedZombiePiece2,
+        DiscBullet = ThrowedZombiePiece3,
+        InkBubble = BallonRed,                  // always named together, never hit anything
+        InkBucket = BallonYellow,
+        InkBlob = BallonPurple,
+        Smoke = BallonRed,
+        SmokeFlare = BallonYellow,
+        SmokeBullet = BallonPurple,
+        FleshPiece32 = MiniGun,                 // FireTypeForty
+        Spear = MiniGun,
+        Random = -2,                            // a random Fire1 to Fire3 texture; never a table index
 
 
     }
@@ -108,6 +220,18 @@ namespace RendaTro.GameModel
         UpRight,
         DownLeft,
         DownRight,
+        /// <summary>
+        /// No direction. It follows DownRight as 8, since FlagScene keeps nine texture columns per
+        /// frame indexed by direction.
+        /// </summary>
+        None,
+
+        // 001_FENNOMEX's compass names for the same directions (North is Up).
+        North = Up,
+        NorthEast = UpRight,
+        NorthWest = UpLeft,
+        East = Right,
+        West = Left,
     }
 
     /// <summary>
@@ -115,11 +239,25 @@ namespace RendaTro.GameModel
     /// </summary>
     public enum EnemyClass
     {
+        // 001_FENNOMEX's names follow each class: Enemy's decisions know only these five. The
+        // members stay in value order, so ToString prints the first name ("Critter", "Static").
         Normal = 0,             // Normal Zombies
+        Undead = Normal,        // melee list, spawned as the normal zombies
+        NORMAL_WALKER = Normal,
+        WeakEnemy = Normal,
         Elite,                  // Bigger, harder zombies
+        Animal = Elite,         // ranged list, spawned with the elite stats
+        Big = Elite,
+        Looter = Elite,
         Special,                // Zombies with special attacks or behavior
+        Boss = Special,         // special list
+        Spider = Special,
         Critter,                // Critter
+        TankBoss = Critter,     // left out of the kill count and paid least, like the critters from corpses
         Static,                 // FlyingSkull for example
+        Deceased = Static,      // never picked as a random enemy
+        Event = Static,         // never sent at map tiles, as Static enemies are not
+        EventEnemey = Static,
     }
 
 
@@ -128,13 +266,21 @@ namespace RendaTro.GameModel
     /// </summary>
     public enum LevelDifficulty
     {
+        // 001_FENNOMEX's names follow each level: the menu makes only these three, and the value
+        // is saved as an int and indexes Level's tables of four. Value order keeps ToString on
+        // the first name.
         /// <summary>
         /// The order sets the indexes into Level's difficulty tables and the score factor, so do
         /// not reorder.
         /// </summary>
         Easy = 0,
+        PANSY = Easy,               // x0.35 beside x1.8, as Easy x0.5 beside Hard x1.8 elsewhere
         Normal,
+        Medium = Normal,            // the Easy, Medium, Hard damage chain
         Hard,
+        NF2N_ING_SOILLED = Hard,
+        Dense = Hard,               // reads the hard* tables
+        Casual = Hard,              // play past day 40 goes on only where the run is not ended, as for Hard
     }
 
     /// <summary>
@@ -152,7 +298,7 @@ namespace RendaTro.GameModel
     /// </summary>
     public enum SfxType
     {
-        Unknown = -1,
+        None = -1,              // None and Undefined are the placeholders the sound loader skips
         scream = 0,
         Gun_1 = 1,
         yeah = 2,
@@ -195,7 +341,7 @@ namespace RendaTro.GameModel
         hammering,
         dogbarks,
         /// <summary>
-        /// The explicit 36 leaves 35 unused. Inserting an entry above here shifts every implicit
+        /// 36 is explicit and 35 is GameOverDrone. Inserting an entry above here shifts every implicit
         /// value down to Zombie_Death_Dark1 (67).
         /// </summary>
         chickenhen = 36,
@@ -235,7 +381,7 @@ namespace RendaTro.GameModel
         Zombie_Hit_Dark1,
         Zombie_Death_Dark1,
         /// <summary>
-        /// The explicit values skip 68 and 70. Later entries continue from 72, up to why = 117.
+        /// 68 and 70 are skipped here and given below. Later entries continue from 72, up to why = 117.
         /// </summary>
         flamethrower_shot = 69,
         Biothrower_shot = 71,
@@ -285,13 +431,119 @@ namespace RendaTro.GameModel
         long_night_ambient,
         heavyMGun,
         /// <summary>
-        /// Count stays fixed at 150 rather than following the last entry, so arrays sized by Count
-        /// have spare slots.
+        /// Undefined stays fixed at 150 rather than following the last entry, so arrays sized by
+        /// it have spare slots.
         /// </summary>
         why,
+        // 001_FENNOMEX's names. Where a member above is the same sound in the same role the name
+        // is an alias of it and shares its sound slot (the loader fills each slot under one of the
+        // value's names); the others take the free values 35, 68, 70 and 118 to 149, all below
+        // the 150 sound slots.
+        Sfx0 = scream,                          // the name is the value: Sfx87 is flyby, played for the overfly
+        Sfx87 = flyby,
+        sound_effect5 = Click2,                 // the name is the value, as for Sfx0 and Sfx87
+        sound_effect15 = ready,
+        sound_effect26 = fart2,
+        ZombieHit1 = Zombie_Hit1,
+        ZombieHit2 = Zombie_Hit2,
+        ZombieHit3 = Zombie_Hit3,
+        ZombieHit4 = Zombie_Hit4,
+        PickUp = pickup,                        // the loader parses names ignoring case, so PickUp must not be a second value
+        FlameThrower = flamethrower_shot,
+        CountdownBeep = countdown,
+        ExplosionFire1 = explosion1,            // played together with ExplosionFire2
+        ExplosionFire2 = explosion2,
+        FemaleDeath = femaledying,
+        MaleDeath = maledying,
+        sndHurtGirl1 = girlhit1,                // player voices, two per gender
+        sndHurtGirl2 = girlhit2,
+        sndHurtBoy1 = malehit1,
+        sndHurtBoy2 = malehit2,
+        Walking1 = Footsteps_grassy,            // alternating footsteps
+        Walking2 = Footsteps_grassy2,
+        Running = Footsteps_grassy_fast,
+        sndAmbientBreakingGlass = Ambient_Day_Mystery1, // the five day ambience shuffles
+        sndAmbientArrows = Ambient_Day_Mystery2,
+        sndAmbientGhosts = Ambient_Day_Mystery3,
+        sndAmbientChains = Ambient_Day_Mystery4,
+        sndAmbientUnholiness = Ambient_Day_Monster1,
+        NightAmbience = long_night_ambient,     // the night loop
+        MinigunShot = chainsaw_equiped,         // loops while gun id 6 (Player.GunIds.Chainsaw) is held
+        MenuMove = Blip1,
+        Tick = Blip1,
+        MenuSelect = Click2,
+        TextEdit = Click2,
+        Negative = beepNoNo,
+        Error = beepNoNo,
+        TextEditMax = beepNoNo,
+        MoveError = baumenu_click_error,        // build menu: no building here
+        MoveMenu = baumenu_change_category,     // build menu opened
+        AmmoOrWeapon = pickupblip,
+        AmmoPickup = pickupblip,
+        PowerUp = specialactive,
+        Gun_change = metallclick,               // weapon switched
+        WeaponNextPrev = metallclick,
+        Shotgun = doubleshot2,
+        Explo_small1 = fireexplo,
+        BulletFireFall = firedmg,
+        NewHit1 = bullethit,
+        ZombieBeeingHit = hit1,
+        ZombieHurt = groan1,
+        ZombieKill = Zombie_Death_Dark1,
+        Taunt = zombieattack1,
+        Chomp = zombieattack2,
+        CrowdsManiac = cheer1,
+        MonsterRage = angry1,
+        MansionRepair = hammering,
+        Victory = winn,
+        GameOverStinger = Lost,
+        LevelStart = levelok,
+        ResultsJingle = heroscorewin1,
+        ScoreTally = scoreattention,
+        UIMenu_NumberGoingUp = scorecount,      // the score counts up, then rests
+        UIMenu_NumberRest = scoreattention,
+        ScoreRollingByMissionStar = scorecount,
+        ScoreRollingByStopped = scoreattention,
+        Title_AddingRandomNoise = buzz,
+        ZombieGame_FireworkBurst_1 = Burst,
+        GameOverDrone = 35,
+        DayStartGong = 68,
+        DayEndBell = 70,
+        sndDayDynamic = 118,                    // day and night tracks, kept apart: SoundPlayer finds cooldown groups by name text
+        sndNightDynamic = 119,
+        sndAmbientWolf = 120,                   // the night ambience shuffles
+        sndAmbientRandomOwl = 121,
+        Polichinela_45 = 122,                   // the seven day-title sounds picked at random
+        Fire5x0 = 123,
+        OprichnikShoot = 124,
+        SfxDoorLok2 = 125,
+        Gasp1 = 126,
+        Sabre2 = 127,
+        GunClipIn1 = 128,
+        SplatWiggle1 = 129,                     // the five splats picked at random
+        SplatSoft1 = 130,
+        SplatSoft2 = 131,
+        SplatMeat1 = 132,
+        SplatMeat2 = 133,
+        Slime1 = 134,                           // the three slimes picked at random
+        Slime2 = 135,
+        Slime3 = 136,
+        Barrel = 137,
+        Bubbling = 138,
+        BUILDSTAR = 139,
+        Crusher = 140,
+        bossSkull = 141,
+        AK47_reload = 142,
+        Gun_reload = 143,
+        GunRaked = 144,
+        AkShotSoundAndScratch = 145,            // golden AK-47 shot
+        TommySoubi = 146,                       // mini power-up shot
+        Tube = 147,
+        Fireworks = 148,
+        NewContent = 149,
 
         // Upper bound for the sfx values in this enum
-        Count = 150,
+        Undefined = 150,
     }
 
     /// <summary>
@@ -309,7 +561,14 @@ namespace RendaTro.GameModel
     /// Enumerata the spawn direction
     /// </summary>
     public enum SpawnDirection
-    { West = 0, SouthWest, South, SouthEast, East, Farm, None = -1, Random = -1 }
+    { West = 0, SouthWest, South, SouthEast, East, Farm, None = -1, Random = -1,
+        /// <summary>
+        /// 001_FENNOMEX's names. A dying enemy frees its slot in the five per-direction counters
+        /// unless it carries NotAvailable, and enemies start at None, so both are -1. Anywhere is
+        /// stored on the enemy it spawns too, so it is -1 as well. Middle only skips the distance
+        /// check around the house, which fits the mansion area (Farm).
+        /// </summary>
+        NotAvailable = -1, Anywhere = -1, Middle = Farm }
 
     /// <summary>
     /// Level type. Each level has a special ability that changes the gameplay.
@@ -329,6 +588,15 @@ namespace RendaTro.GameModel
         ToxicGrenade,
         GoldenAk47,
         Balloons,
+        // 001_FENNOMEX's names for the same nine abilities (one switch lists all nine, so each
+        // keeps its own value).
+        Heal = HolyAura,            // calls DoHolyAura
+        MassiveFire = ToxicFarts,   // plays fart1..3 and spreads poison
+        FireBlast = Molotov,        // aimed fire blast
+        PoisonPropaganda = ToxicGrenade, // a spread of poison shots
+        ImplosionPoison = Grenade,  // one implosion at the player
+        Surround = KnifeThrowing,   // shots all around the player
+        TerrorFromAbove = Balloons, // strays coming down around the player
     }
 
     /// <summary>

@@ -33,6 +33,12 @@ namespace RendaTro.GameModel
         public int LevelEndDropDay;                             // until this level it will be a good drop 
 
         /// <summary>
+        /// Id of the sniper gun. Player.AddNewGun stores a gun at mGuns[Id], so ids follow
+        /// Player.GunIds.
+        /// </summary>
+        public const int Sniper = (int)Player.GunIds.Sniper;
+
+        /// <summary>
         /// Stand images exist for five facings only, while the muzzle flash data below covers all
         /// eight Direction6 values.
         /// </summary>

@@ -62,6 +62,18 @@ namespace RendaTro.GameModel
         public int TriggerCounter;
 
         /// <summary>
+        /// Tile ids the game compares Id with by name.
+        /// </summary>
+        public const int _6020 = 6020;
+        public const int _8020 = 8020;
+        public const int _8021 = 8021;
+        public const int _8022 = 8022;
+        public const int _8023 = 8023;
+        public const int _8024 = 8024;
+        public const int _8025 = 8025;
+        public const int _8026 = 8026;
+
+        /// <summary>
         /// Filled after loading from the asset names above, one array per tile part.
         /// </summary>
         [ContentSerializerIgnore]
