@@ -27,7 +27,7 @@ public sealed class BulletPool
 		int num = 0;
 		for (int i = 0; i < this.Bullets.Count; i++)
 		{
-			if (!(this.Bullets[i].air))
+			if (!(this.Bullets[i].IsActive))
 			{
 				num++;
 			}
@@ -45,7 +45,7 @@ public sealed class BulletPool
 		this.SearchCount++;
 		for (int i = 0; i < this.Bullets.Count; i++)
 		{
-			if (!(this.Bullets[i].air))
+			if (!(this.Bullets[i].IsActive))
 			{
 				return i;
 			}
@@ -827,7 +827,7 @@ public sealed class BulletPool
 	{
 		for (int i = 0; i < this.Bullets.Count; i++)
 		{
-			this.Bullets[i].air = false;
+			this.Bullets[i].IsActive = false;
 		}
 	}
 	public Bullet FireOfType(Vector3 e, Vector3 x, float y, Player z, BulletType typ)
@@ -927,4 +927,28 @@ public sealed class BulletPool
 		this.Bullets[num].ajd = z;
 		return this.Bullets[num];
 	}
+
+	// The names the scene fires and counts with, each joined to the launch above that fires the
+	// same bullet type (the pairings are set out in decisions-gfx.md).
+	public int BulletInTheAirCount { get { return this.SearchCount; } set { this.SearchCount = value; } }
+	public void Update(float e) { this.UpdateAll(e); }
+	public Bullet FireEnemyBullet(Enemy e, Player x, int y) { return this.FireAtEnemy(e, x, y); }
+	public Bullet AddRifleBullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireFastShotOne(e, x, y, z); }
+	public Bullet AddShotgunBullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireTypeTwo(e, x, y, z); }
+	public Bullet AddAk47Bullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireFastShot(e, x, y, z); }
+	public Bullet AddShotgun2Bullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireTypeFour(e, x, y, z); }
+	public Bullet AddLaserGunBullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireTypeNine(e, x, y, z); }
+	public Bullet AddHeavyBullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireTypeThree(e, x, y, z); }
+	public Bullet AddTommyBullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireTypeForty(e, x, y, z); }
+	public Bullet AddAtomicBullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireTypeThirtyOne(e, x, y, z); }
+	public Bullet AddGowlZwarmBullet(Vector3 e, Vector2 x, float y, Player z) { return this.FireTypeThirtyThree(e, x, y, z); }
+	public Bullet AddIceCreamBullet(Vector3 e, Vector3 x, float y, Player z) { return this.FireTypeThirtyTwo(e, x, y, z); }
+	public Bullet AddFireBullet(Vector3 e, Vector3 x, float y, Player z, float bDir, float wayDir) { return this.FireHomingRange(e, x, y, z, bDir, wayDir); }
+	public Bullet AddPoisonBullet(Vector3 e, Vector3 x, float y, Player z, float bDir, float wayDir) { return this.FireRangedType(e, x, y, z, bDir, wayDir); }
+	public void AddNewFireBlast(Vector3 position, Vector3 direction, Player owner) { this.FireTypeEleven(position, direction, owner); }
+	public void AddNewFireSurround(Vector3 position, Vector3 direction, Player owner) { this.FireTypeTwentyFive(position, direction, owner); }
+	public void AddNewPoisonSurround(Vector3 position, Vector3 direction, Player owner) { this.FireTypeTwentySix(position, direction, owner); }
+	public void AddNewImplosionSurround(Vector3 position, Vector3 direction, Player owner) { this.FireTypeTwentyOne(position, direction, owner); }
+	public void AddNewBoomStickStray(Vector3 position, Vector3 direction, Player owner) { this.FireNormalized(position, direction, owner); }
+	public void AddNewBoomStickStrayUnSoundComplete(Vector3 position, Vector3 direction, Player owner) { this.FireDirectionalNormalized(position, direction, owner); }
 }

@@ -321,7 +321,7 @@ public sealed class ExplosionEffects
                 destination.Y = 0.2f;
 
                 GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0, 360)), ref angleDirection);
-                scene.BulletManager.CreateExplosionShard(destination, angleDirection, 0.1f, null);
+                scene.BulletManager.FireRandomTypeSeventeenToNineteen(destination, angleDirection, 0.1f, null);
             }
 
             particles++;
@@ -566,7 +566,7 @@ public sealed class ExplosionEffects
                 destination.Y = 0.2f;
 
                 GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0, 360)), ref angleDirection);
-                scene.BulletManager.CreateSplatterShard(destination, angleDirection, 0.1f, null);
+                scene.BulletManager.FireRandomTypeTwentyTwoToTwentyFour(destination, angleDirection, 0.1f, null);
             }
 
             splatters++;
@@ -648,11 +648,11 @@ public sealed class ExplosionEffects
             GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0, 360)), ref angleDirection);
             // Every explosion particle fires a shard here, with no separate shard limit. The owner
             // is set again on the returned shard in case it is not null.
-            Bullet shard = scene.BulletManager.CreateExplosionShard(destination, angleDirection, 0.1f, owner);
+            Bullet shard = scene.BulletManager.FireRandomTypeSeventeenToNineteen(destination, angleDirection, 0.1f, owner);
             if (shard != null)
             {
                 // The shard is credited to the owner so hits count for that player.
-                shard.Owner = owner;
+                shard.PlayerOwner = owner;
             }
 
             particles++;
@@ -712,10 +712,10 @@ public sealed class ExplosionEffects
                 GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0, 360)), ref angleDirection);
 
                 // The spread is shardSpread lowered by 2 to 15.
-                Bullet shard = scene.BulletManager.CreateShard(tempPosition, particleDirection, 0.1f, null, 0.002f, 0.003f, shardSpread + GameUtilities.RandomFloat(-15f, -2f));
+                Bullet shard = scene.BulletManager.FireWithSpeed(tempPosition, particleDirection, 0.1f, null, 0.002f, 0.003f, shardSpread + GameUtilities.RandomFloat(-15f, -2f));
                 if (shard != null)
                 {
-                    shard.Owner = owner;
+                    shard.PlayerOwner = owner;
                 }
             }
 
@@ -745,7 +745,7 @@ public sealed class ExplosionEffects
                 destination.Y = 0.2f;
 
                 GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0, 360)), ref angleDirection);
-                scene.BulletManager.CreateShard(destination, angleDirection, 0.1f, null, 0.1f, 0.4f);
+                scene.BulletManager.FireFromPointRange(destination, angleDirection, 0.1f, null, 0.1f, 0.4f);
             }
         }
     }
@@ -764,7 +764,7 @@ public sealed class ExplosionEffects
                 destination.Y = 0.2f;
 
                 GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0, 360)), ref angleDirection);
-                scene.BulletManager.CreateShard(destination, angleDirection, 0.1f, null, 0.1f, 0.4f);
+                scene.BulletManager.FireFromPointRange(destination, angleDirection, 0.1f, null, 0.1f, 0.4f);
             }
         }
     }
@@ -790,7 +790,7 @@ public sealed class ExplosionEffects
             tempPosition.Y = 0;
             tempPosition.Z = angleDirection.Y;
 
-            scene.BulletManager.CreateShard(destination, tempPosition, 0.1f, null, 0.01f, 2f);
+            scene.BulletManager.FireScaled(destination, tempPosition, 0.1f, null, 0.01f, 2f);
         }
     }
 
@@ -811,7 +811,7 @@ public sealed class ExplosionEffects
             tempPosition.Y = 0;
             tempPosition.Z = angleDirection.Y;
 
-            scene.BulletManager.CreatePoisonShard(destination, tempPosition, 0.1f, null, 0.02f, 5f);
+            scene.BulletManager.FireAimed(destination, tempPosition, 0.1f, null, 0.02f, 5f);
         }
     }
 
@@ -830,7 +830,7 @@ public sealed class ExplosionEffects
             tempPosition.Y = 0;
             tempPosition.Z = angleDirection.Y;
 
-            scene.BulletManager.CreateShard(destination, tempPosition, 0.1f);
+            scene.BulletManager.FireRandomTypeTwentyEight(destination, tempPosition, 0.1f);
         }
     }
 
@@ -931,7 +931,7 @@ public sealed class ExplosionEffects
             helper.Z *= -1;
             helper.X = helper.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
             helper.Z = helper.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
-            scene.BulletManager.CreateShard(tempPosition, helper, 0.1f, null);
+            scene.BulletManager.FireTypeFive(tempPosition, helper, 0.1f, null);
         }
 
         SoundPlayer.PlaySound(SfxType.Explo_small1, 0.2f);

@@ -13,13 +13,13 @@ public struct ParticleVertex
 
     public Vector3 Position;
 
-    public Vector3 Normal;
+    public Vector3 Velocity;
 
-    public Color Tint;
+    public Color Color;
 
-    public float Scale;
+    public float BirthTime;
 
-    public float Rotation;
+    public float TextureOffset;
 
     public static readonly VertexDeclaration Declaration;
 
@@ -32,7 +32,7 @@ public struct ParticleVertex
         numArray[1] = new VertexElement(4, VertexElementFormat.Vector3, VertexElementUsage.Position, 1);
         numArray[2] = new VertexElement(16, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0);
         numArray[3] = new VertexElement(28, VertexElementFormat.Color, VertexElementUsage.Color, 0);
-        // Scale and rotation are passed as texture coordinates 0 and 1.
+        // Birth time and texture offset are passed as texture coordinates 0 and 1.
         numArray[4] = new VertexElement(32, VertexElementFormat.Single, VertexElementUsage.TextureCoordinate, 0);
         numArray[5] = new VertexElement(36, VertexElementFormat.Single, VertexElementUsage.TextureCoordinate, 1);
         ParticleVertex.Declaration = new VertexDeclaration(numArray);

@@ -123,11 +123,37 @@ namespace FENNOMEX.Gfx.ParticleEx
         }
 
         /// <summary>
-        /// Add a new particle to the collection.
+        /// Add drifting smoke particle to the collection.
+        /// </summary>
+        public void AddNewDriftingSmokeParticle(Vector3 position,
+            Vector3 velocity)
+        {
+            AddNewParticle(position, velocity, 0);
+        }
+
+        /// <summary>
+        /// Add fire particle, shot out with the given velocity, to the collection.
+        /// </summary>
+        public void ShootOutNewFireExplosionParticle(Vector3 position,
+            Vector3 velocity)
+        {
+            AddNewParticle(position, velocity, settings.SpawnRate);
+        }
+
+        /// <summary>
+        /// Add a new particle, starting from the base drift, to the collection.
         /// </summary>
         public void AddNewParticle(Vector3 position, float textureOffset)
         {
-            Vector3 velocity = m_velocity;
+            AddNewParticle(position, m_velocity, textureOffset);
+        }
+
+        /// <summary>
+        /// Add a new particle to the collection.
+        /// </summary>
+        public void AddNewParticle(Vector3 position, Vector3 velocity,
+            float textureOffset)
+        {
             
             // Figure out where in the circular queue to allocate the new
             // particle.
