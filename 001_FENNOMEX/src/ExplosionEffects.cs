@@ -532,7 +532,7 @@ public sealed class ExplosionEffects
 
     public static void SpawnSplatterBurst(Vector3 destination, int smokeCount, int splatterCount, InGameScene scene)
     {
-        MainGame.ScaleValue(smokeCount);
+        smokeCount = MainGame.ScaleValue(smokeCount);
         for (int i = 0; i < smokeCount; i++)
         {
             tempPosition.X = destination.X + GameUtilities.RandomFloat(-5, 5);
