@@ -343,6 +343,6 @@ public static class Palette {
     public static Vector3 BurningB => TintBrick;
     public static Vector3 PoisonA => TintMint;
     public static Vector3 PoisonB => TintSage;
-    public static Vector3 PrepareStart => TintNeutral;
-    public static Vector3 PrepareEnd => TintViolet;
+    public static Color PrepareStart => new Color(TintNeutral);
+    public static Color PrepareEnd => new Color(TintViolet);
 }
