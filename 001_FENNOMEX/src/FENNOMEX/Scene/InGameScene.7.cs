@@ -1029,7 +1029,7 @@ namespace FENNOMEX.Scene
     
                                 tempPosition.Z -= i * 0.3f + GameUtilities.RandomFloat(-1f, 1f);
 
-                                Bullet bullet = Splashes2.AddFireBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                Bullet bullet = Splashes2.AddPoisonBullet(tempPosition, player.CurrentFreeAimDirection, 
                                     player.CurrentGun.GunType.Unprecision, player, 1.0f, 
                                     0.4f);
                                 bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
@@ -1059,7 +1059,7 @@ namespace FENNOMEX.Scene
     
                                     tempPosition.Z -= i * 0.3f + GameUtilities.RandomFloat(-1f, 1f);
 
-                                    Bullet bullet = Splashes2.AddPoisonBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                    Bullet bullet = Splashes2.AddFireBullet(tempPosition, player.CurrentFreeAimDirection, 
                                         player.CurrentGun.GunType.Unprecision, player, 1.0f, 
                                         0.4f);
                                     bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;

@@ -518,11 +518,11 @@ namespace FENNOMEX.Scene
         private Point m_TilePosCalc;
         private Vector3 mSplashPos;
         /// <summary>
-        /// Day fog, one colour per AreaType (Montana, Arizona, Kansas, LA), and the night fog pair,
-        /// dark as NightColor and NightColorV3. Update blends Level.FogColor and FogColor2 between
-        /// them at dusk and dawn.
+        /// Day fog, one colour per AreaType (suburbs, desert, snow, Halloween), and the night fog
+        /// pair, dark as NightColor and NightColorV3. Update blends Level.FogColor and FogColor2
+        /// between them at dusk and dawn.
         /// </summary>
-        private Color[] areaFogColors = new Color[] { new Color(190, 210, 230), new Color(230, 205, 165), new Color(205, 220, 185), new Color(210, 195, 180) };
+        private Color[] areaFogColors = new Color[] { new Color(190, 210, 230), new Color(230, 205, 165), new Color(215, 225, 235), new Color(200, 180, 170) };
         private Color nightFogColor = new Color(0.11f, 0.11f, 0.11f);
         private Color nightFogColor2 = new Color(0.15f, 0.15f, 0.15f);
         /// <summary>
