@@ -7,8 +7,9 @@ namespace FENNOMEX.Gfx.ParticleEx
 {
     /// <summary>
     /// Custom particle system for creating fire, frozen and poison explosion effects.
+    /// Its particles are added by FastSplash's AddNewParticle, under this system's own settings.
     /// </summary>
-    public class ExplosionParticleSystem : ParticleEffectBase
+    public class ExplosionParticleSystem : FastSplashParticleSystem
     {
         /// <summary>
         /// Constructor.
@@ -83,56 +84,6 @@ namespace FENNOMEX.Gfx.ParticleEx
             Vector3 velocity)
         {
             AddNewParticle(position, velocity, settings.SpawnRate * 2);
-        }
-
-        /// <summary>
-        /// Add a new particle to the collection.
-        /// </summary>
-        public void AddNewParticle(Vector3 position, 
-            Vector3 velocity, float textureOffset)
-        {
-            // Figure out where in the circular queue to allocate the new
-            // particle.
-            int nextFreeParticle = primitiveCount + 1;
-
-            if (nextFreeParticle >= settings.MaxParticles)
-                nextFreeParticle = 0;
-
-            // If there are no free particles, we just have to give up.
-            if (nextFreeParticle == instanceCount)
-                return; // Particle list is full
-
-            // Adjust the input velocity based on how fast the particle system
-            // wants it to move.
-            velocity *= settings.EmitterScale;
-
-            // Randomize the direction the particle will move.
-            float radius = MathHelper.Lerp(settings.MaxSpeed, 
-                settings.MinRotation, (float)random.NextDouble());
-            double angle = random.NextDouble() * MathHelper.TwoPi;
-            velocity.X += radius * (float)Math.Cos(angle);
-            velocity.Z += radius * (float)Math.Sin(angle);
-            velocity.Y += MathHelper.Lerp(settings.MaxRotation, 
-                settings.MinSize, (float)random.NextDouble());
-
-            // Randomize the particle color.
-            Color color = new Color((byte)random.Next(255),
-                (byte)random.Next(255), (byte)random.Next(255),
-                (byte)random.Next(255));
-
-            // Fill in the particle vertex structure.
-            for (int i = 0; i < 4; i++)
-            {
-                vertices[primitiveCount * 4 + i].Position = position;
-                vertices[primitiveCount * 4 + i].Velocity = velocity;
-
-                vertices[primitiveCount * 4 + i].Color = color;
-                vertices[primitiveCount * 4 + i].BirthTime = alpha;
-
-                vertices[primitiveCount * 4 + i].TextureOffset = textureOffset;
-            }
-
-            primitiveCount = nextFreeParticle;
         }
     }
 }
