@@ -8,8 +8,6 @@ using System;
 public enum EffectDirtyFlags
 {
     WorldViewProj = 1,
-    World = 2,
-    EyePosition = 4,
     MaterialColor = 8,
     Fog = 16,
     FogEnable = 32,
