@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using RendaTro.GameModel;
 using static RendaTro.GameUtilities;
 using Microsoft.Xna.Framework;
@@ -27,6 +29,13 @@ public static class SoundPlayer {
     public static Boolean AudioAvailable = true;
     public static SoundEffectInstance CategoryThreeInstance = null;
     public static SoundEffectInstance CategoryFourInstance = null;
+
+    /// <summary>
+    /// The name each SfxType value was declared under first: the name of its sound in the content
+    /// and the text its cooldown group is found by. ToString may print a later alias of the value.
+    /// </summary>
+    public static readonly Dictionary<SfxType, String> SfxNames = typeof(SfxType).GetFields(BindingFlags.Public | BindingFlags.Static)
+        .GroupBy(field => (SfxType)field.GetValue(null)).ToDictionary(group => group.Key, group => group.First().Name);
 
     /// <summary>
     /// Setting the master volume is the first audio call. A machine without audio hardware is
@@ -93,17 +102,17 @@ public static class SoundPlayer {
                     LastAnySfxTime = time;
                     // Category membership comes from the enum member's name containing a fixed
                     // text. Renaming an SfxType member can move it in or out of a cooldown group.
-                    if (sfx.ToString().Contains(LocalizedText.byx(184348294))) LastCategoryOneTime = time;
-                    if (sfx.ToString().Contains(LocalizedText.byx(184344936))) LastCategoryTwoTime = time;
+                    if (SfxNames[sfx].Contains(LocalizedText.byx(184348294))) LastCategoryOneTime = time;
+                    if (SfxNames[sfx].Contains(LocalizedText.byx(184344936))) LastCategoryTwoTime = time;
 
-                    if (sfx.ToString().Contains(LocalizedText.byx(184344956))) {
+                    if (SfxNames[sfx].Contains(LocalizedText.byx(184344956))) {
                         LastCategoryThreeTime = time;
                         // This reference is kept after CleanupFinishedInstances disposes the
                         // instance, so users should check IsDisposed.
                         CategoryThreeInstance = instance;
                     }
 
-                    if (sfx.ToString().Contains(LocalizedText.byx(184344899))) {
+                    if (SfxNames[sfx].Contains(LocalizedText.byx(184344899))) {
                         LastCategoryFourTime = time;
                         CategoryFourInstance = instance;
                     }
