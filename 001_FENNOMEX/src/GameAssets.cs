@@ -229,7 +229,8 @@ public static class GameAssets {
 	/// </summary>
 	public static void LoadSoundEffects(ContentManager c_m){
 		if(SoundPlayer.AudioAvailable){
-			string[] sfx=GameUtilities.GetEnumNames<SfxType>();
+			// Each value once, by its first declared name: ToString may give an alias's name instead.
+			string[] sfx=SoundPlayer.SfxNames.Values.ToArray();
 			for(int i=0;i<sfx.Length;i++)
 			{
 				string s=sfx[i];

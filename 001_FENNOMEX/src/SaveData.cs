@@ -27,7 +27,7 @@ public sealed class SaveData
 	public Boolean Fullscreen;
 	public CursorKind DifficultyLevel = CursorKind.Direction;
 	public Int32 HighScore;
-	private String deviceStorage;
+	private String deviceStorage = "Player1";
 	public Boolean Kinect;
 	public Boolean AimAssist;
 	public Boolean ShootingMethod;
@@ -60,9 +60,6 @@ public sealed class SaveData
 	// Kept for the session only; Settings.dat has no place for these.
 	public Int32 ResolutionIndex = 2;
 	public Boolean HintsEnabled = true;
-	public Boolean Level2Locked;
-	public Boolean Level3Locked;
-	public Boolean Level4Locked;
 	public Boolean BossSlot4;
 
 	/// <summary>
@@ -85,7 +82,8 @@ public sealed class SaveData
 	}
 
 	/// <summary>
-	/// The player name, stored in the file's name slot.
+	/// The player name, stored in the file's name slot. It starts as the name SaveStorage falls
+	/// back to, because the writer cannot write a null string.
 	/// </summary>
 	public String DeviceStorage()
 	{
@@ -158,6 +156,14 @@ public sealed class SaveData
 	public DateTime[] LeaderBoardDates => WearableUnlocked;
 	public Texture2D[] SlotThumbnails => hPlayerTexture;
 	public Texture2D[] LeaderBoardScreenShots => hPlayerTexture;
+
+	/// <summary>
+	/// The level-select locks of the areas that DoCheckUnlock frees: levels 2, 3 and 4 are areas
+	/// 1, 2 and 3, the Desert, Snow and Halloween of the unlock flags.
+	/// </summary>
+	public Boolean Level2Locked => UnlockDesert;
+	public Boolean Level3Locked => UnlockSnow;
+	public Boolean Level4Locked => UnlockHalloween;
 
 	/// <summary>
 	/// The team-select locks of the characters that DoCheckUnlock frees: characters 2, 3, 4, 8
