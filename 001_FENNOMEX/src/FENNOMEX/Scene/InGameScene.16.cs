@@ -703,9 +703,9 @@ namespace FENNOMEX.Scene
             drawPosition.X -= 0;
             drawPosition.Y -= 0;
             var alpha = 1.0f;
-            if (gameStatus == InGameStatus.FightStatus)
+            if (gameStatus == InGameStatus.BuildStatus)
             {
-                // Fades in over the first four seconds of the fight and out over the first four of
+                // Fades in over the first four seconds of the build and out over the first four of
                 // preparation, clamped to 0..1. For example, fadeTimer 2 gives 0.5 either way.
                 alpha = fadeTimer/4.0f;
             }

@@ -531,6 +531,7 @@ namespace FENNOMEX.Scene
 					num9--;
 					num10++;
 				}
+				this.UpdatePlayerLights();
 				this.lightTimer = 1f;
 				return;
 			}
