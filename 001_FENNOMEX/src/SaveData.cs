@@ -97,17 +97,22 @@ public sealed class SaveData
 
 	/// <summary>
 	/// Enters the team's result into the table for its number of players, if it beats a rank
-	/// there; the lower ranks move down one place.
+	/// there; the lower ranks move down one place. The game is checked at every new day, so its
+	/// row (dated with the level's start) is replaced by the better result, not entered twice.
 	/// </summary>
 	public void DoCheck(Team team, Level level)
 	{
 		Int32 table = team.Players.Count - 1;
 		Int32 points = level.CalculateTotalScore(team.Players.Count);
+		Int32 last = 7;
 		for (Int32 rank = 0; rank < 8; rank++)
+			if (HSScore[table, rank] > 0 && UTC[table, rank] == level.StartTimestamp)
+				last = rank;
+		for (Int32 rank = 0; rank <= last; rank++)
 		{
 			if (points > HSScore[table, rank])
 			{
-				for (Int32 lower = 7; lower > rank; lower--)
+				for (Int32 lower = last; lower > rank; lower--)
 				{
 					HSName[table, lower] = HSName[table, lower - 1];
 					UTC[table, lower] = UTC[table, lower - 1];
@@ -118,7 +123,7 @@ public sealed class SaveData
 				}
 
 				HSName[table, rank] = GetPlayerName() ?? String.Empty;
-				UTC[table, rank] = DateTime.Now;
+				UTC[table, rank] = level.StartTimestamp;
 				HSScore[table, rank] = points;
 				HSWave[table, rank] = level.CurrentDay;
 				HSKills[table, rank] = level.KilledEnemiesTotal;

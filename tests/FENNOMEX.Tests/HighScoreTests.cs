@@ -40,6 +40,12 @@ namespace FENNOMEX.Tests
             tied.AddKilledEnemies(100, alive);
             data.DoCheck(team, tied);
             Assert.Equal(("R6", 200), (data.HSName[2, 7], data.HSScore[2, 7]));
+
+            // The same game checked again on a later day moves its own row up, not in twice.
+            level.CurrentDay = 6;
+            data.DoCheck(team, level);
+            Assert.Equal(new[] { 850, 800, 700, 600, 500, 400, 300, 200 }, Row(data.HSScore));
+            Assert.Equal(new[] { "Anna", "R0", "R1", "R2", "R3", "R4", "R5", "R6" }, Row(data.HSName));
         }
 
         static T[] Row<T>(T[,] table)
