@@ -33,7 +33,7 @@ static class SaveStorage
 		{
 		if (File.Exists(SettingsFilePath))
 		{
-			BinaryReader settingsFile = new BinaryReader(File.Open(SettingsFilePath, FileMode.Open));
+			using BinaryReader settingsFile = new BinaryReader(File.Open(SettingsFilePath, FileMode.Open));
 
 			ReadFrom(settingsFile);
 
@@ -109,7 +109,7 @@ static class SaveStorage
 		{
 			// FileMode.Create truncates, so a failure partway leaves a short file that Load will
 			// reject and reset.
-			BinaryWriter settingsFile = new BinaryWriter(File.Open(SettingsFilePath, FileMode.Create));
+			using BinaryWriter settingsFile = new BinaryWriter(File.Open(SettingsFilePath, FileMode.Create));
 
 			WriteTo(settingsFile);
 
