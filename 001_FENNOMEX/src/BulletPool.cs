@@ -929,7 +929,7 @@ public sealed class BulletPool
 	}
 
 	// The names the scene fires and counts with, each joined to the launch above that fires the
-	// same bullet type (the pairings are set out in decisions-gfx.md).
+	// same bullet type.
 	public int BulletInTheAirCount { get { return this.SearchCount; } set { this.SearchCount = value; } }
 	public void Update(float e) { this.UpdateAll(e); }
 	public Bullet FireEnemyBullet(Enemy e, Player x, int y) { return this.FireAtEnemy(e, x, y); }

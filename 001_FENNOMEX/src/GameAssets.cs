@@ -223,9 +223,9 @@ public static class GameAssets {
     }
 
 	/// <summary>
-	/// Loads one sound per SfxType name from "Sounds/&lt;name&gt;", but only when
-	/// SoundPlayer.AudioAvailable is set. Otherwise every slot stays null, and CreateSoundInstance
-	/// returns null for it.
+	/// Loads each SfxType value once, by its first declared name, from "Sounds/&lt;name&gt;", but
+	/// only when SoundPlayer.AudioAvailable is set. Otherwise every slot stays null, and
+	/// CreateSoundInstance returns null for it.
 	/// </summary>
 	public static void LoadSoundEffects(ContentManager c_m){
 		if(SoundPlayer.AudioAvailable){

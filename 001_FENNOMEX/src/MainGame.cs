@@ -734,8 +734,8 @@ public sealed class MainGame : Game
 
 	public void ApplyResolution(bool useFullScreen, int i)
 	{
-		// Size comes from the monitor that currently holds the window, so on a multi-monitor setup
-		// it follows that screen.
+		// Size comes from the default adapter's current display mode, whichever monitor holds the
+		// window.
 		DisplayMode screen = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
 
 		this.WindowSize.X = screen.Width;
