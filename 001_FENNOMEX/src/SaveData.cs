@@ -3,9 +3,9 @@ using RendaTro.GameModel;
 using Microsoft.Xna.Framework.Graphics;
 
 /// <summary>
-/// The settings, high-score tables and record slots that SaveStorage writes to and reads from
-/// Settings.dat, plus the values the game keeps for the session only. The fields are named as
-/// SaveStorage writes them; the properties below give the names the menus and scenes use.
+/// The settings, unlocks, high-score tables and record slots that SaveStorage writes to and reads
+/// from Settings.dat. The fields are named as SaveStorage writes them; the properties below give
+/// the names the menus and scenes use.
 /// </summary>
 public sealed class SaveData
 {
@@ -26,17 +26,21 @@ public sealed class SaveData
 	public Single MaxSoundLevel = 1f;
 	public Boolean Fullscreen;
 	public CursorKind DifficultyLevel = CursorKind.Direction;
-	public Int32 HighScore;
+	public Int32 ResolutionIndex = 2;
 	private String deviceStorage = "Player1";
-	public Boolean Kinect;
-	public Boolean AimAssist;
-	public Boolean ShootingMethod;
-	public Boolean ShootingButton;
-	public Boolean CoOp;
-	public Boolean FPS;
-	public Boolean Weapon;
-	public Boolean AutoWeaponPickup;
-	public Boolean LimitedColors;
+	public Boolean HintsEnabled = true;
+
+	/// <summary>
+	/// Content still to be unlocked; each flag is cleared when its day is reached.
+	/// </summary>
+	public Boolean UnlockDesert = true;
+	public Boolean UnlockPirate = true;
+	public Boolean UnlockSnow = true;
+	public Boolean UnlockPunker = true;
+	public Boolean UnlockElsaFrost = true;
+	public Boolean UnlockIceman = true;
+	public Boolean UnlockSoldier = true;
+	public Boolean UnlockHalloween = true;
 
 	/// <summary>
 	/// Four tables of eight ranks, indexed [table, rank]. Names start empty, because the writer
@@ -57,22 +61,8 @@ public sealed class SaveData
 	public DateTime[] WearableUnlocked = new DateTime[4];
 	public Texture2D[] hPlayerTexture = new Texture2D[4];
 
-	// Kept for the session only; Settings.dat has no place for these.
-	public Int32 ResolutionIndex = 2;
-	public Boolean HintsEnabled = true;
+	// Not in Settings.dat: nothing in the game sets it.
 	public Boolean BossSlot4;
-
-	/// <summary>
-	/// Content still to be unlocked; each flag is cleared when its day is reached.
-	/// </summary>
-	public Boolean UnlockDesert = true;
-	public Boolean UnlockPirate = true;
-	public Boolean UnlockSnow = true;
-	public Boolean UnlockPunker = true;
-	public Boolean UnlockElsaFrost = true;
-	public Boolean UnlockIceman = true;
-	public Boolean UnlockSoldier = true;
-	public Boolean UnlockHalloween = true;
 
 	public SaveData()
 	{

@@ -152,17 +152,17 @@ static class SaveStorage
 		o.Write(Data.MaxSoundLevel);
 		o.Write(Data.Fullscreen);
 		o.Write((int)Data.DifficultyLevel);
-		o.Write(Data.HighScore);
+		o.Write(Data.ResolutionIndex);
 		o.Write(Data.DeviceStorage());
-		o.Write(Data.Kinect);
-		o.Write(Data.AimAssist);
-		o.Write(Data.ShootingMethod);
-		o.Write(Data.ShootingButton);
-		o.Write(Data.CoOp);
-		o.Write(Data.FPS);
-		o.Write(Data.Weapon);
-		o.Write(Data.AutoWeaponPickup);
-		o.Write(Data.LimitedColors);
+		o.Write(Data.HintsEnabled);
+		o.Write(Data.UnlockDesert);
+		o.Write(Data.UnlockPirate);
+		o.Write(Data.UnlockSnow);
+		o.Write(Data.UnlockPunker);
+		o.Write(Data.UnlockElsaFrost);
+		o.Write(Data.UnlockIceman);
+		o.Write(Data.UnlockSoldier);
+		o.Write(Data.UnlockHalloween);
 
 		// Score tables are written 8 outer by 4 inner, indexed [inner, outer]; ReadFrom must walk
 		// them the same way.
@@ -198,17 +198,17 @@ static class SaveStorage
 		// The stored int is cast without a range check, so an unknown value passes through
 		// unchanged.
 		Data.DifficultyLevel = (CursorKind)i.ReadInt32();
-		Data.HighScore = i.ReadInt32();
+		Data.ResolutionIndex = i.ReadInt32();
 		Data.DeviceStorage(i.ReadString());
-		Data.Kinect = i.ReadBoolean();
-		Data.AimAssist = i.ReadBoolean();
-		Data.ShootingMethod = i.ReadBoolean();
-		Data.ShootingButton = i.ReadBoolean();
-		Data.CoOp = i.ReadBoolean();
-		Data.FPS = i.ReadBoolean();
-		Data.Weapon = i.ReadBoolean();
-		Data.AutoWeaponPickup = i.ReadBoolean();
-		Data.LimitedColors = i.ReadBoolean();
+		Data.HintsEnabled = i.ReadBoolean();
+		Data.UnlockDesert = i.ReadBoolean();
+		Data.UnlockPirate = i.ReadBoolean();
+		Data.UnlockSnow = i.ReadBoolean();
+		Data.UnlockPunker = i.ReadBoolean();
+		Data.UnlockElsaFrost = i.ReadBoolean();
+		Data.UnlockIceman = i.ReadBoolean();
+		Data.UnlockSoldier = i.ReadBoolean();
+		Data.UnlockHalloween = i.ReadBoolean();
 
 		for (Int32 ctr = 0; ctr < 8; ctr++)
 			for (Int32 ctr2 = 0; ctr2 < 4; ctr2++)
