@@ -3,13 +3,15 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using RendaTro.GameModel;
+using FENNOMEX.Scene;
 
 /// <summary>
 /// Builds the Level a game starts on. This source holds no map layouts, so the map is laid out
-/// here from the tile types GameAssets has loaded: landscape tiles everywhere, the 3x3 house near
-/// the top edge in the middle of the farm (MansionRect), and the enemy spawn areas along the east,
-/// west and south edges. Tile (x, y) lies at world (-x * TileSize, 0, -y * TileSize), so every
-/// ...Real rectangle is its tile rectangle mirrored into negative world coordinates.
+/// here from the tile types GameAssets has loaded: landscape tiles everywhere, the 3x3 house of
+/// MapTile.House tiles on the top rows in the middle of the farm (MansionRect), and the enemy
+/// spawn areas along the east, west and south edges. Tile (x, y) lies at world
+/// (-x * TileSize, 0, -y * TileSize), so every ...Real rectangle is its tile rectangle mirrored
+/// into negative world coordinates.
 /// </summary>
 public static class LevelFactory
 {
@@ -44,7 +46,7 @@ public static class LevelFactory
     /// Gives the level a new map of the area. Every per-tile array is allocated the way
     /// GameMap.ReadFromBinaryStream does; each cell gets a random landscape tile (ids 0 to 4)
     /// through ExplosionEffects.PlaceMapTile, which also sets its charges, owner, scale and hit
-    /// box; then the house, farm and spawn areas are set.
+    /// box; then the house tiles go in the same way, and the house, farm and spawn areas are set.
     /// </summary>
     private static void CreateMap(Level level, AreaType area)
     {
@@ -84,16 +86,20 @@ public static class LevelFactory
             }
         }
 
-        // The house centre column is House00Pos.X + 1. The farm is the band the house lights: 8
-        // tiles left to 10 tiles right of House00Pos and from 1 row above to 7 rows below it.
-        map.House00Pos = new Point(MapWidth / 2 - 1, 2);
+        // The house covers rows 0 to 2, where Enemy and CalculateDirFromHouse look for it; its
+        // centre column is House00Pos.X + 1. The farm is the band the house lights, cut to the map:
+        // 8 tiles left to 10 tiles right of House00Pos and rows 0 to 7.
+        map.House00Pos = new Point(MapWidth / 2 - 1, 0);
         map.HouseRect = new Rectangle(map.House00Pos.X, map.House00Pos.Y, 3, 3);
         map.HouseRectReal = ToRealRect(map.HouseRect);
-        map.MansionRect = new Rectangle(map.House00Pos.X - 8, map.House00Pos.Y - 1, 19, 9);
+        for (int x = map.HouseRect.Left; x < map.HouseRect.Right; x++)
+            for (int y = map.HouseRect.Top; y < map.HouseRect.Bottom; y++)
+                ExplosionEffects.PlaceMapTile(x, y, (int)MapTile.House, level, 0);
+        map.MansionRect = new Rectangle(map.House00Pos.X - 8, map.House00Pos.Y, 19, 8);
         map.MansionRectReal = ToRealRect(map.MansionRect);
         map.FlagPos = new Point(map.House00Pos.X + 1, map.House00Pos.Y + 1);
         map.FlagRealPos = new Vector3(-map.FlagPos.X * GameMap.TileSize, 0f, -map.FlagPos.Y * GameMap.TileSize);
-        // The players start on the row just below the house.
+        // The players start below the house's centre, one row clear of it.
         map.StartPos = new Point(map.House00Pos.X + 1, map.HouseRect.Bottom + 1);
 
         map.PlayerSafeRectTile = new Rectangle(1, 1, MapWidth - 2, MapHeight - 2);
