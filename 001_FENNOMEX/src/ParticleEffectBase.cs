@@ -64,18 +64,8 @@ public abstract class ParticleEffectBase
         GraphicsDevice device = game.GraphicsDevice;
         vertexBuffer = new DynamicVertexBuffer(device, ParticleVertex.Declaration, vertexCount, BufferUsage.WriteOnly);
 
-        ushort[] indices = new ushort[indexCount];
-        for (int i = 0; i < settings.MaxParticles; i++)
-        {
-            indices[i * 6 + 0] = (ushort)(i * 4 + 0);
-            indices[i * 6 + 1] = (ushort)(i * 4 + 1);
-            indices[i * 6 + 2] = (ushort)(i * 4 + 2);
-            indices[i * 6 + 3] = (ushort)(i * 4 + 0);
-            indices[i * 6 + 4] = (ushort)(i * 4 + 2);
-            indices[i * 6 + 5] = (ushort)(i * 4 + 3);
-        }
-        indexBuffer = new IndexBuffer(device, typeof(ushort), indexCount, BufferUsage.WriteOnly);
-        indexBuffer.SetData(indices);
+        indexBuffer = new IndexBuffer(device, typeof(short), indexCount, BufferUsage.WriteOnly);
+        indexBuffer.SetData(QuadBatch.QuadIndices(settings.MaxParticles));
 
         // A system whose settings name no texture draws without one.
         if (settings.TextureName != null)

@@ -33,6 +33,29 @@ public sealed class QuadBatch
 
 	}
 
+	/// <summary>
+	/// The indices of the given number of quads, four vertices each; the particle systems draw
+	/// their quads with the same list.
+	/// </summary>
+	public static short[] QuadIndices(int quads)
+	{
+		short[] indices = new short[quads * 6];
+
+		for (int i = 0; i < quads; i++)
+		{
+			// Two triangles per quad, (0,1,2) and (0,2,3), over the four corners in the order of
+			// the offset table.
+			indices[i * 6 + 0] = (short)(i * 4 + 0);
+			indices[i * 6 + 1] = (short)(i * 4 + 1);
+			indices[i * 6 + 2] = (short)(i * 4 + 2);
+			indices[i * 6 + 3] = (short)(i * 4 + 0);
+			indices[i * 6 + 4] = (short)(i * 4 + 2);
+			indices[i * 6 + 5] = (short)(i * 4 + 3);
+		}
+
+		return indices;
+	}
+
 	public void Build(Texture2D texture, Single quadWidth, Vector3[] worldPositions, int[] frames, Effect effect, float scale)
 	{
 		blendState = BlendState.NonPremultiplied;
@@ -52,19 +75,7 @@ public sealed class QuadBatch
 
 		// Indices are 16-bit, so vertex numbers above 32767 overflow; a batch holds at most 8192
 		// quads.
-		Indices = new short[worldPositions.Length * 6];
-
-		for (int i = 0; i < worldPositions.Length; i++)
-		{
-			// Two triangles per quad, (0,1,2) and (0,2,3), over the four corners in the order of
-			// the offset table.
-			Indices[i * 6 + 0] = (short)(i * 4 + 0);
-			Indices[i * 6 + 1] = (short)(i * 4 + 1);
-			Indices[i * 6 + 2] = (short)(i * 4 + 2);
-			Indices[i * 6 + 3] = (short)(i * 4 + 0);
-			Indices[i * 6 + 4] = (short)(i * 4 + 2);
-			Indices[i * 6 + 5] = (short)(i * 4 + 3);
-		}
+		Indices = QuadIndices(worldPositions.Length);
 
 		indexBuffer = new IndexBuffer(parent.GraphicsDevice, typeof(short), worldPositions.Length * 6, BufferUsage.WriteOnly);
 		indexBuffer.SetData(Indices);

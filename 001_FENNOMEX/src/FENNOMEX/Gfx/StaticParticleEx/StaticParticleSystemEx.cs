@@ -62,18 +62,8 @@ namespace FENNOMEX.Gfx.StaticParticleEx
             lights = new float[capacity];
             birthTimes = new float[capacity];
 
-            short[] indices = new short[capacity * 6];
-            for (int i = 0; i < capacity; i++)
-            {
-                indices[i * 6 + 0] = (short)(i * 4 + 0);
-                indices[i * 6 + 1] = (short)(i * 4 + 1);
-                indices[i * 6 + 2] = (short)(i * 4 + 2);
-                indices[i * 6 + 3] = (short)(i * 4 + 0);
-                indices[i * 6 + 4] = (short)(i * 4 + 2);
-                indices[i * 6 + 5] = (short)(i * 4 + 3);
-            }
             indexBuffer = new IndexBuffer(game.GraphicsDevice, typeof(short), capacity * 6, BufferUsage.WriteOnly);
-            indexBuffer.SetData(indices);
+            indexBuffer.SetData(QuadBatch.QuadIndices(capacity));
 
             vertexBuffer = new DynamicVertexBuffer(game.GraphicsDevice, SpriteVertex.Declaration, capacity * 4, BufferUsage.WriteOnly);
         }
