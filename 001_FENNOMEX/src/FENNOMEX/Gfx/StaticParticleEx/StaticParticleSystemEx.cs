@@ -23,6 +23,11 @@ namespace FENNOMEX.Gfx.StaticParticleEx
         DynamicVertexBuffer vertexBuffer;
         IndexBuffer indexBuffer;
 
+        /// <summary>
+        /// Corners in the order of QuadBatch's texture coordinates.
+        /// </summary>
+        static readonly Vector2[] corners = { new Vector2(-1, 1), new Vector2(1, 1), new Vector2(1, -1), new Vector2(-1, -1) };
+
         float quadWidth;
         float frameStep;
         float lifetime;
@@ -84,8 +89,6 @@ namespace FENNOMEX.Gfx.StaticParticleEx
             float half = 0.5f * quadWidth;
             float cos = (float)Math.Cos(rotation);
             float sin = (float)Math.Sin(rotation);
-            // Corners in the order of QuadBatch's texture coordinates.
-            Vector2[] corners = { new Vector2(-1, 1), new Vector2(1, 1), new Vector2(1, -1), new Vector2(-1, -1) };
             for (int j = 0; j < 4; j++)
             {
                 float x = corners[j].X * half;
