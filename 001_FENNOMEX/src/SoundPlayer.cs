@@ -102,17 +102,18 @@ public static class SoundPlayer {
                     LastAnySfxTime = time;
                     // Category membership comes from the enum member's name containing a fixed
                     // text. Renaming an SfxType member can move it in or out of a cooldown group.
-                    if (SfxNames[sfx].Contains(LocalizedText.byx(184348294))) LastCategoryOneTime = time;
-                    if (SfxNames[sfx].Contains(LocalizedText.byx(184344936))) LastCategoryTwoTime = time;
+                    String name = SfxNames[sfx];
+                    if (name.Contains(LocalizedText.byx(184348294))) LastCategoryOneTime = time;
+                    if (name.Contains(LocalizedText.byx(184344936))) LastCategoryTwoTime = time;
 
-                    if (SfxNames[sfx].Contains(LocalizedText.byx(184344956))) {
+                    if (name.Contains(LocalizedText.byx(184344956))) {
                         LastCategoryThreeTime = time;
                         // This reference is kept after CleanupFinishedInstances disposes the
                         // instance, so users should check IsDisposed.
                         CategoryThreeInstance = instance;
                     }
 
-                    if (SfxNames[sfx].Contains(LocalizedText.byx(184344899))) {
+                    if (name.Contains(LocalizedText.byx(184344899))) {
                         LastCategoryFourTime = time;
                         CategoryFourInstance = instance;
                     }
