@@ -28,7 +28,7 @@ public sealed class ContentLoader : ContentManager
 	{
 		// Backslashes are turned into forward slashes and ".xnb" is appended to match archive
 		// entry names.
-		AssetEntry node = file.dca(RootDirectory + Path.DirectorySeparatorChar + assetName.Replace('\\', '/') + ".xnb");
+		AssetEntry node = file.dca(RootDirectory + '/' + assetName.Replace('\\', '/') + ".xnb");
 
 		if(node != null)
 			return file.vx(node);
