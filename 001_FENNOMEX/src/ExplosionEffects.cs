@@ -167,6 +167,10 @@ public sealed class ExplosionEffects
         // The debris tile starts its own clean-up timer and charges.
         level.GameMap.CurrentCleanUpTime[x, y] = level.GameMap.MapTiles[x, y].CleanUpTime;
         level.GameMap.MapTilesCharges[x, y] = mapTileType.Charges;
+
+        level.GameMap.ScaleMats[x, y] = Matrix.CreateScale(1, level.GameMap.MapTiles[x, y].YScale, 1);
+
+        UpdateBulletHitBox(x, y, level);
     }
 
     public static void StartSpawnEventTimer(int x, InGameScene gameScene)
