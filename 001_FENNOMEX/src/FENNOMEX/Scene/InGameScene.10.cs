@@ -27,7 +27,7 @@ namespace FENNOMEX.Scene
           for (int enemyIndex = 0; enemyIndex < enemies.Count; enemyIndex++)
            {
             Enemy enemy = enemies[enemyIndex];
-            if ((!enemy.IsDead) || (!enemy.IsDying))
+            if ((!enemy.IsDead) && (!enemy.IsDying))
              {
               float lightIntensity = level.GameMap.GetSafeLightValueAt(enemy.MapTilePositionX, enemy.MapTilePositionY);
 
