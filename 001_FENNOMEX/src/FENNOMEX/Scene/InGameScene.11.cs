@@ -786,8 +786,8 @@ namespace FENNOMEX.Scene
                                 }
 
                                 e.DoDamage(e.MaxHealth * damageMultiplier);
-                                // Poison spawns at the current tempPosition, which still holds
-                                // whatever an earlier step left there.
+                                // Poison spawns at the attacked tile's world position.
+                                this.tempPosition = this.TileToWorld(x, y);
                                 this.SpawnGreenPoison(this.tempPosition, 0.0f, 1f, 4f, 7f, 4.5f);
                             }
 
