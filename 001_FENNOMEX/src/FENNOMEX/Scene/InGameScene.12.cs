@@ -127,7 +127,7 @@ namespace FENNOMEX.Scene
                     e.PoisonNextDamageTimer = 0.8F;
                 }
 
-                if (e.BurningTime > 0 && e.BurningNextDamageTimer <= 0 && !e.IsDying && !e.IsDead && lightValue > 0.3F)
+                if (e.BurningTime > 0 && e.BurningNextDamageTimer <= 0 && !e.IsDying && !e.IsDead)
                 {
                     if (lightValue > 0)
                     {
@@ -137,9 +137,9 @@ namespace FENNOMEX.Scene
                         mSmokeFirePoisonParticleSystem.AddNewFireParticle(tempPosition);
                     }
 
-                    // Flame damage depends on BurningTime and the timer checks, and is also gated
-                    // by the light test above, so an enemy on a dark tile takes no flame damage
-                    // here.
+                    // Flame damage depends on BurningTime and the timer checks only; the light
+                    // test above gates just the fire particle, so an enemy on a dark tile still
+                    // takes flame damage here.
                     e.DoFlameDamage(time);
                 }
 
@@ -513,7 +513,7 @@ namespace FENNOMEX.Scene
                 }
                 else
                 {
-                    switch (GameUtilities.Rand.Next(0, 4))
+                    switch (GameUtilities.Rand.Next(0, 3))
                     {
                         case 0:
                             DroppedItems.Add(new DroppedItem(GameAssets.ItemTypesById[56], GameUtilities.RandomPosAroundVector3XZ(pos, 2)));
