@@ -389,15 +389,14 @@ namespace FENNOMEX.Scene
 
                     if (CurrentItemId > -1)
                     {
-                        // This unlock test differs from the first pass. Here slot 1 always counts
-                        // as unlocked, slot 0 never does, and slots 2 to 7 read their category
-                        // array at i - 1.
-                        if ((player.CurrentBuildCategoryId == 0 && ((i > 1 && i < 8 && level.BaitsUnLocked[i - 1]) || i == 1))
-                            || (player.CurrentBuildCategoryId == 1 && ((i > 1 && i < 8 && level.PlantsUnLocked[i - 1]) || i == 1))
-                            || (player.CurrentBuildCategoryId == 2 && ((i > 1 && i < 8 && level.ExplosivesUnLocked[i - 1]) || i == 1))
-                            || (player.CurrentBuildCategoryId == 3 && ((i > 1 && i < 8 && level.LightsUnLocked[i - 1]) || i == 1))
-                            || (player.CurrentBuildCategoryId == 4 && ((i > 1 && i < 8 && level.AmmoUnLocked[i - 1]) || i == 1))
-                            || (player.CurrentBuildCategoryId == 5 && ((i > 1 && i < 8 && level.HouseUnLocked[i - 1]) || i == 1)))
+                        // This unlock test matches the first pass. Slot 0 always counts as
+                        // unlocked, and slots 1 to 7 read their category array at i - 1.
+                        if ((player.CurrentBuildCategoryId == 0 && ((i >= 1 && i < 8 && level.BaitsUnLocked[i - 1]) || i == 0))
+                            || (player.CurrentBuildCategoryId == 1 && ((i >= 1 && i < 8 && level.PlantsUnLocked[i - 1]) || i == 0))
+                            || (player.CurrentBuildCategoryId == 2 && ((i >= 1 && i < 8 && level.ExplosivesUnLocked[i - 1]) || i == 0))
+                            || (player.CurrentBuildCategoryId == 3 && ((i >= 1 && i < 8 && level.LightsUnLocked[i - 1]) || i == 0))
+                            || (player.CurrentBuildCategoryId == 4 && ((i >= 1 && i < 8 && level.AmmoUnLocked[i - 1]) || i == 0))
+                            || (player.CurrentBuildCategoryId == 5 && ((i >= 1 && i < 8 && level.HouseUnLocked[i - 1]) || i == 0)))
                         {
                             bool outOfAmmo = false;
                             bool canBuyAmmo = false;
@@ -570,9 +569,9 @@ namespace FENNOMEX.Scene
             }
 
             int mapId;
-            // CurrentItemId holds the id of the last slot drawn, slot 7, not the selected one. The
-            // selected slot is looked up again and checked separately.
-            if (CurrentItemId > -1) {
+            // CurrentItemId holds the id of the last slot drawn, slot 7, not the selected one, so
+            // the selected slot is looked up again and only a real item gets its tooltip card.
+            if (BuildButtonIndices[player.CurrentBuildCategoryId, player.BuildButSelIndex] > -1) {
                 mapId = BuildButtonIndices[player.CurrentBuildCategoryId, player.BuildButSelIndex];
                 if (mapId > -1)
                 {
