@@ -269,11 +269,13 @@ namespace FENNOMEX.Scene
             {
                 for (p = 0; p < playerTeam.Players.Count; p++)
                 {
-                    // Movement speed is bound to the power-up: it is capped at 25 without the
-                    // explo or gun power-up, raised to 35 by the gun-type power-ups, and raised to
+                    // Movement speed is bound to the power-up: it is capped at 25 without any of
+                    // these power-ups, raised to 35 by the gun-type power-ups, and raised to
                     // 55 by explo. It is only raised when at or below 25, so a higher speed set
                     // elsewhere is kept.
                     if (playerTeam.Players[p].IsPowerUpExplo <= (float)0 && playerTeam.Players[p].IsPowerUpGun <= (float)0 &&
+                        playerTeam.Players[p].IsPowerUpFlamer <= (float)0 && playerTeam.Players[p].IsPowerUpNapalm <= (float)0 &&
+                        playerTeam.Players[p].IsPowerUpToxin <= (float)0 && playerTeam.Players[p].IsPowerUpAtom <= (float)0 &&
                         playerTeam.Players[p].CharacterType.MovementSpeed > (float)25)
                     {
                         playerTeam.Players[p].CharacterType.MovementSpeed = (float)25;
@@ -1090,6 +1092,10 @@ namespace FENNOMEX.Scene
                                         else
                                         {
                                             playerTeam.Players[p].AmmoCounts[(int)playerTeam.Players[p].CurrentGun.GunType.AmmoType] -= 1;
+                                        }
+                                        if (playerTeam.Players[p].AmmoCounts[(int)playerTeam.Players[p].CurrentGun.GunType.AmmoType] < 0)
+                                        {
+                                            playerTeam.Players[p].AmmoCounts[(int)playerTeam.Players[p].CurrentGun.GunType.AmmoType] = 0;
                                         }
                                     }
                                     // Homing bullet types get no muzzle smoke.
