@@ -399,13 +399,12 @@ namespace FENNOMEX.Scene
                                                  bullet.BulletType == BulletType.SpawnHandsBullet
                                                 )
                                         {
-                                            // Explosives are added for removal but IsActive stays
-                                            // true until the loop after all bullets. The break at
-                                            // 486 therefore does not fire, and the same bullet can
-                                            // keep hitting further enemies and be listed again in
-                                            // this frame.
+                                            // Explosives old enough to detonate are deactivated and
+                                            // added for removal, so the break below stops the enemy
+                                            // loop and the bullet explodes only once on contact.
                                             if (bullet.Age >= GameAssets.ObjectArmor[(int)bullet.BulletType])
                                             {
+                                                bullet.IsActive = false;
                                                 mBulletsToRemove.Add(i);
                                             }
                                         }
