@@ -177,8 +177,8 @@ public sealed class FileStorage : StorageBase
                 inc++;
                 // Example: base "data.pak" at second 42 gives "data.pak.42.1.tmp", then
                 // "data.pak.42.2.tmp" and so on until a name is free. With canCreateNew the file
-                // is created at once to reserve the name; if that fails, the second is re-read and
-                // the counter continues.
+                // is created at once to reserve the name; if that fails because the name was taken
+                // meanwhile, the second is re-read and the counter continues.
                 string candidate = String.Format("{0}.{1}.{2}.tmp", info, sec, inc);
                 if (!File.Exists(candidate))
                 {
@@ -193,6 +193,10 @@ public sealed class FileStorage : StorageBase
                         }
                         catch
                         {
+                            if (!File.Exists(candidate))
+                            {
+                                throw;
+                            }
                             sec = DateTime.Now.Second;
                         }
                     }
