@@ -319,22 +319,22 @@ public sealed partial class FlagScene
             effect.SetDiffuseColor(new Color(lightValue, lightValue, lightValue).ToVector3());
 
 
-            // Here isPlayerMarked and playerTilePositions are indexed by loop position i. The
-            // marker block above indexes them by Players[i].Index, so the two agree only when
-            // those values line up.
+            // Here isPlayerMarked and playerTilePositions are indexed by Players[i].Index, the
+            // same as in the marker block above.
             if (scene.CurrentGameStatus == InGameStatus.GameRunningStatus)
             {
                 for (int i = 0; i < team.Players.Count; i++)
                 {
-                    if (isPlayerMarked[i] || isOpponentMarked[i])
+                    int playerIndex = team.Players[i].Index;
+                    if (isPlayerMarked[playerIndex] || isOpponentMarked[playerIndex])
                     {
-                        if (tileX == playerTilePositions[i].X && tileY == playerTilePositions[i].Y)
+                        if (tileX == playerTilePositions[playerIndex].X && tileY == playerTilePositions[playerIndex].Y)
                         {
-                            if (isPlayerMarked[i])
+                            if (isPlayerMarked[playerIndex])
                             {
                                 effect.SetDiffuseColor(Palette.arx);
                             }
-                            else if (isOpponentMarked[i])
+                            else if (isOpponentMarked[playerIndex])
                             {
                                 effect.SetDiffuseColor(Palette.ary);
                             }
@@ -346,9 +346,9 @@ public sealed partial class FlagScene
             effect.ApplyChanges();
             #region 拉上踏板
 
-            // Smoke sprite positions come from lookTarget, which still holds the value left by a
-            // previous draw, not this tile's position. The four smoke frames cycle with
-            // animationTime.
+            // Smoke sprite positions come from lookTarget, which is set to this tile's translation
+            // here. The four smoke frames cycle with animationTime.
+            lookTarget = level.GameMap.TranslationMat[tileX, tileY].Translation;
             if (tileType.Id == MapTileType._8020)
             {
                 int frame = (int)(animationTime % 4);
