@@ -104,6 +104,8 @@ public sealed class ExtendedEffect : Effect, IEffectFog, IEffectMatrices
     public void SetBaseEffect(Effect effect)
     {
         baseEffect = effect;
+        CacheEffectParameters();
+        dirtyFlags |= EffectDirtyFlags.All;
     }
 
 
