@@ -511,15 +511,8 @@ public sealed class SceneRequest : IDisposable
 		{
 			bool unixStyleEndings = false;
 			Stream stream = File.Create(path);
-			if( convertLineEndings )
-			{
-				unixStyleEndings = !IsBinaryContents(path);
-			}
 			StreamWriter streamWriter = null;
-			if( unixStyleEndings )
-			{
-				streamWriter = new StreamWriter(stream);
-			}
+			bool firstRead = true;
 
 			byte[] buffer = new byte[1024 * 32]; // 32K
 			for(; ; )
@@ -528,6 +521,15 @@ public sealed class SceneRequest : IDisposable
 				if( bytesRead <= 0 )
 				{
 					break;
+				}
+				if( firstRead )
+				{
+					firstRead = false;
+					if( convertLineEndings && !IsBinaryBuffer(buffer, bytesRead) )
+					{
+						unixStyleEndings = true;
+						streamWriter = new StreamWriter(stream);
+					}
 				}
 
 				if( unixStyleEndings )
@@ -543,6 +545,10 @@ public sealed class SceneRequest : IDisposable
 							streamWriter.WriteLine(text);
 							lastlf = i + 1;
 						}
+					}
+					if( lastlf < bytesRead )
+					{
+						streamWriter.Write(System.Text.Encoding.ASCII.GetString(buffer, lastlf, bytesRead - lastlf));
 					}
 				}
 				else
@@ -796,15 +802,25 @@ public sealed class SceneRequest : IDisposable
 			byte[] buffer = new byte[length];
 
 			int readBytes = stream.Read(buffer, 0, length);
-			for( int i = 0; i < readBytes; i++ )
+			return IsBinaryBuffer(buffer, readBytes);
+		}
+	}
+
+	/// <summary>
+	/// Checks the first count bytes of a buffer, at most 4096, for control bytes that do not occur in
+	/// text.
+	/// </summary>
+	static bool IsBinaryBuffer(byte[] buffer, int count)
+	{
+		int length = Math.Min(4096, count);
+		for( int i = 0; i < length; i++ )
+		{
+			byte b = buffer[i];
+			// Bytes 0–7, 14–31 and 255 mark the data as binary. Backspace (8), tab, LF, VT, FF
+			// and CR (9–13) are allowed in text.
+			if( b < 8 || (b > 13 && b < 32) || b == 255 )
 			{
-				byte b = buffer[i];
-				// Bytes 0–7, 14–31 and 255 mark the file as binary. Backspace (8), tab, LF, VT, FF
-				// and CR (9–13) are allowed in text.
-				if( b < 8 || (b > 13 && b < 32) || b == 255 )
-				{
-					return true;
-				}
+				return true;
 			}
 		}
 		return false;
