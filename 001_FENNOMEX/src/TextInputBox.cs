@@ -232,12 +232,17 @@ public sealed class TextInputBox : GameScreen
 			}
 
 			// The Keys values of A–Z and D0–D9 equal the ASCII codes of upper-case letters and
-			// digits, so letters are always entered in upper case. Any other key becomes the
-			// character with its value, kept only if the font has a glyph for it.
+			// digits, so letters are always entered in upper case. Space and period are also
+			// accepted; any other key is ignored. A character is kept only if the font has a
+			// glyph for it.
 			char keyChar = (char)key;
 			if (key == Keys.OemPeriod)
 			{
 				keyChar = '.';
+			}
+			else if (!(key >= Keys.A && key <= Keys.Z) && !(key >= Keys.D0 && key <= Keys.D9) && key != Keys.Space)
+			{
+				return;
 			}
 
 			if (_spriteFont.Characters.Contains(keyChar))
