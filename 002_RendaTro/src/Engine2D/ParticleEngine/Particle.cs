@@ -46,8 +46,7 @@ namespace RendaTro.Engine2D.ParticleEngine
         {
             this.mLifeTime += elapsedGameTimeInSec;
 
-            // Expiry decrements the emitter counter; the gravity path below does not, so the count
-            // can drift.
+            // Expiry decrements the emitter counter; the gravity path below does the same.
             if (this.mLifeTime >= this.mMaxLifeTime)
             {
                 this.mIsAlive = false;
@@ -67,6 +66,11 @@ namespace RendaTro.Engine2D.ParticleEngine
                     if (mPos.Y < -1)
                     {
                         mIsAlive = false;
+
+                        if (this.mParticleEmitter != null)
+                        {
+                            mParticleEmitter.CurrentSimultaneousParticles--;
+                        }
                         return;
                     }
                     
@@ -78,9 +82,8 @@ namespace RendaTro.Engine2D.ParticleEngine
                 this.mPos += this.mVelo;
 
 
-                // The first half blends start to mid over 0..0.5; the second uses the raw
-                // fraction, e.g. at 0.5 the alpha goes from mid straight to half mid plus half
-                // end.
+                // The first half blends start to mid over 0..0.5; the second blends mid to end
+                // over 0.5..1.
                 lifeTimePercent = this.mLifeTime / this.mMaxLifeTime;
 
                 // alpha
@@ -91,7 +94,7 @@ namespace RendaTro.Engine2D.ParticleEngine
                 }
                 else
                 {
-                    lifeTimeBlend = lifeTimePercent / 1.0f;
+                    lifeTimeBlend = (lifeTimePercent - 0.5f) / 0.5f;
                     this.mCurrentAlpha = (lifeTimeBlend * mEndAlpha) + ((1.0f - lifeTimeBlend) * (mMidAlpha));
                 }
 
@@ -103,7 +106,7 @@ namespace RendaTro.Engine2D.ParticleEngine
                 }
                 else
                 {
-                    lifeTimeScale = lifeTimePercent / 1.0f;
+                    lifeTimeScale = (lifeTimePercent - 0.5f) / 0.5f;
                     this.mScale = (lifeTimeScale * mScaleEnd) + ((1.0f - lifeTimeScale) * (mScaleMid));
                 }
 
