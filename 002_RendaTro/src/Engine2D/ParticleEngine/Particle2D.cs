@@ -142,8 +142,7 @@ namespace RendaTro.Engine2D.ParticleEngine
         {
             this.mLifeTime += elapsedGameTimeInSec;
 
-            // Only this expiry path decrements the emitter count; dying from gravity below does
-            // not.
+            // Expiry decrements the emitter count; dying from gravity below does the same.
             if (this.mLifeTime >= this.mMaxLifeTime)
             {
                 this.mIsAlive = false;
@@ -163,6 +162,11 @@ namespace RendaTro.Engine2D.ParticleEngine
                     if (Pos.Y < -1)
                     {
                         IsAlive = false;
+
+                        if (this.mParticleEmitter != null)
+                        {
+                            mParticleEmitter.CurrentSimultaneousParticles--;
+                        }
                         return;
                     }
                     
@@ -186,9 +190,8 @@ namespace RendaTro.Engine2D.ParticleEngine
                 }
                 else
                 {
-                    // Uses the raw fraction, so at 0.5 alpha jumps from mid to the average of mid
-                    // and end, reaching end at 1.
-                    float lifeTimeBlend = lifeTimePercent / 1.0f;
+                    // Blends over the second half, from mid at 0.5 to end at 1.
+                    float lifeTimeBlend = (lifeTimePercent - 0.5f) / 0.5f;
                     this.mCurrentAlpha = (lifeTimeBlend * mEndAlpha) + ((1.0f - lifeTimeBlend) * (mMidAlpha));
                 }
 
@@ -200,9 +203,8 @@ namespace RendaTro.Engine2D.ParticleEngine
                 }
                 else
                 {
-                    // Same split as alpha; the scale jumps at half life unless mid and end are
-                    // equal.
-                    float lifeTimeScale = lifeTimePercent / 1.0f;
+                    // Same split as alpha; the scale blends from mid to end over the second half.
+                    float lifeTimeScale = (lifeTimePercent - 0.5f) / 0.5f;
                     this.mScale = (lifeTimeScale * mScaleEnd) + ((1.0f - lifeTimeScale) * (mScaleMid));
                 }
 
