@@ -184,9 +184,8 @@ namespace RendaTro.Engine2D.ParticleEngine
             }
             else
             {
-                // At exactly 1 the carry is left as it was; the whole part spawns and the fraction
-                // is kept.
-                if (particles > 1)
+                // The whole part spawns and the fraction is kept.
+                if (particles >= 1)
                 {
                     savedParticleCount = particles - (float)Math.Floor(particles);
                     particles = (float)Math.Floor(particles);
