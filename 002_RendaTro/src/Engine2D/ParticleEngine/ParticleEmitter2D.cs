@@ -180,8 +180,8 @@ namespace RendaTro.Engine2D.ParticleEngine
             }
             else
             {
-                // At exactly 1 the old carry stays untouched.
-                if (particles > 1)
+                // The whole part is spawned now and the fraction is carried on.
+                if (particles >= 1)
                 {
                     savedParticleCount = particles - (float)Math.Floor(particles);
                     particles = (float)Math.Floor(particles);
