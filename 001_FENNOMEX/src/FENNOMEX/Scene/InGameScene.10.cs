@@ -381,10 +381,12 @@ namespace FENNOMEX.Scene
                 if (level.GameMap.MapTilesCharges[mapX, mapZ] <= 0.0f)
                  {
                   // The player path replaces the tile through PickMapTileFromIds instead of
-                  // PlaceMapTile. It also copies the new tile's clean-up time, so both arrays stay
-                  // in step.
+                  // PlaceMapTile. It also copies the new tile's clean-up time, scale and bullet hit
+                  // box, so those arrays stay in step.
                   level.GameMap.MapTiles[mapX, mapZ] = GameAssets.PickMapTileFromIds(level.GameMap.MapTiles[mapX, mapZ].Remainder);
                   level.GameMap.CurrentCleanUpTime[mapX, mapZ] = level.GameMap.MapTiles[mapX, mapZ].CleanUpTime;
+                  level.GameMap.ScaleMats[mapX, mapZ] = Matrix.CreateScale(1, level.GameMap.MapTiles[mapX, mapZ].YScale, 1);
+                  ExplosionEffects.UpdateBulletHitBox(mapX, mapZ, level);
                  }
 
                 cmd.X = player.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);

@@ -881,8 +881,10 @@ namespace FENNOMEX.Scene
                                 }
 
                                 this.level.GameMap.MapTiles[x, y] = tempType;
-                                // The clean-up timer restarts from the new tile's own value.
+                                // The clean-up timer, scale and bullet hit box follow the new tile.
                                 this.level.GameMap.CurrentCleanUpTime[x, y] = this.level.GameMap.MapTiles[x, y].CleanUpTime;
+                                this.level.GameMap.ScaleMats[x, y] = Matrix.CreateScale(1, this.level.GameMap.MapTiles[x, y].YScale, 1);
+                                ExplosionEffects.UpdateBulletHitBox(x, y, this.level);
                             }
                             else
                             {
