@@ -43,5 +43,16 @@ namespace FENNOMEX.Tests
             Assert.Equal(new Vector2(1f, -2f), p.Pos);
             Assert.Equal(0.5f, p.CurrentAlpha, 3);
         }
+
+        [Fact]
+        public void ParticleFadesFromItsMidAlphaToItsEndAlphaOverTheSecondHalfOfItsLife()
+        {
+            ParticleManager2D pool = new ParticleManager2D(1);
+            Particle2D p = Add(pool);
+
+            pool.Update(1.5f);
+
+            Assert.Equal(0.5f, p.CurrentAlpha, 3);
+        }
     }
 }
