@@ -895,10 +895,6 @@ public sealed class MainGame : Game
 
 	// Other names the scenes use for the members above.
 	public SpriteBatch GetSpriteBatch() => this.GetBatch();
-	public SpriteBatch dlh() => this.GetBatch();
-	public int dlr() => this.GetTargetWidth();
-	public int dlv() => this.GetTargetHeight();
-	public RenderTarget2D dlq() => this.GetSceneTarget();
 	public RenderTarget2D GetScreenTexture() => this.GetSceneTarget();
 	public Renderer GetBloomSettings() => this.GetRenderer();
 	public void ResetViewport(bool value) => this.SetPostProcessing(value);
@@ -909,20 +905,13 @@ public sealed class MainGame : Game
 	public int GetScreenWidth() => this.GetTargetWidth();
 	public int GetWindowWidth() => this.GetTargetWidth();
 	public int GetScreenHeight() => this.GetTargetHeight();
-	public void bwl(string text, Texture2D icon1, Texture2D icon2, Texture2D icon3, int x, int y, Color c) => this.DrawLabel(text, icon1, icon2, icon3, x, y, c);
 	public ContentLoader mContent => this.Content;
-	public Texture2D bva => this.WhiteTexture;
 	public Texture2D PixelTexture => this.WhiteTexture;
 	/// <summary>
 	/// The HUD margins: the left and top title-safe padding.
 	/// </summary>
-	public int bvq => this.SafeLeft;
-	public int bvs => this.SafeTop;
 	public int HudOffsetX => this.SafeLeft;
 	public int HudOffsetY => this.SafeTop;
-	public SpriteFont buq => this.TitleFont;
-	public SpriteFont bur => this.BodyFont;
-	public SpriteFont bus => this.MenuFont;
 	public SpriteFont HUDFont => this.HudFont;
 	public SpriteFont mTextFont => this.HudFont;
 	public SpriteFont monoFontSmall => this.HudFont;

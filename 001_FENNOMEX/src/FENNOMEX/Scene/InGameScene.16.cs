@@ -13,8 +13,8 @@ namespace FENNOMEX.Scene
     {
         public override void Draw(GameTime gameTime)
         {
-            // Header sits 300 px in from the right edge of the game.dlq() texture.
-            headerPosition.X = ((Texture2D) game.dlq()).Width - 300;
+            // Header sits 300 px in from the right edge of the game.GetSceneTarget() texture.
+            headerPosition.X = ((Texture2D) game.GetSceneTarget()).Width - 300;
             // Only the Milliseconds part of ElapsedGameTime is used, so whole seconds are dropped:
             // a 1.25 s frame gives dt = 0.25.
             float dt = gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
@@ -202,7 +202,7 @@ namespace FENNOMEX.Scene
                     // Reset every build frame, so isDayEnded stays true only while some marked
                     // player still stands on a tile with Id 3000.
                     isDayEnded = false;
-                    game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+                    game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
                     for (int pi = 0; pi < playerTeam.Players.Count; ++pi)
                     {
@@ -266,17 +266,17 @@ namespace FENNOMEX.Scene
                                 {
                                     if (cost > 0)
                                     {
-                                        game.dlh().DrawString(game.bus, cost + "", drawPosition, Color.LightGreen);
+                                        game.GetBatch().DrawString(game.MenuFont, cost + "", drawPosition, Color.LightGreen);
                                     }
                                 }
                                 else
                                 {
-                                    game.dlh().DrawString(game.bus, cost + "", drawPosition, Color.Red);
+                                    game.GetBatch().DrawString(game.MenuFont, cost + "", drawPosition, Color.Red);
                                 }
                             }
                         }
                     }
-                    game.dlh().End();
+                    game.GetBatch().End();
                 }
             }
             // Once the intro timer has gone below zero while the intro is still flagged and the
@@ -302,7 +302,7 @@ namespace FENNOMEX.Scene
             {
                 DrawCharacterCard(dt);
                 characterTimer -= dt;
-                game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+                game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
                 // Update runs inside each card block. When characterTimer and areaTimer are both
                 // positive, particles advance twice in one frame.
                 ParticleManager.Update(dt);
@@ -312,14 +312,14 @@ namespace FENNOMEX.Scene
 
                     if (particle != null && particle.IsAlive)
                     {
-                        game.dlh().Draw(particle.GetCurrentTexture(),
+                        game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
                                         null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
                 }
-                game.dlh().End();
+                game.GetBatch().End();
 
                 // Particles are cleared only on the frame the timer crosses to zero or below, not
                 // while the card is still showing.
@@ -335,7 +335,7 @@ namespace FENNOMEX.Scene
             {
                 DrawAreaCard(dt);
                 areaTimer -= dt;
-                game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+                game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
                 ParticleManager.Update(dt);
                 for (int i = 0; i < ParticleManager.MaxParticles; i++)
                 {
@@ -343,14 +343,14 @@ namespace FENNOMEX.Scene
 
                     if (particle != null && particle.IsAlive)
                     {
-                        game.dlh().Draw(particle.GetCurrentTexture(),
+                        game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
                                         null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
                 }
-                game.dlh().End();
+                game.GetBatch().End();
 
                 if (areaTimer <= 0.0f)
                 {
@@ -366,50 +366,50 @@ namespace FENNOMEX.Scene
             if (isPaused)
             {
                 DrawResults(dt);
-                game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+                game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
                 for (int i = 0; i < ParticleManager.MaxParticles; i++)
                 {
                     Particle2D particle = ParticleManager.Particles[i];
 
                     if (particle != null && particle.IsAlive)
                     {
-                        game.dlh().Draw(particle.GetCurrentTexture(),
+                        game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
                                         null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
                 }
-                game.dlh().End();
+                game.GetBatch().End();
                 return;
             }
             if (arePlayersSuspended)
             {
                 DrawDaySummary(dt);
-                game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+                game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
                 for (int i = 0; i < ParticleManager.MaxParticles; i++)
                 {
                     Particle2D particle = ParticleManager.Particles[i];
 
                     if (particle != null && particle.IsAlive)
                     {
-                        game.dlh().Draw(particle.GetCurrentTexture(),
+                        game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
                                         null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
                 }
-                game.dlh().End();
+                game.GetBatch().End();
                 return;
             }
             //////////////////////////////////////////////////////////////////////////
-            game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+            game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             if (gameStatus == InGameStatus.FightStatus && !isPaused && !arePlayersSuspended && !mIsPaused)
             {
-                var barXPos = game.bvq + 40;
-                var barYPos = game.dlv() - (game.bvs + 60);
-                game.bwl(LocalizedText.byx(184331979),
+                var barXPos = game.SafeLeft + 40;
+                var barYPos = game.GetTargetHeight() - (game.SafeTop + 60);
+                game.DrawLabel(LocalizedText.byx(184331979),
                                                   WaveTexture, GameAssets.TileOverlays[9], (Texture2D) null, barXPos,
                                                   barYPos, Palette.arh);
             }
@@ -439,7 +439,7 @@ namespace FENNOMEX.Scene
 
                 if (particle != null && particle.IsAlive)
                 {
-                    game.dlh().Draw(particle.GetCurrentTexture(),
+                    game.GetBatch().Draw(particle.GetCurrentTexture(),
                                     particle.Pos,
                                     null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
                                     Vector2.Zero, particle.Scale,
@@ -458,16 +458,16 @@ namespace FENNOMEX.Scene
                     // up and fades out. At 4 it sits at (300, height - 170) with alpha 1. At 0 it
                     // sits at (580, height - 450) with alpha 0.
                     drawPosition.X = 300 + (4.0f - messageTimer) * 70;
-                    drawPosition.Y = game.dlv() - (170 + (4.0f - messageTimer) * 70);
+                    drawPosition.Y = game.GetTargetHeight() - (170 + (4.0f - messageTimer) * 70);
                     float cc = messageTimer / 4.0f;
                     if (isWarningPhase)
                     {
-                        game.dlh().DrawString(game.bur, prepareWarning, drawPosition,
+                        game.GetBatch().DrawString(game.BodyFont, prepareWarning, drawPosition,
                                                                       new Color(255, 77, 22, (int) (255 * cc)));
                     }
                     else
                     {
-                        game.dlh().DrawString(game.bur, prepareMessage, drawPosition,
+                        game.GetBatch().DrawString(game.BodyFont, prepareMessage, drawPosition,
                                                                       new Color(66, 255, 66, (int) (255 * cc)));
                     }
                 }
@@ -475,9 +475,9 @@ namespace FENNOMEX.Scene
                 // Countdown shows whole seconds left of five, truncated. With fadeTimer 1.3 the
                 // text shows 3.
                 msg = LocalizedText.byx(184331996) + (int) (5.0f - fadeTimer) + LocalizedText.byx(184331938);
-                textSize = game.buq.MeasureString(msg);
-                drawPosition.X = (((Texture2D) game.dlq()).Width - textSize.X) / 2;
-                drawPosition.Y = (((Texture2D) game.dlq()).Height - textSize.Y) / 2;
+                textSize = game.TitleFont.MeasureString(msg);
+                drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
+                drawPosition.Y = (((Texture2D) game.GetSceneTarget()).Height - textSize.Y) / 2;
                 float falpha = fogRenderer.GetProgress();
                 // In the last two seconds the fog-driven alpha is scaled down linearly. With 1
                 // second left it is halved.
@@ -486,7 +486,7 @@ namespace FENNOMEX.Scene
                 {
                     falpha = falpha * (nn / 2.0f);
                 }
-                game.dlh().DrawString(game.buq, msg, drawPosition,
+                game.GetBatch().DrawString(game.TitleFont, msg, drawPosition,
                                                               new Color(255, 255, 255, (int) (255 * falpha)));
 
 
@@ -495,7 +495,7 @@ namespace FENNOMEX.Scene
                 drawPosition.Y -= 70;
                 msg = LocalizedText.byx(184331953) + level.CurrentDay;
 
-                game.dlh().DrawString(game.buq, msg, drawPosition,
+                game.GetBatch().DrawString(game.TitleFont, msg, drawPosition,
                                                               new Color(255, 255, 255, (int) (255 * falpha)));
                 //////////////////////////////////////////////////////////////////////////
                 DrawDayHeader(dt);
@@ -510,13 +510,13 @@ namespace FENNOMEX.Scene
                         // From fightIntroTimer 10 down to 5 the label fades in, reaching 0.5 at
                         // 7.5. Below 5 it fades back out toward 0.
                         var falpha = 1.0f - (fightIntroTimer - 5.0f) / 5.0f;
-                        game.dlh().DrawString(game.buq, TopLeftLabel, fightTextPosition,
+                        game.GetBatch().DrawString(game.TitleFont, TopLeftLabel, fightTextPosition,
                                                                       new Color(255, 255, 255, (int) (255 * falpha)));
                     }
                     else
                     {
                         var falpha = fightIntroTimer / 5.0f;
-                        game.dlh().DrawString(game.buq, TopLeftLabel, fightTextPosition,
+                        game.GetBatch().DrawString(game.TitleFont, TopLeftLabel, fightTextPosition,
                                                                       new Color(255, 255, 255, (int) (255 * falpha)));
                     }
                 }
@@ -534,11 +534,11 @@ namespace FENNOMEX.Scene
 
                     msg = LocalizedText.byx(184331918);
 
-                    textSize = game.buq.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.dlq()).Width - textSize.X) / 2;
+                    textSize = game.TitleFont.MeasureString(msg);
+                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
                     drawPosition.Y = 300;
 
-                    game.dlh().DrawString(game.buq, msg, drawPosition,
+                    game.GetBatch().DrawString(game.TitleFont, msg, drawPosition,
                                                  new Color(255, 255, 255, (int)(255 * falpha)));
 
                     mIsShowGameLevel40EndTimer -= dt;
@@ -555,18 +555,18 @@ namespace FENNOMEX.Scene
 
                     msg = LocalizedText.byx(184328549);
 
-                    textSize = game.bur.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.dlq()).Width - textSize.X) / 2;
+                    textSize = game.BodyFont.MeasureString(msg);
+                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
                     drawPosition.Y = 300;
 
-                    game.dlh().DrawString(game.bur, msg, drawPosition,
+                    game.GetBatch().DrawString(game.BodyFont, msg, drawPosition,
                                                  new Color(255, 255, 255, (int)(255 * falpha)));
 
                     // The frame is drawn 85 px left of and 30 px above the message's top-left
                     // corner.
                     drawPosition.X -= 85;
                     drawPosition.Y -= 30;
-                    game.dlh().Draw(GameAssets.HudFrame, drawPosition, new Color(255, 255, 255, (int)(255 * falpha)));
+                    game.GetBatch().Draw(GameAssets.HudFrame, drawPosition, new Color(255, 255, 255, (int)(255 * falpha)));
 
                     mIsShowGameLevel40EndTimer_2 -= dt;
                 }
@@ -582,17 +582,17 @@ namespace FENNOMEX.Scene
 
                     msg = LocalizedText.byx(184328483);
 
-                    textSize = game.bur.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.dlq()).Width - textSize.X)/2;
+                    textSize = game.BodyFont.MeasureString(msg);
+                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X)/2;
                     drawPosition.Y = 300;
 
-                    game.dlh().DrawString(game.bur, msg, drawPosition,
+                    game.GetBatch().DrawString(game.BodyFont, msg, drawPosition,
                                                  new Color(255, 255, 255, (int)(255 * falpha)));
 
                     drawPosition.X -= 85;
                     drawPosition.Y -= 30;
 
-                    game.dlh().Draw(GameAssets.HudFrame, drawPosition, new Color(255, 255, 255, (int)(255 * falpha)));
+                    game.GetBatch().Draw(GameAssets.HudFrame, drawPosition, new Color(255, 255, 255, (int)(255 * falpha)));
 
                     mIsShowGameLevel40EndTimer_3 -= dt;
                 }
@@ -613,11 +613,11 @@ namespace FENNOMEX.Scene
                     }
 
                     msg = LocalizedText.byx(184328681);
-                    textSize = game.buq.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.dlq()).Width - textSize.X) / 2;
+                    textSize = game.TitleFont.MeasureString(msg);
+                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
                     drawPosition.Y = HeaderLine;
 
-                    game.dlh().DrawString(game.buq, msg, drawPosition,
+                    game.GetBatch().DrawString(game.TitleFont, msg, drawPosition,
                                                  new Color(255, 255, 255, (int)(255 * falpha)));
                 }
 
@@ -630,10 +630,10 @@ namespace FENNOMEX.Scene
                     }
                     else if (fadeTimer > 8.0f)
                     {
-                        // After fadeTimer 8 the header slides from HudOffset.X toward game.dlr()
+                        // After fadeTimer 8 the header slides from HudOffset.X toward game.GetTargetWidth()
                         // over two seconds. At fadeTimer 9 it is halfway.
                         headerPosition2.X = MathHelper.Lerp(HudOffset.X,
-                                                             game.dlr(),
+                                                             game.GetTargetWidth(),
                                                              (fadeTimer - 8.0f)/2);
                     }
                     else
@@ -669,13 +669,13 @@ namespace FENNOMEX.Scene
             {
                 DrawFooter();
             }
-            game.dlh().End();
+            game.GetBatch().End();
 
             //////////////////////////////////////////////////////////////////////////
 
             int sum = Splashes.Length;
             var ori = new Vector2(0.0f, 0.0f);
-            game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+            game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             var color = Color.White;
             for (var i = 0; i < sum; ++i)
             {
@@ -685,20 +685,20 @@ namespace FENNOMEX.Scene
                     // it is 90.
                     color.A = (byte) (180*(1.0f - Splashes[i].SplashTime/1.0f));
 
-                    game.dlh().Draw(Splashes[i].SplashTexture,
+                    game.GetBatch().Draw(Splashes[i].SplashTexture,
                                     Splashes[i].SplashPosition, null, color, Splashes[i].SplashRotation, ori,
                                     SniperGunTime * Splashes[i].SplashScale, SpriteEffects.None, 0);
                 }
             }
-            game.dlh().End();
+            game.GetBatch().End();
         }
 
         private void DrawDayHeader(float dt)
         {
-            // Anchored from the bottom right: 360 + game.bvq in from the right and 74 + game.bvs
+            // Anchored from the bottom right: 360 + game.SafeLeft in from the right and 74 + game.SafeTop
             // up from the bottom.
-            headerPosition2.X = game.dlr() - (360 + game.bvq);
-            headerPosition2.Y = game.dlv() - (74 + game.bvs);
+            headerPosition2.X = game.GetTargetWidth() - (360 + game.SafeLeft);
+            headerPosition2.Y = game.GetTargetHeight() - (74 + game.SafeTop);
             drawPosition = headerPosition2;
             drawPosition.X -= 0;
             drawPosition.Y -= 0;
@@ -720,41 +720,41 @@ namespace FENNOMEX.Scene
 
             drawPosition.X -= 86;
             drawPosition.Y -= 10;
-            game.dlh().Draw(DropTexture, drawPosition,
+            game.GetBatch().Draw(DropTexture, drawPosition,
                                aa);
             drawPosition.X = headerPosition2.X + 80;
             drawPosition.Y = headerPosition2.Y - 5;
-            game.dlh().DrawString(game.bur, LocalizedText.byx(184331822) + level.CurrentDay, drawPosition, aa);
+            game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184331822) + level.CurrentDay, drawPosition, aa);
             drawPosition.X = headerPosition2.X + 65;
             drawPosition.Y = headerPosition2.Y + 15;
             // Shows whole seconds of countdownTotal left, truncated toward zero.
-            game.dlh().DrawString(game.bur, LocalizedText.byx(184328695) + (int)(countdownTotal - fadeTimer), drawPosition, aaRed);
+            game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184328695) + (int)(countdownTotal - fadeTimer), drawPosition, aaRed);
 
             gearAngle += dt*gearSpeed;
             drawPosition.X = headerPosition2.X + PortraitTexture.Width + 15;
             drawPosition.Y = headerPosition2.Y + 20;
 
-            game.dlh().Draw(MarkerShadowTexture, drawPosition, null, aa,
+            game.GetBatch().Draw(MarkerShadowTexture, drawPosition, null, aa,
                                          gearAngle,
                                          TileRenderSize, 1.1f, SpriteEffects.None, 0);
             drawPosition.X = headerPosition2.X + PortraitTexture.Width - 17;
             drawPosition.Y = headerPosition2.Y - 10;
-            game.dlh().Draw(MarkerTexture, drawPosition, aa);
+            game.GetBatch().Draw(MarkerTexture, drawPosition, aa);
             drawPosition.X = headerPosition2.X - 25;
             drawPosition.Y = headerPosition2.Y + 20;
-            game.dlh().Draw(SlotTexture, drawPosition, null, aa,
+            game.GetBatch().Draw(SlotTexture, drawPosition, null, aa,
                                          gearAngle,
                                          TileRenderSize, 1.0f, SpriteEffects.None, 0);
 
             drawPosition.X = headerPosition2.X - 42;
             drawPosition.Y = headerPosition2.Y + 3;
-            game.dlh().Draw(SlotHighlightTexture, drawPosition, aa);
+            game.GetBatch().Draw(SlotHighlightTexture, drawPosition, aa);
         }
 
         private void DrawCountdownHeader(float dt)
         {
-            headerPosition2.X = game.dlr() - (360 + game.bvq);
-            headerPosition2.Y = game.dlv() - (74 + game.bvs);
+            headerPosition2.X = game.GetTargetWidth() - (360 + game.SafeLeft);
+            headerPosition2.Y = game.GetTargetHeight() - (74 + game.SafeTop);
             drawPosition = headerPosition2;
             drawPosition.X -= 86;
             drawPosition.Y -= 10;
@@ -768,9 +768,9 @@ namespace FENNOMEX.Scene
             var aaRed = Palette.ath(Color.Pink, alpha);
 
 
-            game.dlh().Draw(DropTexture, drawPosition,
+            game.GetBatch().Draw(DropTexture, drawPosition,
                                aa);
-            game.dlh().Draw(PortraitTexture, headerPosition2,
+            game.GetBatch().Draw(PortraitTexture, headerPosition2,
                                aa);
             // The moving marker and the seconds left show only while the countdown is not ending
             // and fadeTimer is under nightDuration + 4. Otherwise the fixed text is shown.
@@ -780,41 +780,41 @@ namespace FENNOMEX.Scene
                 // and 30 of 60 seconds gone it sits 100 px right.
                 drawPosition.X = headerPosition2.X + PortraitTexture.Width * (fadeTimer / nightDuration);
                 drawPosition.Y = headerPosition2.Y;
-                game.dlh().Draw(PortraitFrameTexture, drawPosition,
+                game.GetBatch().Draw(PortraitFrameTexture, drawPosition,
                                aa);
                 drawPosition.X = headerPosition2.X + 80;
                 drawPosition.Y = headerPosition2.Y + 25;
-                game.dlh().DrawString(game.bur, LocalizedText.byx(184328695) + (int)(nightDuration - fadeTimer), drawPosition, aaRed);
+                game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184328695) + (int)(nightDuration - fadeTimer), drawPosition, aaRed);
             }
             else
             {
                 drawPosition.X = headerPosition2.X + 80;
                 drawPosition.Y = headerPosition2.Y + 25;
-                game.dlh().DrawString(game.bur, LocalizedText.byx(184328643), drawPosition, aaRed);
+                game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184328643), drawPosition, aaRed);
             }
 
             gearAngle += dt*gearSpeed;
             drawPosition.X = headerPosition2.X - 32;
             drawPosition.Y = headerPosition2.Y + 26;
 
-            game.dlh().Draw(MarkerShadowTexture, drawPosition, null, aa,
+            game.GetBatch().Draw(MarkerShadowTexture, drawPosition, null, aa,
                                          gearAngle,
                                          TileRenderSize, 1.1f, SpriteEffects.None, 0);
             drawPosition.X = headerPosition2.X - 64;
             drawPosition.Y = headerPosition2.Y - 5;
-            game.dlh().Draw(MarkerTexture, drawPosition, aa);
+            game.GetBatch().Draw(MarkerTexture, drawPosition, aa);
             drawPosition.X = headerPosition2.X + PortraitTexture.Width + 32;
             drawPosition.Y = headerPosition2.Y + 24;
-            game.dlh().Draw(SlotTexture, drawPosition, null, aa,
+            game.GetBatch().Draw(SlotTexture, drawPosition, null, aa,
                                          gearAngle,
                                          TileRenderSize, 1.0f, SpriteEffects.None, 0);
 
             drawPosition.X = headerPosition2.X + PortraitTexture.Width + 16;
             drawPosition.Y = headerPosition2.Y + 11;
-            game.dlh().Draw(SlotHighlightTexture, drawPosition, aa);
+            game.GetBatch().Draw(SlotHighlightTexture, drawPosition, aa);
             drawPosition.X = headerPosition2.X + (220 - labelSize.X) / 2;
             drawPosition.Y = headerPosition2.Y - 45;
-            game.dlh().DrawString(game.buq, labelText, drawPosition, aa);
+            game.GetBatch().DrawString(game.TitleFont, labelText, drawPosition, aa);
         }
         public void ShowPlayerDisplayText(int playerIndex, string txt, float xOffset)
         {

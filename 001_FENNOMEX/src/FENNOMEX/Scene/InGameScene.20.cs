@@ -23,7 +23,7 @@ namespace FENNOMEX.Scene
         {
             // Immediate sorting draws sprites in call order, so later draws in this batch always
             // land on top of earlier ones.
-            game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+            game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
             // sceneTimer only ever grows here, so it measures total time spent on this screen.
             sceneTimer += pElapsedTime;
@@ -34,7 +34,7 @@ namespace FENNOMEX.Scene
 
             // A full-screen fill with Palette.arm, drawn first so the tiles and frame that follow
             // sit on top of it.
-            game.dlh().Draw(game.bva, new Rectangle(0, 0, game.dlr(), game.dlv()), Palette.arm);
+            game.GetBatch().Draw(game.WhiteTexture, new Rectangle(0, 0, game.GetTargetWidth(), game.GetTargetHeight()), Palette.arm);
 
             FaceRect.Y = 0;
             FaceRect.Width = 64;
@@ -46,7 +46,7 @@ namespace FENNOMEX.Scene
                 // Each tile value selects a 64-pixel-wide column of the PickupBomb sheet. For
                 // example, a value of 3 gives source X = 192.
                 FaceRect.X = tileIndices[tileIndex] * 64;
-                game.dlh().Draw(GameAssets.PickupBomb, tilePositions[tileIndex], FaceRect, Palette.arg, tileScales[tileIndex], Vector2.Zero, tileRotations[tileIndex], SpriteEffects.None, 0f);
+                game.GetBatch().Draw(GameAssets.PickupBomb, tilePositions[tileIndex], FaceRect, Palette.arg, tileScales[tileIndex], Vector2.Zero, tileRotations[tileIndex], SpriteEffects.None, 0f);
             }
 
             // The frame starts at -33,-33 and is drawn at four times its texture size, so its
@@ -55,14 +55,14 @@ namespace FENNOMEX.Scene
             FaceRect.Y = -33;
             FaceRect.Width = GameAssets.HudFrame.Width * 4;
             FaceRect.Height = GameAssets.HudFrame.Height * 4;
-            game.dlh().Draw(GameAssets.HudFrame, FaceRect, Palette.arg);
+            game.GetBatch().Draw(GameAssets.HudFrame, FaceRect, Palette.arg);
 
             // The first batch is closed before backgroundLayer.jn gets the sprite batch. The
             // background layer therefore runs between the two batches, after the tiles and the
             // frame.
-            game.dlh().End();
+            game.GetBatch().End();
 
-            backgroundLayer.jn(pElapsedTime, game.dlh());
+            backgroundLayer.jn(pElapsedTime, game.GetBatch());
 
             drawPosition = BasePosition;
             drawPosition.X += 130;
@@ -81,7 +81,7 @@ namespace FENNOMEX.Scene
 
             // Draw score summary box
 
-            game.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+            game.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
                 // The badge fills the centre panel from X 230 to 1020. The two 68-wide meter
                 // strips on either side close it off at X 162 and X 1088.
@@ -89,27 +89,27 @@ namespace FENNOMEX.Scene
                 DestRect.Y = 139;
                 DestRect.Width = 790;
                 DestRect.Height = 451;
-                game.dlh().Draw(GameAssets.HudBadge, DestRect, lFinalOverlayColor);
+                game.GetBatch().Draw(GameAssets.HudBadge, DestRect, lFinalOverlayColor);
 
                 DestRect.X = 162;
                 DestRect.Y = 139;
                 DestRect.Width = 68;
                 DestRect.Height = 451;
-                game.dlh().Draw(GameAssets.HudMeter, DestRect, lFinalOverlayColor);
+                game.GetBatch().Draw(GameAssets.HudMeter, DestRect, lFinalOverlayColor);
 
                 DestRect.X = 1020;
                 DestRect.Y = 139;
                 DestRect.Width = 68;
                 DestRect.Height = 451;
                 // The right strip reuses the left texture, mirrored horizontally.
-                game.dlh().Draw(GameAssets.HudMeter, DestRect, null, lFinalOverlayColor, 0f, Vector2.Zero, SpriteEffects.FlipHorizontally, 0f);
+                game.GetBatch().Draw(GameAssets.HudMeter, DestRect, null, lFinalOverlayColor, 0f, Vector2.Zero, SpriteEffects.FlipHorizontally, 0f);
 
                 shadow = Palette.ath(Color.Black, lScaleSq, 0f, .50f);
                 Color lScoreBoxTopColor = Palette.ath(new Color(44, 44, 44), lScaleSq, 0, 0.8f);
 
                 shadow = Palette.ath(Color.Black, lScaleSq, 0f, .50f);
                 drawPosition.Y += 30;
-                game.dlh().DrawString(game.bur, TopRightLabel, drawPosition, Color.White);
+                game.GetBatch().DrawString(game.BodyFont, TopRightLabel, drawPosition, Color.White);
 
                 int lScoreStarIndex = 0;
                 // Draw star ranking
@@ -122,10 +122,10 @@ namespace FENNOMEX.Scene
                 for (lScoreStarIndex = 0; lScoreStarIndex < 5; lScoreStarIndex++)
                 {
                     BarRect.X = (int)drawPosition.X - 200 + lScoreStarIndex * 35;
-                    game.dlh().Draw(rankTextures[lScoreStarIndex], BarRect, Color.DarkGray);
+                    game.GetBatch().Draw(rankTextures[lScoreStarIndex], BarRect, Color.DarkGray);
 
                     BarRect.X = (int)drawPosition.X + 650 - lScoreStarIndex * 35;
-                    game.dlh().Draw(rankTextures[(5 - 1) - lScoreStarIndex], BarRect, Color.DarkGray);
+                    game.GetBatch().Draw(rankTextures[(5 - 1) - lScoreStarIndex], BarRect, Color.DarkGray);
                 }
 
                 // lX is the shared left edge for the player slots and the stat bars below.
@@ -147,12 +147,12 @@ namespace FENNOMEX.Scene
                 drawPosition.X = BottomLeftPosition.X;
                 drawPosition.Y += 47;
 
-                game.dlh().DrawString(game.buq, BottomLeftLabel, drawPosition, lContinueOverlayColor);
+                game.GetBatch().DrawString(game.TitleFont, BottomLeftLabel, drawPosition, lContinueOverlayColor);
 
                 drawPosition.X = lX + 10;
                 drawPosition.Y = BasePosition.Y + 110;
 
-                game.dlh().DrawString(game.bur, LocalizedText.byx(184328847), drawPosition, lContinueOverlayColor);
+                game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184328847), drawPosition, lContinueOverlayColor);
 
                 // The first pass draws all four slot backgrounds: a dark 160x85 shadow with a
                 // 150x75 tinted box inside it. The second pass can then draw portraits over every
@@ -173,8 +173,8 @@ namespace FENNOMEX.Scene
                     // least four entries.
                     Color lStarScoreOverlayColor = Palette.ath(Palette.arc[playerIndex], lScaleSq, 0, .50f);
 
-                    game.dlh().Draw(game.bva, FaceRect, lScoreTextShadowColor);
-                    game.dlh().Draw(game.bva, BarRect, lStarScoreOverlayColor);
+                    game.GetBatch().Draw(game.WhiteTexture, FaceRect, lScoreTextShadowColor);
+                    game.GetBatch().Draw(game.WhiteTexture, BarRect, lStarScoreOverlayColor);
                 }
                 for (int playerIndex = 0; playerIndex < 4; playerIndex++)
                 {
@@ -191,17 +191,17 @@ namespace FENNOMEX.Scene
 
                             // The three die sprites are layered with small offsets and different
                             // rotations (0.2, 0.4, 0.1), all at scale 1.3.
-                            game.dlh().Draw(playerTeam.Players[playerIndex].CharacterType.SpriteDie1, MessageTextSize, null, lContinueOverlayColor, 0.2f, Vector2.Zero, 1.3f, SpriteEffects.None, 0);
+                            game.GetBatch().Draw(playerTeam.Players[playerIndex].CharacterType.SpriteDie1, MessageTextSize, null, lContinueOverlayColor, 0.2f, Vector2.Zero, 1.3f, SpriteEffects.None, 0);
 
                             MessageTextSize.X += 50;
                             MessageTextSize.Y += 5;
 
-                            game.dlh().Draw(playerTeam.Players[playerIndex].CharacterType.SpriteDie2, MessageTextSize, null, lContinueOverlayColor, 0.4f, Vector2.Zero, 1.3f, SpriteEffects.None, 0);
+                            game.GetBatch().Draw(playerTeam.Players[playerIndex].CharacterType.SpriteDie2, MessageTextSize, null, lContinueOverlayColor, 0.4f, Vector2.Zero, 1.3f, SpriteEffects.None, 0);
 
                             MessageTextSize.X -= 15;
                             MessageTextSize.Y -= 15;
 
-                            game.dlh().Draw(playerTeam.Players[playerIndex].CharacterType.SpriteDie3, MessageTextSize, null, lContinueOverlayColor, 0.1f, Vector2.Zero, 1.3f, SpriteEffects.None, 0);
+                            game.GetBatch().Draw(playerTeam.Players[playerIndex].CharacterType.SpriteDie3, MessageTextSize, null, lContinueOverlayColor, 0.1f, Vector2.Zero, 1.3f, SpriteEffects.None, 0);
                         }
                     }
                     else
@@ -216,7 +216,7 @@ namespace FENNOMEX.Scene
                         if (lOverlayColor.A > 175)
                             lOverlayColor.A = 175;
 
-                        game.dlh().DrawString(game.bur, LocalizedText.byx(184328867), MessageTextSize, lOverlayColor);
+                        game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184328867), MessageTextSize, lOverlayColor);
                     }
                 }
 
@@ -234,13 +234,13 @@ namespace FENNOMEX.Scene
                 BarRect.Y = (int)BasePosition.Y + 180;
                 BarRect.Width = 625;
                 BarRect.Height = 30;
-                game.dlh().Draw(game.bva, BarRect, lContinueOverlayColor);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, lContinueOverlayColor);
 
                 BarRect.X = lX + 645;
                 BarRect.Y = (int)BasePosition.Y + 180;
                 BarRect.Width = 210;
                 BarRect.Height = 30;
-                game.dlh().Draw(game.bva, BarRect, lScoreTextShadowColor);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, lScoreTextShadowColor);
 
                 drawPosition.X = BasePosition.X - 10;
                 drawPosition.Y = BasePosition.Y + 140;
@@ -298,11 +298,11 @@ namespace FENNOMEX.Scene
                 TooltipPosition.Y += 35;
                 FaceRect.Y += 35;
 
-                game.dlh().Draw(HudTexture, FaceRect, lOverlayColor2);
+                game.GetBatch().Draw(HudTexture, FaceRect, lOverlayColor2);
       
-                game.dlh().DrawString(game.bur, LocalizedText.byx(184328859), drawPosition, lOverlayColor2);
+                game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184328859), drawPosition, lOverlayColor2);
                 // The value is truncated to int for display, so fractional progress never shows.
-                game.dlh().DrawString(game.bur, ((int)displayedDays).ToString(), TooltipPosition, lScoreBarOverlayColor);
+                game.GetBatch().DrawString(game.BodyFont, ((int)displayedDays).ToString(), TooltipPosition, lScoreBarOverlayColor);
 
                 // Draw "hit" zombies
                 shadow = Color.Gray;
@@ -313,13 +313,13 @@ namespace FENNOMEX.Scene
                 BarRect.Y = (int)BasePosition.Y + 213;
                 BarRect.Width = 625;
                 BarRect.Height = 30;
-                game.dlh().Draw(game.bva, BarRect, shadow);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, shadow);
 
                 BarRect.X = lX + 645;
                 BarRect.Y = (int)BasePosition.Y + 213;
                 BarRect.Width = 210;
                 BarRect.Height = 30;
-                game.dlh().Draw(game.bva, BarRect, lGrayShadowColor);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, lGrayShadowColor);
 
                 drawPosition.Y = BasePosition.Y + 205;
                 TooltipPosition.Y = BasePosition.Y + 205;
@@ -353,10 +353,10 @@ namespace FENNOMEX.Scene
 	            FaceRect.Y = (int)MessageTextSize.Y + 5;
 	
 	
-                game.dlh().Draw(CashIconTexture, FaceRect, lBarShadowColor);
+                game.GetBatch().Draw(CashIconTexture, FaceRect, lBarShadowColor);
 
-                game.dlh().DrawString(game.bur, LocalizedText.byx(184329568), drawPosition, lBarShadowColor);
-                game.dlh().DrawString(game.bur, ((int)displayedKills).ToString(), TooltipPosition, lScoreBarOverlayColor);
+                game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329568), drawPosition, lBarShadowColor);
+                game.GetBatch().DrawString(game.BodyFont, ((int)displayedKills).ToString(), TooltipPosition, lScoreBarOverlayColor);
 
                 lContinueOverlayColor = Palette.arm;
                 lContinueOverlayColor = Palette.ath(lContinueOverlayColor, lScaleSq, 0, 0.5f);
@@ -366,13 +366,13 @@ namespace FENNOMEX.Scene
                 BarRect.Y = (int)BasePosition.Y + 247;
                 BarRect.Width = 625;
                 BarRect.Height = 30;
-                game.dlh().Draw(game.bva, BarRect, lContinueOverlayColor);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, lContinueOverlayColor);
 
                 BarRect.X = lX + 645;
                 BarRect.Y = (int)BasePosition.Y + 247;
                 BarRect.Width = 210;
                 BarRect.Height = 30;
-                game.dlh().Draw(game.bva, BarRect, lScoreTextShadowColor);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, lScoreTextShadowColor);
 
                 drawPosition.Y = BasePosition.Y + 270;
                 TooltipPosition.Y = BasePosition.Y + 270;
@@ -405,10 +405,10 @@ namespace FENNOMEX.Scene
                 MessageTextSize.X -= 80;
                 FaceRect.Y = (int)MessageTextSize.Y ;
 
-                game.dlh().Draw(mCashBarT2D, FaceRect, lBarShadowColor);
+                game.GetBatch().Draw(mCashBarT2D, FaceRect, lBarShadowColor);
 
-                game.dlh().DrawString(game.bur, LocalizedText.byx(184329547), drawPosition, lBarShadowColor);
-                game.dlh().DrawString(game.bur, ((int)displayedCash).ToString(), TooltipPosition, lScoreBarOverlayColor);
+                game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329547), drawPosition, lBarShadowColor);
+                game.GetBatch().DrawString(game.BodyFont, ((int)displayedCash).ToString(), TooltipPosition, lScoreBarOverlayColor);
 
                 BarRect.X = lX + 20;
                 BarRect.Y = (int)BasePosition.Y + 283;
@@ -417,13 +417,13 @@ namespace FENNOMEX.Scene
 
                 lFinalOverlayColor = Palette.ath(Color.Gold, 1);
 
-                game.dlh().Draw(game.bva, BarRect, shadow);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, shadow);
 
                 BarRect.X = lX + 645;
                 BarRect.Y = (int)BasePosition.Y + 283;
                 BarRect.Width = 210;
                 BarRect.Height = 30;
-                game.dlh().Draw(game.bva, BarRect, lGrayShadowColor);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, lGrayShadowColor);
 
                 drawPosition.Y = BasePosition.Y + 335;
                 TooltipPosition.Y = BasePosition.Y + 335;
@@ -454,10 +454,10 @@ namespace FENNOMEX.Scene
                 MessageTextSize.X -= 80;
                 FaceRect.Y = (int)MessageTextSize.Y;
 
-                game.dlh().Draw(mBrainsBarT2D, FaceRect, lBarShadowColor);
+                game.GetBatch().Draw(mBrainsBarT2D, FaceRect, lBarShadowColor);
 
-                game.dlh().DrawString(game.bur, LocalizedText.byx(184329556), drawPosition, lBarShadowColor);
-                game.dlh().DrawString(game.bur, ((int)displayedBrains).ToString(), TooltipPosition, lScoreBarOverlayColor);
+                game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329556), drawPosition, lBarShadowColor);
+                game.GetBatch().DrawString(game.BodyFont, ((int)displayedBrains).ToString(), TooltipPosition, lScoreBarOverlayColor);
                 
                 lFinalOverlayColor = Color.Gold;
                 Color lFinalOverlayShaded = Color.Orange;
@@ -473,7 +473,7 @@ namespace FENNOMEX.Scene
                 BarRect.Y = (int)BasePosition.Y + 330;
                 BarRect.Width = 835;
                 BarRect.Height = 70;
-                game.dlh().Draw(game.bva, BarRect, lFinalOverlayColor);
+                game.GetBatch().Draw(game.WhiteTexture, BarRect, lFinalOverlayColor);
 
                 // The total score starts rolling last, 2 seconds after brains. CalculateTotalScore
                 // is called with the player count on every check, and the same argument is used
@@ -507,10 +507,10 @@ namespace FENNOMEX.Scene
                 BarRect.Y = (int)BasePosition.Y + 330;
                 BarRect.Width = 835;
                 BarRect.Height = 70;
-                game.dlh().DrawString(game.buq, LocalizedText.byx(184328810), drawPosition, lScoreBarOverlayColor);
+                game.GetBatch().DrawString(game.TitleFont, LocalizedText.byx(184328810), drawPosition, lScoreBarOverlayColor);
 
                 TooltipPosition.X -= 150;
-                game.dlh().DrawString(game.buq, ((int)displayedScore).ToString(), TooltipPosition, lScoreBarOverlayColor);
+                game.GetBatch().DrawString(game.TitleFont, ((int)displayedScore).ToString(), TooltipPosition, lScoreBarOverlayColor);
 
             #endregion ZombieMission
 
@@ -547,13 +547,13 @@ namespace FENNOMEX.Scene
             // the results.
             if (showButtons)
             {
-                game.bwl(LocalizedText.byx(184329532), FrameTexture2, GameAssets.TileOverlays[10], GameAssets.TileOverlays[5], 670, game.dlv() - (game.bvs + 55), Palette.aro);
-                game.bwl(LocalizedText.byx(184329474), WaveTexture, GameAssets.TileOverlays[9], GameAssets.TileOverlays[8], 270, game.dlv() - (game.bvs + 55), Palette.aro);
+                game.DrawLabel(LocalizedText.byx(184329532), FrameTexture2, GameAssets.TileOverlays[10], GameAssets.TileOverlays[5], 670, game.GetTargetHeight() - (game.SafeTop + 55), Palette.aro);
+                game.DrawLabel(LocalizedText.byx(184329474), WaveTexture, GameAssets.TileOverlays[9], GameAssets.TileOverlays[8], 270, game.GetTargetHeight() - (game.SafeTop + 55), Palette.aro);
             }
 
             // This closes the batch opened before the score box. It must be reached on every call
             // so the next Begin does not fail.
-            game.dlh().End();
+            game.GetBatch().End();
         }
 
         /// <summary>
@@ -576,11 +576,11 @@ namespace FENNOMEX.Scene
 
             if (pValue >= 1)
             {
-                game.dlh().Draw(BackdropTexture, BarRect, FaceRect, Color.LightGray);
+                game.GetBatch().Draw(BackdropTexture, BarRect, FaceRect, Color.LightGray);
             }
             else
             {
-                game.dlh().Draw(BackdropTexture, BarRect, FaceRect, Color.Gray);
+                game.GetBatch().Draw(BackdropTexture, BarRect, FaceRect, Color.Gray);
             }
 
             FaceRect.X = 0;
@@ -599,7 +599,7 @@ namespace FENNOMEX.Scene
             {
                 // The colour swings between light gray and yellow as the cosine of animationTimer
                 // changes.
-                game.dlh().Draw(GroundTexture, BarRect, FaceRect, Palette.ath(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
+                game.GetBatch().Draw(GroundTexture, BarRect, FaceRect, Palette.ath(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
 
                 // A 25x25 logo sits 15 pixels above the top of the fill, so it rises with the
                 // value.
@@ -607,18 +607,18 @@ namespace FENNOMEX.Scene
                 BarRect.Width = 25;
                 BarRect.Height = 25;
 
-                game.dlh().Draw(pLogoT2D, BarRect, null, Palette.ath(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
+                game.GetBatch().Draw(pLogoT2D, BarRect, null, Palette.ath(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
 
             }
             else
             {
-                game.dlh().Draw(GroundTexture, BarRect, FaceRect, Color.Gray);
+                game.GetBatch().Draw(GroundTexture, BarRect, FaceRect, Color.Gray);
 
                 BarRect.Y -= 15;
                 BarRect.Width = 25;
                 BarRect.Height = 25;
 
-                game.dlh().Draw(pLogoT2D, BarRect, null, Color.Gray);
+                game.GetBatch().Draw(pLogoT2D, BarRect, null, Color.Gray);
             }
         }
 
@@ -661,19 +661,19 @@ namespace FENNOMEX.Scene
             DestRect.Y = 139;
             DestRect.Width = 790;
             DestRect.Height = 451;
-            game.dlh().Draw(GameAssets.HudBadge, DestRect, lOverlayColor);
+            game.GetBatch().Draw(GameAssets.HudBadge, DestRect, lOverlayColor);
 
             DestRect.X = 162;
             DestRect.Y = 139;
             DestRect.Width = 68;
             DestRect.Height = 451;
-            game.dlh().Draw(GameAssets.HudMeter, DestRect, lOverlayColor);
+            game.GetBatch().Draw(GameAssets.HudMeter, DestRect, lOverlayColor);
 
             DestRect.X = 1020;
             DestRect.Y = 139;
             DestRect.Width = 68;
             DestRect.Height = 451;
-            game.dlh().Draw(GameAssets.HudMeter, DestRect, null, lOverlayColor, 0f, Vector2.Zero, SpriteEffects.FlipHorizontally, 0f);
+            game.GetBatch().Draw(GameAssets.HudMeter, DestRect, null, lOverlayColor, 0f, Vector2.Zero, SpriteEffects.FlipHorizontally, 0f);
 
             // Gun icons are laid out 82 pixels apart starting at X 330. A long list runs off to
             // the right, because nothing here limits the count.
@@ -684,7 +684,7 @@ namespace FENNOMEX.Scene
                 FaceRect.Height = 30;
                 FaceRect.Y = 350;
 
-                game.dlh().Draw(GameAssets.GunTypes[i].IconSprite, FaceRect, new Color(255, 255, 255, 155));
+                game.GetBatch().Draw(GameAssets.GunTypes[i].IconSprite, FaceRect, new Color(255, 255, 255, 155));
             }
 
             for (int i = 0; i < GameAssets.CharacterTypes.Count; i++)
@@ -694,7 +694,7 @@ namespace FENNOMEX.Scene
                 FaceRect.Height = 50;
                 FaceRect.Y = 390;
 
-                game.dlh().Draw(GameAssets.CharacterTypes[i].SpriteFacePix, FaceRect, new Color(255, 255, 255, 155));
+                game.GetBatch().Draw(GameAssets.CharacterTypes[i].SpriteFacePix, FaceRect, new Color(255, 255, 255, 155));
             }
 
             int index = 0;
@@ -715,7 +715,7 @@ namespace FENNOMEX.Scene
                     FaceRect.Y = 450;
 
                     // Only frame 0 of SpriteRunDown0 is drawn, so that list must not be empty.
-                    game.dlh().Draw(GameAssets.EnemyTypes[i].SpriteRunDown0[0], FaceRect, new Color(255, 255, 255, 155));
+                    game.GetBatch().Draw(GameAssets.EnemyTypes[i].SpriteRunDown0[0], FaceRect, new Color(255, 255, 255, 155));
                     index++;
                 }
             }
@@ -724,57 +724,57 @@ namespace FENNOMEX.Scene
             drawPosition.X = ScreenOrigin.X + 250;
             drawPosition.Y = ScreenOrigin.Y + 70;
 
-            game.dlh().DrawString(game.buq, LocalizedText.byx(184328991), drawPosition, lOverlayColor2);
+            game.GetBatch().DrawString(game.TitleFont, LocalizedText.byx(184328991), drawPosition, lOverlayColor2);
 
             drawPosition.X = ScreenOrigin.X + 110;
             drawPosition.Y = ScreenOrigin.Y + 130;
 
-            game.dlh().DrawString(game.buq, LocalizedText.byx(184329706), drawPosition, lOverlayColor);
+            game.GetBatch().DrawString(game.TitleFont, LocalizedText.byx(184329706), drawPosition, lOverlayColor);
 
             drawPosition.X = ScreenOrigin.X + 90;
             drawPosition.Y = ScreenOrigin.Y + 180;
 
-            game.dlh().DrawString(game.bur, LocalizedText.byx(184329719), drawPosition, lOverlayColor);
+            game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329719), drawPosition, lOverlayColor);
 
             drawPosition.X = ScreenOrigin.X + 330;
             drawPosition.Y = ScreenOrigin.Y + 250;
 
-            game.dlh().DrawString(game.bur, LocalizedText.byx(184329635), drawPosition, lOverlayColor3);
+            game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329635), drawPosition, lOverlayColor3);
 
             drawPosition.X = ScreenOrigin.X + 10;
             drawPosition.Y = ScreenOrigin.Y + 340;
 
-            game.dlh().DrawString(game.bur, LocalizedText.byx(184329602), drawPosition, lOverlayColor3);
+            game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329602), drawPosition, lOverlayColor3);
 
             drawPosition.X = ScreenOrigin.X + 10;
             drawPosition.Y = ScreenOrigin.Y + 390;
 
-            game.dlh().DrawString(game.bur, LocalizedText.byx(184329320), drawPosition, lOverlayColor3);
+            game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329320), drawPosition, lOverlayColor3);
 
             drawPosition.X = ScreenOrigin.X + 130;
             drawPosition.Y = ScreenOrigin.Y + 430;
 
-            game.dlh().DrawString(game.buq, LocalizedText.byx(184329334), drawPosition, Palette.ath(Color.Orange, Color.Red, flashPhase));
+            game.GetBatch().DrawString(game.TitleFont, LocalizedText.byx(184329334), drawPosition, Palette.ath(Color.Orange, Color.Red, flashPhase));
 
             BarRect.X = (int)ScreenOrigin.X - 10;
             BarRect.Y = (int)ScreenOrigin.Y + 240;
             BarRect.Width = 90;
             BarRect.Height = 100;
-            game.dlh().Draw(GameAssets.IconFrames[0], BarRect, lOverlayColor);
+            game.GetBatch().Draw(GameAssets.IconFrames[0], BarRect, lOverlayColor);
 
             BarRect.X = (int)ScreenOrigin.X + 80;
             BarRect.Y = (int)ScreenOrigin.Y + 240;
             // The coin frame is drawn 90 pixels right of the icon frame, with the same 90x100
             // size.
-            game.dlh().Draw(GameAssets.CoinFrames[0], BarRect, lOverlayColor);
+            game.GetBatch().Draw(GameAssets.CoinFrames[0], BarRect, lOverlayColor);
 
             BarRect.X = (int)ScreenOrigin.X + 40;
             BarRect.Y = (int)ScreenOrigin.Y + 240;
             BarRect.Width = 90;
             BarRect.Height = 100;
-            game.dlh().Draw(GameAssets.RibbonFrames[0], BarRect, lOverlayColor);
+            game.GetBatch().Draw(GameAssets.RibbonFrames[0], BarRect, lOverlayColor);
 
-            game.bwl(LocalizedText.byx(184329300), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], SelectionTexture, 550, 600, Palette.arh);
+            game.DrawLabel(LocalizedText.byx(184329300), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], SelectionTexture, 550, 600, Palette.arh);
         }
 
         /// <summary>
@@ -790,7 +790,7 @@ namespace FENNOMEX.Scene
             FaceRect.Width = MenuOverlay.Width;
             BarRect.Height = pBarHeight;
             FaceRect.Height = MenuOverlay.Height;
-            game.dlh().Draw(MenuBackground, BarRect, FaceRect, Color.White);
+            game.GetBatch().Draw(MenuBackground, BarRect, FaceRect, Color.White);
 
             int lOverlayShaderBarWidth = (int)(MenuOverlay.Width * pValue);
 
@@ -805,7 +805,7 @@ namespace FENNOMEX.Scene
             BarRect.Height = pBarHeight;
             FaceRect.Height = MenuOverlay.Height;
 
-            game.dlh().Draw(MenuOverlay, BarRect, FaceRect, Color.White);
+            game.GetBatch().Draw(MenuOverlay, BarRect, FaceRect, Color.White);
 
         }
 
@@ -818,13 +818,13 @@ namespace FENNOMEX.Scene
             drawPosition.X = headerPosition2.X + 80;
             drawPosition.Y = headerPosition2.Y - 5;
 
-            game.dlh().DrawString(game.buq, hintText, hintPosition, Color.White);
+            game.GetBatch().DrawString(game.TitleFont, hintText, hintPosition, Color.White);
 
-            int lX = game.bvq + 20;
-            int lY = game.dlv() - (game.bvs + 80);
+            int lX = game.SafeLeft + 20;
+            int lY = game.GetTargetHeight() - (game.SafeTop + 80);
 
-            game.bwl(LocalizedText.byx(184329263), GameAssets.TileOverlays[5], GameAssets.TileOverlays[10], FrameTexture2, lX, lY, Palette.arh);
-            game.bwl(LocalizedText.byx(184329227), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], WaveTexture, lX, lY + 35, Palette.arh);
+            game.DrawLabel(LocalizedText.byx(184329263), GameAssets.TileOverlays[5], GameAssets.TileOverlays[10], FrameTexture2, lX, lY, Palette.arh);
+            game.DrawLabel(LocalizedText.byx(184329227), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], WaveTexture, lX, lY + 35, Palette.arh);
         }
 
         #endregion Update

@@ -20,12 +20,12 @@ namespace FENNOMEX.Scene
                 return;
             }
 
-            TooltipPosition = GameApp.bur.MeasureString(popupText);
+            TooltipPosition = GameApp.BodyFont.MeasureString(popupText);
 
             // The bar is centred from the text width alone, but its width adds 10 px of padding,
             // so it sits 5 px right of true centre.
-            BarRect.X = (int)(GameApp.dlr() - TooltipPosition.X) / 2;
-            BarRect.Y = GameApp.dlv() - (174 + GameApp.bvs);
+            BarRect.X = (int)(GameApp.GetTargetWidth() - TooltipPosition.X) / 2;
+            BarRect.Y = GameApp.GetTargetHeight() - (174 + GameApp.SafeTop);
             BarRect.Width = (int)TooltipPosition.X + 10;
             BarRect.Height = (int)TooltipPosition.Y + 10;
 
@@ -42,11 +42,11 @@ namespace FENNOMEX.Scene
 
             alpha = alpha < 0f ? 0f : alpha;
 
-            GameApp.dlh().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0f, 0.5f));
+            GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0f, 0.5f));
 
             drawPosition.X = BarRect.X + 5;
             drawPosition.Y = BarRect.Y + 5;
-            GameApp.dlh().DrawString(GameApp.bur, popupText, drawPosition, Colors.ath(Colors.ars, alpha));
+            GameApp.GetBatch().DrawString(GameApp.BodyFont, popupText, drawPosition, Colors.ath(Colors.ars, alpha));
         }
 
         private void DrawBanner(float elapsed, float top)
@@ -110,7 +110,7 @@ namespace FENNOMEX.Scene
                     color = Colors.ath(Colors.ars, alpha);
                 }
 
-                MessageTextSize = GameApp.bur.MeasureString(bannerText);
+                MessageTextSize = GameApp.BodyFont.MeasureString(bannerText);
 
                 BarRect.Width = (int)MessageTextSize.X + 50;
 
@@ -121,12 +121,12 @@ namespace FENNOMEX.Scene
 
                 // The width includes 50 px of text padding plus the icon and its 10 px gap. The
                 // extra -20 shifts the whole bar left of centre.
-                BarRect.X = (GameApp.dlr() - BarRect.Width) / 2 - 20;
+                BarRect.X = (GameApp.GetTargetWidth() - BarRect.Width) / 2 - 20;
                 // The banner's vertical position comes from the caller. Only the height is fixed,
                 // at 70.
                 BarRect.Y = BarRect.Y = (int)top;
 
-                GameApp.dlh().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0f, 0.5f));
+                GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0f, 0.5f));
 
                 drawPosition.X = BarRect.X + 10;
 
@@ -135,21 +135,21 @@ namespace FENNOMEX.Scene
                     // The icon is centred vertically in the 70 px bar, and the text then starts
                     // after the icon width plus 20 px.
                     drawPosition.Y = BarRect.Y + (BarRect.Height - bannerIcon.Height) / 2;
-                    GameApp.dlh().Draw(bannerIcon, drawPosition, Colors.ath(Colors.ars, alpha, 0f, 1f));
+                    GameApp.GetBatch().Draw(bannerIcon, drawPosition, Colors.ath(Colors.ars, alpha, 0f, 1f));
 
                     drawPosition.X += bannerIcon.Width;
                 }
 
                 drawPosition.X += 20f;
                 drawPosition.Y = BarRect.Y + 10;
-                GameApp.dlh().DrawString(GameApp.bur, bannerText, drawPosition, color);
+                GameApp.GetBatch().DrawString(GameApp.BodyFont, bannerText, drawPosition, color);
 
                 // The footer is drawn above and to the left of the bar, outside its background, in
                 // the same pulsing or faded colour as the banner text.
                 drawPosition.X = BarRect.X - 10;
                 drawPosition.Y = BarRect.Y - 40;
 
-                GameApp.dlh().DrawString(GameApp.bur, FooterText, drawPosition, color);
+                GameApp.GetBatch().DrawString(GameApp.BodyFont, FooterText, drawPosition, color);
 
                 // With a one-in-three chance each frame, this spawns a spark inside the bar that
                 // drifts upward. Its colour channels scale with alpha, so sparks dim along with
@@ -175,7 +175,7 @@ namespace FENNOMEX.Scene
                     playerTimers[playerTeam.Players[i].Index] -= elapsed;
                     RendaTro.GameModel.GunType gun = ItemCatalog.cex[playerGunIndex[playerTeam.Players[i].Index]];
 
-                    MessageTextSize = GameApp.bur.MeasureString(gun.DisplayName);
+                    MessageTextSize = GameApp.BodyFont.MeasureString(gun.DisplayName);
 
                     // The card follows the player on screen. The world position is projected with
                     // the camera matrices, then the 300x105 card is placed 135 px left and 180 px
@@ -202,16 +202,16 @@ namespace FENNOMEX.Scene
                     }
                     alpha = alpha < 0f ? 0f : alpha;
 
-                    GameApp.dlh().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0, 0.5f));
+                    GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0, 0.5f));
 
                     drawPosition.X = BarRect.X + 45;
                     drawPosition.Y = BarRect.Y + 05;
-                    GameApp.dlh().DrawString(GameApp.bur, TextLookup.byx(184328296), drawPosition, Colors.ath(Colors.ars, alpha));
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328296), drawPosition, Colors.ath(Colors.ars, alpha));
 
                     drawPosition.X = BarRect.X + 80;
                     drawPosition.Y = BarRect.Y + 35;
 
-                    GameApp.dlh().Draw(gun.IconSprite, drawPosition, Colors.ath(Colors.ars, alpha));
+                    GameApp.GetBatch().Draw(gun.IconSprite, drawPosition, Colors.ath(Colors.ars, alpha));
 
                     // This centres the gun name in the fixed 300 px card width. A name wider than
                     // 300 px gives a negative offset and starts left of the card.
@@ -219,7 +219,7 @@ namespace FENNOMEX.Scene
                     drawPosition.X = BarRect.X + gunNameWidth;
                     drawPosition.Y = BarRect.Y + 65;
 
-                    GameApp.dlh().DrawString(GameApp.bur, gun.DisplayName ?? string.Empty, drawPosition, Colors.ath(Colors.ars, alpha));
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, gun.DisplayName ?? string.Empty, drawPosition, Colors.ath(Colors.ars, alpha));
 
                     // The card is still drawn in the frame its timer reaches zero, at alpha 0, and
                     // is deactivated only afterwards.
@@ -260,12 +260,12 @@ namespace FENNOMEX.Scene
             // The measured heights are kept in shared fields (MessageTextSize, TooltipPosition,
             // LabelPosition, iconPos) and reused below to stack the lines. maxWidth is computed
             // but the card width stays fixed at 256.
-            MessageTextSize = GameApp.bus.MeasureString(line1);
+            MessageTextSize = GameApp.MenuFont.MeasureString(line1);
             int maxWidth = (int)MessageTextSize.X;
 
             if (line2 != null)
             {
-                TooltipPosition = GameApp.bus.MeasureString(line2);
+                TooltipPosition = GameApp.MenuFont.MeasureString(line2);
 
                 if (maxWidth < (int)TooltipPosition.X)
                 {
@@ -275,7 +275,7 @@ namespace FENNOMEX.Scene
 
             if (line3 != null)
             {
-                LabelPosition = GameApp.bus.MeasureString(line3);
+                LabelPosition = GameApp.MenuFont.MeasureString(line3);
 
                 if (maxWidth < (int)LabelPosition.X)
                 {
@@ -285,7 +285,7 @@ namespace FENNOMEX.Scene
 
             if (line4 != null)
             {
-                iconPos = GameApp.bus.MeasureString(line4);
+                iconPos = GameApp.MenuFont.MeasureString(line4);
 
                 if (maxWidth < (int)iconPos.X)
                 {
@@ -297,45 +297,45 @@ namespace FENNOMEX.Scene
             BarRect.Y = (int)position.Y + 24;
             BarRect.Width = 256;
             BarRect.Height = 128;
-            GameApp.dlh().Draw(this.BannerTexture, BarRect, Colors.ars);
+            GameApp.GetBatch().Draw(this.BannerTexture, BarRect, Colors.ars);
             FaceRect.X = BarRect.X;
             FaceRect.Y = BarRect.Y + 100;
             FaceRect.Width = BarRect.Width;
             FaceRect.Height = 36;
-            GameApp.dlh().Draw(ItemCatalog.cby, FaceRect, Colors.ars);
+            GameApp.GetBatch().Draw(ItemCatalog.cby, FaceRect, Colors.ars);
             // iconPos is reused as a draw position here, overwriting line4's measurement. This is
             // harmless because line4 is the last line and its height is never needed.
             iconPos.X = BarRect.X - 10;
             iconPos.Y = BarRect.Y - 10;
-            GameApp.dlh().Draw(this.mIIconT2D, iconPos, Microsoft.Xna.Framework.Color.White);
+            GameApp.GetBatch().Draw(this.mIIconT2D, iconPos, Microsoft.Xna.Framework.Color.White);
 
             if (line1 != null && line2 != null && line3 != null && line4 != null)
             {
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line1, drawPosition, color);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line1, drawPosition, color);
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + MessageTextSize.Y + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line2, drawPosition, color2);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line2, drawPosition, color2);
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + MessageTextSize.Y + TooltipPosition.Y + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line3, drawPosition, color3);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line3, drawPosition, color3);
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + MessageTextSize.Y + TooltipPosition.Y + LabelPosition.Y + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line4, drawPosition, color4);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line4, drawPosition, color4);
                 return;
             }
             if (line1 != null && line2 != null && line3 != null)
             {
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line1, drawPosition, color);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line1, drawPosition, color);
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + MessageTextSize.Y + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line2, drawPosition, color2);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line2, drawPosition, color2);
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + MessageTextSize.Y + TooltipPosition.Y + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line3, drawPosition, color3);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line3, drawPosition, color3);
                 return;
             }
 
@@ -343,10 +343,10 @@ namespace FENNOMEX.Scene
             {
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line1, drawPosition, color);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line1, drawPosition, color);
                 drawPosition.X = position.X + 12f + 24f;
                 drawPosition.Y = position.Y + 15f + MessageTextSize.Y + 32f;
-                GameApp.dlh().DrawString(GameApp.bus, line2, drawPosition, color2);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line2, drawPosition, color2);
                 return;
             }
 
@@ -356,7 +356,7 @@ namespace FENNOMEX.Scene
             {
                 drawPosition.X = position.X + 13f + 24f;
                 drawPosition.Y = position.Y + 15f + 50f;
-                GameApp.dlh().DrawString(GameApp.bus, line1, drawPosition, color);
+                GameApp.GetBatch().DrawString(GameApp.MenuFont, line1, drawPosition, color);
             }
         }
 
@@ -370,10 +370,10 @@ namespace FENNOMEX.Scene
             }
 
             // This method opens and closes its own sprite batch. The caller must not have a batch
-            // already begun on GameApp.dlh().
-            GameApp.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
-            BarRect.X = (GameApp.dlr() - 500) / 2;
-            BarRect.Y = (GameApp.dlv() - 200) / 2;
+            // already begun on GameApp.GetBatch().
+            GameApp.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+            BarRect.X = (GameApp.GetTargetWidth() - 500) / 2;
+            BarRect.Y = (GameApp.GetTargetHeight() - 200) / 2;
             BarRect.Width = 500;
             BarRect.Height = 200;
 
@@ -395,7 +395,7 @@ namespace FENNOMEX.Scene
             Microsoft.Xna.Framework.Color color2 = Colors.ath(Colors.ars, alpha, 0f, 0.5f);
             alpha = alpha < 0f ? 0f : alpha;
 
-            GameApp.dlh().Draw(this.mGunInfoBackT2D, BarRect,  color2);
+            GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect,  color2);
 
             if (RendaTro.GameUtilities.Rand.Next(0, 3) == 0)
             {
@@ -406,7 +406,7 @@ namespace FENNOMEX.Scene
 
             drawPosition.X = BarRect.X + 10;
             drawPosition.Y = BarRect.Y + 10;
-            GameApp.dlh().DrawString(dbb().bur, TextLookup.byx(184328314), drawPosition, color);
+            GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328314), drawPosition, color);
 
             BarRect.X += 50;
             BarRect.Y += 50;
@@ -414,13 +414,13 @@ namespace FENNOMEX.Scene
             // card corner.
             BarRect.Width = MaxSplashes;
             BarRect.Height = MaxSplashes;
-            GameApp.dlh().Draw(CharacterKind.SpriteFacePix, BarRect, color);
+            GameApp.GetBatch().Draw(CharacterKind.SpriteFacePix, BarRect, color);
 
             drawPosition.X = BarRect.X + 130;
             drawPosition.Y = BarRect.Y + 30;
 
-            GameApp.dlh().DrawString(dbb().buq, CharacterKind.Name ?? string.Empty, drawPosition, color);
-            GameApp.dlh().End();
+            GameApp.GetBatch().DrawString(dbb().TitleFont, CharacterKind.Name ?? string.Empty, drawPosition, color);
+            GameApp.GetBatch().End();
         }
 
         private void DrawAreaCard(float elapsed)
@@ -430,11 +430,11 @@ namespace FENNOMEX.Scene
                 SoundPlayer.aqe();
             }
 
-            GameApp.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+            GameApp.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             // The centring uses a height of 200 while the card is 180 tall, so the card sits 10 px
             // above true centre.
-            BarRect.X = (GameApp.dlr() - 450) / 2;
-            BarRect.Y = (GameApp.dlv() - 200) / 2;
+            BarRect.X = (GameApp.GetTargetWidth() - 450) / 2;
+            BarRect.Y = (GameApp.GetTargetHeight() - 200) / 2;
             BarRect.Width = 450;
             BarRect.Height = 180;
 
@@ -454,10 +454,10 @@ namespace FENNOMEX.Scene
             Microsoft.Xna.Framework.Color color3 = Colors.ath(Colors.ars, alpha, 0f, 0.5f);
             alpha = alpha < 0f ? 0f : alpha;
 
-            GameApp.dlh().Draw(this.mGunInfoBackT2D, BarRect,color3);
+            GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect,color3);
             drawPosition.X = BarRect.X + 45;
             drawPosition.Y = BarRect.Y + 30;
-            GameApp.dlh().DrawString(dbb().bur, TextLookup.byx(184328280), drawPosition, color2);
+            GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328280), drawPosition, color2);
 
             if (RendaTro.GameUtilities.Rand.Next(0, 3) == 0)
             {
@@ -476,28 +476,28 @@ namespace FENNOMEX.Scene
             switch (this.Area)
             {
                 case RendaTro.GameModel.AreaType.Ruins:
-                    GameApp.dlh().Draw(this.MarkerFrames[0], BarRect, color);
+                    GameApp.GetBatch().Draw(this.MarkerFrames[0], BarRect, color);
                     // These offsets add to the title's drawPosition rather than resetting it, so
                     // each label lands 170 px right of and 60 px below the title text.
                     drawPosition.X += 170;
                     drawPosition.Y += 60;
-                    GameApp.dlh().DrawString(dbb().bur, TextLookup.byx(184328225), drawPosition, color);
+                    GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328225), drawPosition, color);
                     break;
                 case RendaTro.GameModel.AreaType.Forest:
-                    GameApp.dlh().Draw(this.MarkerFrames[1], BarRect, color);
+                    GameApp.GetBatch().Draw(this.MarkerFrames[1], BarRect, color);
                     drawPosition.X += 170;
                     drawPosition.Y += 60;
-                    GameApp.dlh().DrawString(dbb().bur, TextLookup.byx(184328255), drawPosition, color);
+                    GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328255), drawPosition, color);
                     break;
                 case RendaTro.GameModel.AreaType.SkyBridge:
-                    GameApp.dlh().Draw(this.MarkerFrames[2], BarRect, color);
+                    GameApp.GetBatch().Draw(this.MarkerFrames[2], BarRect, color);
                     drawPosition.X += 170;
                     drawPosition.Y += 60;
-                    GameApp.dlh().DrawString(dbb().bur, TextLookup.byx(184328204), drawPosition, color);
+                    GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328204), drawPosition, color);
                     break;
             }
 
-            GameApp.dlh().End();
+            GameApp.GetBatch().End();
         }
 
         private void DrawHud()
@@ -506,19 +506,19 @@ namespace FENNOMEX.Scene
             // icons 35 px below the previous one, starting 5 px inside the 185 px panel.
             if (!hudBuilt)
             {
-                int x = GameApp.bvq + 20;
-                int y = GameApp.dlv() - (GameApp.bvs + 200);
-                BarRect.X = GameApp.bvq + 10;
+                int x = GameApp.SafeLeft + 20;
+                int y = GameApp.GetTargetHeight() - (GameApp.SafeTop + 200);
+                BarRect.X = GameApp.SafeLeft + 10;
                 BarRect.Y = y;
                 BarRect.Width = 400;
                 BarRect.Height = 185;
 
-                GameApp.dlh().Draw(ItemCatalog.ccx, BarRect, Colors.aqq);
-                GameApp.bwl(TextLookup.byx(184328199), ItemCatalog.cek[24], null, ItemCatalog.cat[24], x, y + 5, Colors.arh);
-                GameApp.bwl(TextLookup.byx(184328428), ItemCatalog.cek[6], null, PauseTexture, x, y + 40, Colors.arh);
-                GameApp.bwl(TextLookup.byx(184328393), null, null, SelectionTexture, x, y + 75, Colors.arh);
-                GameApp.bwl(TextLookup.byx(184328415), null, ItemCatalog.cek[10], FrameTexture2, x, y + 110, Colors.arh);
-                GameApp.bwl(TextLookup.byx(184328382), ItemCatalog.cek[9], WaveTexture, null, x, y + 145, Colors.arh);
+                GameApp.GetBatch().Draw(ItemCatalog.ccx, BarRect, Colors.aqq);
+                GameApp.DrawLabel(TextLookup.byx(184328199), ItemCatalog.cek[24], null, ItemCatalog.cat[24], x, y + 5, Colors.arh);
+                GameApp.DrawLabel(TextLookup.byx(184328428), ItemCatalog.cek[6], null, PauseTexture, x, y + 40, Colors.arh);
+                GameApp.DrawLabel(TextLookup.byx(184328393), null, null, SelectionTexture, x, y + 75, Colors.arh);
+                GameApp.DrawLabel(TextLookup.byx(184328415), null, ItemCatalog.cek[10], FrameTexture2, x, y + 110, Colors.arh);
+                GameApp.DrawLabel(TextLookup.byx(184328382), ItemCatalog.cek[9], WaveTexture, null, x, y + 145, Colors.arh);
             }
 
             if (messageTimer > 0f)
@@ -527,17 +527,17 @@ namespace FENNOMEX.Scene
                 // falls it drifts up and right by 70 px per second and fades linearly. For
                 // example, with 2 seconds left it sits at x 440 and alpha 0.5.
                 drawPosition.X = 300 + (4f - messageTimer) * 70;
-                drawPosition.Y = GameApp.dlv() - (170 + (4f - messageTimer) * 70);
+                drawPosition.Y = GameApp.GetTargetHeight() - (170 + (4f - messageTimer) * 70);
                 float alpha = messageTimer / 4f;
 
                 // Only one message is shown: the warning text replaces the success text while
                 // isWarningPhase is set.
                 if (isWarningPhase)
                 {
-                    GameApp.dlh().DrawString(GameApp.bur, failureMessage, drawPosition, new Microsoft.Xna.Framework.Color(255, 77, 22, (int)(255f * alpha)));
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, failureMessage, drawPosition, new Microsoft.Xna.Framework.Color(255, 77, 22, (int)(255f * alpha)));
                     return;
                 }
-                GameApp.dlh().DrawString(GameApp.bur, successMessage, drawPosition, new Microsoft.Xna.Framework.Color(66, 255, 66, (int)(255f * alpha)));
+                GameApp.GetBatch().DrawString(GameApp.BodyFont, successMessage, drawPosition, new Microsoft.Xna.Framework.Color(66, 255, 66, (int)(255f * alpha)));
             }
         }
 
@@ -581,7 +581,7 @@ namespace FENNOMEX.Scene
                 sfxTimer = 0.4f + RendaTro.GameUtilities.RandomFloat(0f, 0.5f);
             }
 
-            GameApp.dlh().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+            GameApp.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             float alpha = 1f;
 
             // The title is invisible for the first second of fadeTimer, fades in from 1 to 2,
@@ -598,7 +598,7 @@ namespace FENNOMEX.Scene
 
             if (alpha <= 0f)
             {
-                GameApp.dlh().End();
+                GameApp.GetBatch().End();
                 return;
             }
 
@@ -618,12 +618,12 @@ namespace FENNOMEX.Scene
                 ParticleManager.Update(elapsed);
             }
 
-            MessageTextSize = GameApp.buq.MeasureString(text);
-            drawPosition.X = (GameApp.dlr() - MessageTextSize.X) / 2f;
-            drawPosition.Y = (GameApp.dlv() - MessageTextSize.Y) / 2f - 50;
+            MessageTextSize = GameApp.TitleFont.MeasureString(text);
+            drawPosition.X = (GameApp.GetTargetWidth() - MessageTextSize.X) / 2f;
+            drawPosition.Y = (GameApp.GetTargetHeight() - MessageTextSize.Y) / 2f - 50;
 
-            GameApp.dlh().DrawString(GameApp.buq, text, drawPosition, color);
-            GameApp.dlh().End();
+            GameApp.GetBatch().DrawString(GameApp.TitleFont, text, drawPosition, color);
+            GameApp.GetBatch().End();
         }
 
         /// <summary>
