@@ -217,9 +217,4 @@ public sealed class Bullet
 	// The same members under the names BulletPool, FlagScene and the scene use.
 	public BulletType Type { get { return this.BulletType; } set { this.BulletType = value; } }
 	public Vector3 Pos { get { return this.Position; } set { this.Position = value; } }
-	public Player ajd { get { return this.PlayerOwner; } set { this.PlayerOwner = value; } }
-	public float ajf { get { return this.RotationAngle; } set { this.RotationAngle = value; } }
-	public bool ajh { get { return this.ActivateAttackTileEnable; } set { this.ActivateAttackTileEnable = value; } }
-	public int aji { get { return this.ActivateAttackTileX; } set { this.ActivateAttackTileX = value; } }
-	public int ajj { get { return this.ActivateAttackTileY; } set { this.ActivateAttackTileY = value; } }
 }

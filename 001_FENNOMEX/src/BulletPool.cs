@@ -79,8 +79,8 @@ public sealed class BulletPool
 		x.Y = 0f;
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokePuff1, GameAssets.ObjectScales[(int)BulletType.SmokePuff1], GameAssets.ObjectRanges[(int)BulletType.SmokePuff1]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public void FireScaled(Vector3 e, Vector3 x, float y, Player z, float deltaRand, float speed)
 	{
@@ -99,8 +99,8 @@ public sealed class BulletPool
 		// Scale is the asset scale times speed times a random 0.5 to 1.5. With speed = 2, each
 		// puff ends up 1 to 3 times the base size.
 		this.Bullets[num].ajo(x * (deltaRand), e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2] * (speed * GameUtilities.RandomFloat(0.5f, 1.5f)), GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public Bullet FireAimed(Vector3 e, Vector3 x, float y, Player z, float deltaRand, float speed)
 	{
@@ -115,8 +115,8 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * (1.8f), e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs] * (speed * GameUtilities.RandomFloat(0.5f, 1.5f)), GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 
 		// Returns the launched entry so the caller can change it further. The same object is
 		// reused after it becomes idle.
@@ -135,8 +135,8 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs], GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public void FireTagged(Vector3 e, Vector3 x, float y, Player z, int room, int row)
 	{
@@ -151,13 +151,13 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs], GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		// Tagged shots set ajh and store room and row. Only the Tagged, Typed and Playerless paths
 		// set these three fields.
-		this.Bullets[num].ajh = true;
-		this.Bullets[num].aji = room;
-		this.Bullets[num].ajj = row;
+		this.Bullets[num].ActivateAttackTileEnable = true;
+		this.Bullets[num].ActivateAttackTileX = room;
+		this.Bullets[num].ActivateAttackTileY = row;
 	}
 	public void FireTypeSixteen(Vector3 e, Vector3 x, float y, Player z)
 	{
@@ -172,8 +172,8 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2], GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public void FireTaggedSixteen(Vector3 e, Vector3 x, float y, Player z, int room, int row)
 	{
@@ -188,11 +188,11 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2], GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
-		this.Bullets[num].ajh = true;
-		this.Bullets[num].aji = room;
-		this.Bullets[num].ajj = row;
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].ActivateAttackTileEnable = true;
+		this.Bullets[num].ActivateAttackTileX = room;
+		this.Bullets[num].ActivateAttackTileY = row;
 	}
 	public Bullet FireFastShot(Vector3 e, Vector3 x, float y, Player z)
 	{
@@ -209,7 +209,7 @@ public sealed class BulletPool
 		// Multiplier 5 after spread: with y = 0 and a unit direction, the launch speed is exactly
 		// 5.
 		this.Bullets[num].ajo(x * 5f, e, BulletType.SmartBullet, GameAssets.ObjectScales[(int)BulletType.SmartBullet], GameAssets.ObjectRanges[(int)BulletType.SmartBullet]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireFastShotOne(Vector3 e, Vector3 x, float y, Player z)
@@ -225,7 +225,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 6f, e, BulletType.Bullet, GameAssets.ObjectScales[(int)BulletType.Bullet], GameAssets.ObjectRanges[(int)BulletType.Bullet]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireTaggedOne(Vector3 e, Vector3 x, float y, Player z, int room, int row)
@@ -241,10 +241,10 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 6f, e, BulletType.Bullet, GameAssets.ObjectScales[(int)BulletType.Bullet], GameAssets.ObjectRanges[(int)BulletType.Bullet]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajh = true;
-		this.Bullets[num].aji = room;
-		this.Bullets[num].ajj = row;
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].ActivateAttackTileEnable = true;
+		this.Bullets[num].ActivateAttackTileX = room;
+		this.Bullets[num].ActivateAttackTileY = row;
 		return this.Bullets[num];
 	}
 	public Bullet FireTypeThree(Vector3 e, Vector3 x, float y, Player z)
@@ -261,7 +261,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 6.5 after spread. A unit direction with y = 0 moves at 6.5.
 		this.Bullets[num].ajo(x * 6.5f, e, BulletType.BmpFrnBullet1, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet1], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet1]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireTypeThirtyOne(Vector3 e, Vector3 x, float y, Player z)
@@ -278,7 +278,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 2.9 after spread.
 		this.Bullets[num].ajo(x * 2.9f, e, BulletType.MtrS, GameAssets.ObjectScales[(int)BulletType.MtrS], GameAssets.ObjectRanges[(int)BulletType.MtrS]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireTypeFour(Vector3 e, Vector3 x, float y, Player z)
@@ -295,7 +295,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 0.9 after spread.
 		this.Bullets[num].ajo(x * 0.9f, e, BulletType.BmpBullet, GameAssets.ObjectScales[(int)BulletType.BmpBullet], GameAssets.ObjectRanges[(int)BulletType.BmpBullet]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireTypeNine(Vector3 e, Vector3 x, float y, Player z)
@@ -311,7 +311,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 0.9f, e, BulletType.BmpFrnBullet3, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet3], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet3]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireTypeTwo(Vector3 e, Vector3 x, float y, Player z)
@@ -328,7 +328,7 @@ public sealed class BulletPool
 		x.Y = 0f;
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 4.5f, e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireFromPoint(Vector3 e, Vector2 x, float y, Player z)
@@ -348,7 +348,7 @@ public sealed class BulletPool
 		// The speed factor is 4.5 plus a random value in [-1, 1], so it varies from 3.5 to 5.5 per
 		// shot.
 		this.Bullets[num].ajo(vector * (GameUtilities.RandomFloat(-1f, 1f) + 4.5f), e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireRandomTypeSeventeenToNineteen(Vector3 e, Vector2 x, float y, Player z)
@@ -368,8 +368,8 @@ public sealed class BulletPool
 		vector.Z += GameUtilities.RandomFloat(-y, y);
 		// The speed factor spans 0.5 to 2.5, so gore pieces scatter at different distances.
 		this.Bullets[num].ajo(vector * (GameUtilities.RandomFloat(0f, 2f) + 0.5f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
 	}
 	public Bullet FireTypeThirtyThree(Vector3 e, Vector2 x, float y, Player z)
@@ -387,8 +387,8 @@ public sealed class BulletPool
 		vector.X += GameUtilities.RandomFloat(-y, y);
 		vector.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(vector * (2.9f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
 	}
 	public void FireRandomTypeTwentyTwoToTwentyFour(Vector3 e, Vector2 x, float y, Player z)
@@ -407,8 +407,8 @@ public sealed class BulletPool
 		vector.X += GameUtilities.RandomFloat(-y, y);
 		vector.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(vector * (GameUtilities.RandomFloat(0f, 2f) + 0.5f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public Bullet FireTypeFive(Vector3 e, Vector3 x, float y, Player z)
 	{
@@ -425,7 +425,7 @@ public sealed class BulletPool
 		// Speed factor 1.1 for the untagged launch and 2.5 for the tagged one, with the same asset
 		// scale.
 		this.Bullets[num].ajo(x * 1.1f, e, BulletType.Armor, GameAssets.ObjectScales[(int)BulletType.Armor], GameAssets.ObjectRanges[(int)BulletType.Armor]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireTaggedFive(Vector3 e, Vector3 x, float y, Player z, int room, int row)
@@ -441,10 +441,10 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 2.5f, e, BulletType.Armor, GameAssets.ObjectScales[(int)BulletType.Armor], GameAssets.ObjectRanges[(int)BulletType.Armor]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajh = true;
-		this.Bullets[num].aji = room;
-		this.Bullets[num].ajj = row;
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].ActivateAttackTileEnable = true;
+		this.Bullets[num].ActivateAttackTileX = room;
+		this.Bullets[num].ActivateAttackTileY = row;
 		return this.Bullets[num];
 	}
 	/// <summary>
@@ -506,8 +506,8 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Here bDir is the speed multiplier. It is not an angle.
 		this.Bullets[num].ajo(x * bDir, e, (BulletType)num2, GameAssets.ObjectScales[num2], GameAssets.ObjectRanges[num2]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
 	}
 	public Bullet FireRandomPlayerless(Vector3 e, Vector3 x, float y, float v0, float b, int room, int row)
@@ -531,11 +531,11 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * bDir, e, (BulletType)num2, GameAssets.ObjectScales[num2], GameAssets.ObjectRanges[num2]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
-		this.Bullets[num].aji = room;
-		this.Bullets[num].ajj = row;
-		this.Bullets[num].ajh = true;
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].ActivateAttackTileX = room;
+		this.Bullets[num].ActivateAttackTileY = row;
+		this.Bullets[num].ActivateAttackTileEnable = true;
 		return this.Bullets[num];
 	}
 	public Bullet FireRangedType(Vector3 e, Vector3 x, float y, Player z, float bDir, float wayDir)
@@ -566,8 +566,8 @@ public sealed class BulletPool
 		// wayDir is passed where other calls pass the asset scale. The range still comes from the
 		// drawn type.
 		this.Bullets[num].ajo(x * bDir, e, (BulletType)num2, wayDir, GameAssets.ObjectRanges[num2]);
-		this.Bullets[num].ajd = z;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = z;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
 	}
 	public void FireDirectionalNormalized(Vector3 position, Vector3 direction, Player owner)
@@ -595,8 +595,8 @@ public sealed class BulletPool
 		// After normalizing, the speed is 0.07 to 0.12, independent of the input direction's
 		// length.
 		this.Bullets[num].ajo(vel * GameUtilities.RandomFloat(0.07f, 0.12f), position, (BulletType)casingType, GameAssets.ObjectScales[casingType], GameAssets.ObjectRanges[casingType]);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public void FireNormalized(Vector3 position, Vector3 direction, Player owner)
 	{
@@ -612,8 +612,8 @@ public sealed class BulletPool
 		}
 		position.Y = 0.5f;
 		this.Bullets[num].ajo(vector * 0.15f, position, (BulletType)meatSliver, GameAssets.ObjectScales[meatSliver], GameAssets.ObjectRanges[meatSliver]);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public void FireNormalizedJitter(Vector3 position, Vector3 direction, Player owner, float wayDir, float mult)
 	{
@@ -636,8 +636,8 @@ public sealed class BulletPool
 		// The random factor may be negative, which sends the sliver forward instead of back. The
 		// magnitude is at most 0.01 times wayDir, and the scale is multiplied by mult.
 		this.Bullets[num].ajo(vector * GameUtilities.RandomFloat(-0.01f, 0.01f) * wayDir, position, (BulletType)meatSliver, GameAssets.ObjectScales[meatSliver] * mult, GameAssets.ObjectRanges[meatSliver]);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 360f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
 	public void FireTypeEleven(Vector3 position, Vector3 direction, Player owner)
 	{
@@ -655,9 +655,9 @@ public sealed class BulletPool
 		direction.X = direction.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		this.Bullets[num].ajo(direction * 1.1f, position, (BulletType)beretsimCas, GameAssets.ObjectScales[beretsimCas], GameAssets.ObjectRanges[beretsimCas]);
-		this.Bullets[num].ajd = owner;
+		this.Bullets[num].PlayerOwner = owner;
 		// Casing spin starts in [0, 30]. Smoke and gore start anywhere in [0, 360].
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 30f);
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
 	public void FireTypeTwentySix(Vector3 position, Vector3 direction, Player owner)
 	{
@@ -673,8 +673,8 @@ public sealed class BulletPool
 		direction.X = direction.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		this.Bullets[num].ajo(direction * 1.1f, position, (BulletType)mechanCas, GameAssets.ObjectScales[mechanCas], GameAssets.ObjectRanges[mechanCas]);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 30f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
 	public void FireTypeTwentyOne(Vector3 position, Vector3 direction, Player owner)
 	{
@@ -690,8 +690,8 @@ public sealed class BulletPool
 		direction.X = direction.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		this.Bullets[num].ajo(direction * 1.1f, position, (BulletType)m16Cas, GameAssets.ObjectScales[m16Cas], GameAssets.ObjectRanges[m16Cas]);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 30f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
 	public void FireTypeTwentyFive(Vector3 position, Vector3 direction, Player owner)
 	{
@@ -708,8 +708,8 @@ public sealed class BulletPool
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		// The speed factor is 0.95 here, while the other casing types use 1.1.
 		this.Bullets[num].ajo(direction * 0.95f, position, (BulletType)slugCas, GameAssets.ObjectScales[slugCas], GameAssets.ObjectRanges[slugCas]);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 30f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
 	public void FireJitteredEleven(Vector3 position, Vector3 direction, Player owner, float ejectSpeed, float MaxAngle, float height)
 	{
@@ -728,8 +728,8 @@ public sealed class BulletPool
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-height, height);
 		// ejectSpeed and MaxAngle fill the scale and range slots in place of the asset values.
 		this.Bullets[num].ajo(direction * 0.7f, position, (BulletType)beretsimCas, ejectSpeed, MaxAngle);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 30f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
 	public void FireJitteredElevenWithHeight(Vector3 position, Vector3 direction, Player owner, float ejectSpeed, float MaxAngle, float height, float humanHeight)
 	{
@@ -746,8 +746,8 @@ public sealed class BulletPool
 		direction.X = direction.X + GameUtilities.RandomFloat(-height, height);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-height, height);
 		this.Bullets[num].ajo(direction * 0.7f, position, (BulletType)beretsimCas, ejectSpeed, MaxAngle);
-		this.Bullets[num].ajd = owner;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 30f);
+		this.Bullets[num].PlayerOwner = owner;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
 	public Bullet FireTypeTwoWithRadius(Vector3 e, Vector3 x, float y, Player z, float bDir, float height)
 	{
@@ -764,7 +764,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 4.5f, e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], bDir);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public void FireRandomDirectionTypeTwenty(Vector3 e, Player x)
@@ -783,7 +783,7 @@ public sealed class BulletPool
 		value.Normalize();
 		// This four-argument launch passes no range value.
 		this.Bullets[num].ajo(value * 0.75f, e, BulletType.Armor2, GameAssets.ObjectScales[(int)BulletType.Armor2]);
-		this.Bullets[num].ajd = x;
+		this.Bullets[num].PlayerOwner = x;
 	}
 	public void FireRandomTypeTwentyEight(Vector3 e, Vector3 x, float y)
 	{
@@ -800,8 +800,8 @@ public sealed class BulletPool
 		// The type is 28, 29 or 30, but all three use the scale and range of type 28.
 		this.Bullets[num].ajo(x * 0.5f, e, (BulletType)GameUtilities.Rand.Next(28, 31), GameAssets.ObjectScales[28], GameAssets.ObjectRanges[28]);
 		// The owner is always cleared, so a reused entry cannot keep a previous Player.
-		this.Bullets[num].ajd = null;
-		this.Bullets[num].ajf = GameUtilities.RandomFloat(0f, 30f);
+		this.Bullets[num].PlayerOwner = null;
+		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
 	public Bullet FireTypeThirtyTwo(Vector3 e, Vector3 x, float y, Player z)
 	{
@@ -816,7 +816,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * GameUtilities.RandomFloat(0.2f, 0.35f), e, BulletType.ExplTest, GameAssets.ObjectScales[(int)BulletType.ExplTest], GameAssets.ObjectRanges[(int)BulletType.ExplTest]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	/// <summary>
@@ -844,7 +844,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Y is not zeroed, so any vertical component in x survives into the velocity.
 		this.Bullets[num].ajo(x * 0.15f, e, typ, GameAssets.ObjectScales[(int)typ], GameAssets.ObjectRanges[(int)typ]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireOfTypeAtHeight(Vector3 e, Vector3 x, float y, Player z, BulletType typ, float height)
@@ -861,7 +861,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		this.Bullets[num].ajo(x * 0.15f, e, typ, GameAssets.ObjectScales[(int)typ], GameAssets.ObjectRanges[(int)typ]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 	public Bullet FireAtEnemy(Enemy e, Player x, int y)
@@ -924,7 +924,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 5.5 after spread.
 		this.Bullets[num].ajo(x * 5.5f, e, BulletType.FleshPiece32, GameAssets.ObjectScales[(int)BulletType.FleshPiece32], GameAssets.ObjectRanges[(int)BulletType.FleshPiece32]);
-		this.Bullets[num].ajd = z;
+		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
 

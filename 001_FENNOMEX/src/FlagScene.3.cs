@@ -50,7 +50,7 @@ public sealed partial class FlagScene
         lookTarget.Z -= 2;
         idleTransform = Matrix.CreateScale(0.9f, 0.5f, 0.4f) * Matrix.CreateTranslation(lookTarget);
         effect.World = idleTransform;
-        effect.SetDiffuseColor(Palette.arp);
+        effect.SetDiffuseColor(Palette.BlackVector);
         // The floor quad is capped at 70 percent intensity, so it never outshines the cell. It
         // still inherits any lower fade value from the prepare phase.
         if (effect.GetDiffuseIntensity() > 0.7f)
@@ -69,7 +69,7 @@ public sealed partial class FlagScene
         effect.SetSpecular(false);
         effect.SetDiffuseIntensity(1.0f);
 
-        effect.SetDiffuseColor(Palette.aru);
+        effect.SetDiffuseColor(Palette.WhiteVector);
         // When a cell reaches frame 19 it resets to 0 and stops. It restarts only when an idle
         // cell wins the 1-in-90 roll. Because the roll is made per call, the restart rate depends
         // on the frame rate.
@@ -119,7 +119,7 @@ public sealed partial class FlagScene
     {
         int drawCount = 0;
         game.GraphicsDevice.SetVertexBuffer(WallBuffer);
-        effect.SetDiffuseColor(Palette.aru);
+        effect.SetDiffuseColor(Palette.WhiteVector);
         game.GraphicsDevice.SetVertexBuffer(WallBuffer);
         for (int itemIndex = 0; itemIndex < droppedItems.Count; itemIndex++)
         {
@@ -136,7 +136,7 @@ public sealed partial class FlagScene
 
             // The emissive colour blends between two palette colours along a sine of the time plus
             // the item's own timer, so items placed at different times pulse out of phase.
-            effect.SetEmissiveColor(Palette.ath(Palette.asx, Palette.asy, (float)Math.Sin(cameraFov + item.DisplayTimer)));
+            effect.SetEmissiveColor(Palette.LerpVector(Palette.TintSunflower, Palette.TintSlate, (float)Math.Sin(cameraFov + item.DisplayTimer)));
             if (item.DisplayTimer > item.ShowBlendOutStartTime)
             {
                 // Fade-out divides by ShowBlendOutEndTime rather than by the length of the fade
@@ -164,7 +164,7 @@ public sealed partial class FlagScene
         }
         // The emissive colour is reset after the loop so that later draws do not inherit the last
         // item's pulse.
-        effect.SetEmissiveColor(Palette.aru);
+        effect.SetEmissiveColor(Palette.WhiteVector);
         return drawCount;
     }
 
@@ -195,7 +195,7 @@ public sealed partial class FlagScene
                     effect.SetSecondTexture(GameAssets.PickupCoin);
                     effect.SetDiffuseIntensity(1.0f);
                     effect.World = idleTransform;
-                    effect.SetDiffuseColor(Palette.aru);
+                    effect.SetDiffuseColor(Palette.WhiteVector);
                     effect.ApplyChanges();
                     effect.GetCurrentTechnique().Passes[0].Apply();
                     game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
@@ -225,7 +225,7 @@ public sealed partial class FlagScene
                                 idleTransform = Matrix.CreateTranslation(tileX * -10, lodDistance, tileY * -10 + 2.4f);
                                 effect.SetSecondTexture(GameAssets.PickupCoin);
                                 effect.World = idleTransform;
-                                effect.SetDiffuseColor(Palette.aru);
+                                effect.SetDiffuseColor(Palette.WhiteVector);
                                 effect.ApplyChanges();
                                 effect.GetCurrentTechnique().Passes[0].Apply();
                                 game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
@@ -332,11 +332,11 @@ public sealed partial class FlagScene
                         {
                             if (isPlayerMarked[playerIndex])
                             {
-                                effect.SetDiffuseColor(Palette.arx);
+                                effect.SetDiffuseColor(Palette.RedVector);
                             }
                             else if (isOpponentMarked[playerIndex])
                             {
-                                effect.SetDiffuseColor(Palette.ary);
+                                effect.SetDiffuseColor(Palette.GreenVector);
                             }
                             effect.SetClipEnabled(false);
                         }
@@ -469,7 +469,7 @@ public sealed partial class FlagScene
                 idleTransform = chargeMatrix * Matrix.CreateTranslation(lookTarget);
 
                 Vector3 previousColor = effect.GetDiffuseColor();
-                effect.SetDiffuseColor(Palette.aru);
+                effect.SetDiffuseColor(Palette.WhiteVector);
                 effect.World = idleTransform;
                 effect.SetSecondTexture(GameAssets.GetHealthBarFrame(percentage));
                 effect.ApplyChanges();

@@ -194,16 +194,6 @@ public static class GameAssets {
     /// sound loading was skipped.
     /// </summary>
     public static SoundEffect GetSoundEffect(SfxType e){ return SoundEffects[(int)e]; }
-    /// <summary>
-    /// Short names the callers of ItemCatalog and SoundPlayer use for the members above; each
-    /// returns the same object.
-    /// </summary>
-    public static Texture2D[] cat { get { return MenuIcons; } }
-    public static Texture2D cby { get { return ToolbarTop; } }
-    public static Texture2D ccx { get { return ButtonIdle; } }
-    public static Texture2D[] cek { get { return TileOverlays; } }
-    public static Dictionary<int,GunType> cex { get { return GunTypesById; } }
-    public static SoundEffect cgg(SfxType e){ return GetSoundEffect(e); }
     public static float GetLoadProgress(){lock(progressLock){ return loadProgress;}}
     public static void SetLoadProgress(float f)
     { lock (progressLock) { loadProgress = f; } }

@@ -246,28 +246,7 @@ public static class Palette {
         return new Vector3(x, y, z);
     }
 
-    // Other names the scenes use for the members above. The short ones follow the member order
-    // (arc is the colour array TeamColorsFaded, and every name lands on the type its users need).
-    public static Color aqq => GreyLow;
-    public static Color[] arc => TeamColorsFaded;
-    public static Color arg => WhiteGhost;
-    public static Color arh => ShadowBlack;
-    public static Color ari => LightBlueTint;
-    public static Color arm => BlackColor;
-    public static Color aro => ShadowDeep;
-    public static Vector3 arp => BlackVector;
-    public static Color ars => WhiteColor;
-    public static Vector3 aru => WhiteVector;
-    public static Vector3 arx => RedVector;
-    public static Vector3 ary => GreenVector;
-    public static Vector3 arz => SoftGreenVector;
-    public static Color asa => ErrorRed;
-    public static Vector3 asx => TintSunflower;
-    public static Vector3 asy => TintSlate;
-    public static Color ath(Color color, Single alpha) => WithAlpha(color, alpha);
-    public static Color ath(Color color, Single alpha, Single min, Single max) => ClampAlpha(color, alpha, min, max);
-    public static Color ath(Color from, Color to, Single amount) => LerpColor(from, to, amount);
-    public static Vector3 ath(Vector3 from, Vector3 to, Single amount) => LerpVector(from, to, amount);
+    // Other names the scenes use for the members above.
     public static Color CalcColor(Color color, Single alpha) => WithAlpha(color, alpha);
     public static Color CalcColor(Color color, Single alpha, Single min, Single max) => ClampAlpha(color, alpha, min, max);
     public static Color LerpColor(Color color, Single alpha) => WithAlpha(color, alpha);

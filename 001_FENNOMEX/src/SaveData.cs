@@ -129,9 +129,7 @@ public sealed class SaveData
 	public void SetPlayerName(String value) => DeviceStorage(value);
 	public String GetResolution() => DeviceStorage();
 	public void SetResolution(String value) => DeviceStorage(value);
-	public Boolean zk { get { return MusicOn; } set { MusicOn = value; } }
 	public Boolean AudioEnabled { get { return MusicOn; } set { MusicOn = value; } }
-	public Single zm { get { return MaxMusicLevel; } set { MaxMusicLevel = value; } }
 	public Single MusicVolume { get { return MaxMusicLevel; } set { MaxMusicLevel = value; } }
 	public Single SfxVolume { get { return MaxSoundLevel; } set { MaxSoundLevel = value; } }
 	public Single SoundVolume { get { return MaxSoundLevel; } set { MaxSoundLevel = value; } }

@@ -87,7 +87,5 @@ public class SceneCamera
     public Vector3 Eye() { return Position; }
     public Vector3 GetPosition() { return Position; }
     public Matrix GetView() { return view; }
-    public Matrix dfx() { return view; }
     public Matrix GetProjection() { return projection; }
-    public Matrix dge() { return projection; }
 }

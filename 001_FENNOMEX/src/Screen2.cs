@@ -63,7 +63,7 @@ public class Screen2
     /// </summary>
     public virtual void Draw(GameTime gameTime)
     {
-        game.GraphicsDevice.Clear(Palette.ari);
+        game.GraphicsDevice.Clear(Palette.LightBlueTint);
     }
 
     public virtual void DrawAfterBloom(GameTime gameTime)

@@ -59,11 +59,11 @@ public static class SoundPlayer {
         // Capped at 1, the top of the SoundEffectInstance volume range, so a caller volume above 1
         // still works.
         if (attenuated > 1.0f) attenuated = 1.0f;
-        PlaySfxTracked(sfx, SaveStorage.Data.zk, MainGame.TotalSeconds, attenuated);
+        PlaySfxTracked(sfx, SaveStorage.Data.MusicOn, MainGame.TotalSeconds, attenuated);
     }
 
     public static void PlaySfx(SfxType sfx) {
-        PlaySfxTracked(sfx, SaveStorage.Data.zk, MainGame.TotalSeconds, 0.5f);
+        PlaySfxTracked(sfx, SaveStorage.Data.MusicOn, MainGame.TotalSeconds, 0.5f);
     }
 
     /// <summary>
@@ -71,15 +71,15 @@ public static class SoundPlayer {
     /// MainGame.TotalSeconds, so it should be on that clock.
     /// </summary>
     public static void PlaySfx(SfxType sfx, Double time) {
-        PlaySfxTracked(sfx, SaveStorage.Data.zk, time, 0.5f);
+        PlaySfxTracked(sfx, SaveStorage.Data.MusicOn, time, 0.5f);
     }
 
     public static void PlaySfx(SfxType sfx, Single volume) {
-        PlaySfxTracked(sfx, SaveStorage.Data.zk, MainGame.TotalSeconds, volume);
+        PlaySfxTracked(sfx, SaveStorage.Data.MusicOn, MainGame.TotalSeconds, volume);
     }
 
     public static void PlaySfx(SfxType sfx, Double time, Single volume) {
-        PlaySfxTracked(sfx, SaveStorage.Data.zk, time, volume);
+        PlaySfxTracked(sfx, SaveStorage.Data.MusicOn, time, volume);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public static class SoundPlayer {
         if (AudioAvailable) {
             if (enabled && activeInstances.Count < 200) {
                 try {
-                    SoundEffect effect = GameAssets.cgg(sfx); if (effect == null) return null;
+                    SoundEffect effect = GameAssets.GetSoundEffect(sfx); if (effect == null) return null;
                     SoundEffectInstance instance = effect.CreateInstance();
                     if (instance == null) return null;
                     activeInstances.Add(instance);
@@ -129,10 +129,10 @@ public static class SoundPlayer {
     }
 
     public static SoundEffectInstance PlaySfxInstance(SfxType sfx) {
-        if (AudioAvailable && SaveStorage.Data.zk) {
+        if (AudioAvailable && SaveStorage.Data.MusicOn) {
             if (activeInstances.Count < 200) {
                 try {
-                    SoundEffectInstance instance = GameAssets.cgg(sfx).CreateInstance();
+                    SoundEffectInstance instance = GameAssets.GetSoundEffect(sfx).CreateInstance();
                     activeInstances.Add(instance);
                     instance.Play();
                     return instance;
@@ -147,10 +147,10 @@ public static class SoundPlayer {
     }
 
     public static SoundEffectInstance PlaySfxInstanceAtVolume(SfxType sfx, Single volume) {
-        if (AudioAvailable && SaveStorage.Data.zk) {
+        if (AudioAvailable && SaveStorage.Data.MusicOn) {
             if (activeInstances.Count < 200) {
                 try {
-                    SoundEffectInstance instance = GameAssets.cgg(sfx).CreateInstance();
+                    SoundEffectInstance instance = GameAssets.GetSoundEffect(sfx).CreateInstance();
                     activeInstances.Add(instance);
                     instance.Volume = volume;
                     instance.Play();
@@ -172,9 +172,9 @@ public static class SoundPlayer {
     public static void PlayMusic(Song song) {
         if (song != null) {
             if (AudioAvailable) {
-                if (SaveStorage.Data.zk) {
+                if (SaveStorage.Data.MusicOn) {
                     try {
-                        MediaPlayer.Volume = SaveStorage.Data.zm;
+                        MediaPlayer.Volume = SaveStorage.Data.MaxMusicLevel;
                         MediaPlayer.Play(song);
                     }
                     catch (NoAudioHardwareException) {
@@ -188,9 +188,9 @@ public static class SoundPlayer {
     public static void PlayMusicRepeating(Song song, Boolean repeat) {
         if (song != null) {
             if (AudioAvailable) {
-                if (SaveStorage.Data.zk) {
+                if (SaveStorage.Data.MusicOn) {
                     try {
-                        MediaPlayer.Volume = SaveStorage.Data.zm;
+                        MediaPlayer.Volume = SaveStorage.Data.MaxMusicLevel;
                         MediaPlayer.Play(song);
                         MediaPlayer.IsRepeating = repeat;
                     }
@@ -203,7 +203,7 @@ public static class SoundPlayer {
     }
 
     public static void PlayEffect(SoundEffect effect) {
-        if (effect != null && AudioAvailable && SaveStorage.Data.zk && activeInstances.Count < 200) {
+        if (effect != null && AudioAvailable && SaveStorage.Data.MusicOn && activeInstances.Count < 200) {
             try {
                 SoundEffectInstance instance = effect.CreateInstance();
                 activeInstances.Add(instance);
@@ -319,7 +319,6 @@ public static class SoundPlayer {
     public static void TriggerSfx(SfxType sfx) => PlaySfx(sfx);
     public static void TriggerSfx(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
     public static void PlayCrossFading(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
-    public static void aqc(SfxType sfx) => PlaySfx(sfx);
     public static void StartSfx(SfxType sfx) => PlaySfx(sfx);
     public static void PlayCue(SfxType sfx) => PlaySfx(sfx);
     public static void PlaySoundEffect_NonLooping(SfxType sfx) => PlaySfx(sfx);
@@ -327,7 +326,6 @@ public static class SoundPlayer {
     public static void PlaySFXOnce(SfxType sfx, Single volume) => PlaySfx(sfx, volume);
     public static SoundEffectInstance PlayInstance(SfxType sfx, Single volume) => PlaySfxInstanceAtVolume(sfx, volume);
     public static SoundEffectInstance PlayLoop(SfxType sfx) => PlaySfxInstance(sfx);
-    public static void aqe() => PlayRandomSfx();
     public static void PauseAllSfx() => StopAllSfx();
     public static void stop_all_soundfx() => StopAllSfx();
     public static void StopWoosh() => StopAllSfx();

@@ -25,8 +25,8 @@ namespace FENNOMEX.Scene
                 lightPosition.Y = 100.0f;
                 lightPosition.Z = -40.0f;
 
-                // Only the colour target is cleared here, with Palette.arm.
-                game.GraphicsDevice.Clear(ClearOptions.Target, Palette.arm, 1.0f, 0);
+                // Only the colour target is cleared here, with Palette.BlackColor.
+                game.GraphicsDevice.Clear(ClearOptions.Target, Palette.BlackColor, 1.0f, 0);
                 game.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
                 game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
                 SoldierEffect.FogEnabled = true;
@@ -35,10 +35,10 @@ namespace FENNOMEX.Scene
                 SoldierEffect.FogColor = level.FogColor.ToVector3();
                 SoldierEffect.bev(false);
                 SoldierEffect.bev(0.1f);
-                SoldierEffect.beu(Palette.arp);
+                SoldierEffect.beu(Palette.BlackVector);
                 SoldierEffect.beu(GameAssets.CloudSprites[(int) level.GameMap.AreaType]);
                 SoldierEffect.bex(true);
-                SoldierEffect.bew(Palette.aru);
+                SoldierEffect.bew(Palette.WhiteVector);
                 SoldierEffect.LightingEnabled = true;
                 SoldierEffect.bew(true);
                 SoldierEffect.bew(CurrentLightDistance);
@@ -49,7 +49,7 @@ namespace FENNOMEX.Scene
                 wallWorld = Matrix.CreateScale(3, 0.5f, 0.5f);
                 wallWorld *= Matrix.CreateTranslation(new Vector3(-215, 12.0f, 10.0f));
 
-                GameAssets.PropModel.Draw(wallWorld, camera.dfx(), camera.dge());
+                GameAssets.PropModel.Draw(wallWorld, camera.GetView(), camera.GetProjection());
 
                 ///////////////////////////////////////////////////////////////////////////////////////////////////////////
 
@@ -60,10 +60,10 @@ namespace FENNOMEX.Scene
                 AircraftEffect.FogColor = level.FogColor.ToVector3();
                 AircraftEffect.bev(false);
                 AircraftEffect.bev(0.1f);
-                AircraftEffect.beu(Palette.arp);
+                AircraftEffect.beu(Palette.BlackVector);
                 AircraftEffect.beu(GameAssets.ShadowSprites[(int) level.GameMap.AreaType]);
                 AircraftEffect.bex(true);
-                AircraftEffect.bew(Palette.aru);
+                AircraftEffect.bew(Palette.WhiteVector);
                 AircraftEffect.LightingEnabled = true;
                 AircraftEffect.bew(true);
                 AircraftEffect.bew(CurrentLightDistance);
@@ -76,10 +76,10 @@ namespace FENNOMEX.Scene
                 HeavyEffect.FogColor = level.FogColor.ToVector3();
                 HeavyEffect.bev(false);
                 HeavyEffect.bev(0.1f);
-                HeavyEffect.beu(Palette.arp);
+                HeavyEffect.beu(Palette.BlackVector);
                 HeavyEffect.beu(GameAssets.WaterSprites[(int) level.GameMap.AreaType]);
                 HeavyEffect.bex(true);
-                HeavyEffect.bew(Palette.aru);
+                HeavyEffect.bew(Palette.WhiteVector);
                 HeavyEffect.LightingEnabled = true;
                 HeavyEffect.bew(true);
                 HeavyEffect.bew(CurrentLightDistance);
@@ -92,29 +92,29 @@ namespace FENNOMEX.Scene
                 // draw ground
                 Matrix terranWorld = Matrix.CreateScale(1, 0.1f, 0.9f);
                 terranWorld *= Matrix.CreateTranslation(new Vector3(-95.5f, 0.025f, -98.0f));
-                GameAssets.TerrainModel.Draw(terranWorld, camera.dfx(), camera.dge());
+                GameAssets.TerrainModel.Draw(terranWorld, camera.GetView(), camera.GetProjection());
 
                 Matrix terranWorld0 = Matrix.CreateScale(0.8f, 0.1f, 0.9f);
                 terranWorld0 *= Matrix.CreateTranslation(new Vector3(-265.0f, 0.015f, -195.0f));
-                GameAssets.TerrainModel.Draw(terranWorld0, camera.dfx(), camera.dge());
+                GameAssets.TerrainModel.Draw(terranWorld0, camera.GetView(), camera.GetProjection());
 
                 Matrix terranWorld1 = Matrix.CreateScale(0.8f, 0.1f, 0.9f);
                 terranWorld1 *= Matrix.CreateTranslation(new Vector3(-425.0f, 0.02f, -98.0f));
-                GameAssets.TerrainModel.Draw(terranWorld1, camera.dfx(), camera.dge());
+                GameAssets.TerrainModel.Draw(terranWorld1, camera.GetView(), camera.GetProjection());
 
                 Matrix skyWorld = Matrix.CreateScale(1.8f, 1.1f, SniperGunTime);
                 skyWorld *= Matrix.CreateRotationX(MathHelper.ToRadians(-60.0f));
                 skyWorld *= Matrix.CreateTranslation(new Vector3(-265.0f, 6.8f, -2.0f));
-                GameAssets.SkyModel.Draw(skyWorld, camera.dfx(), camera.dge());
+                GameAssets.SkyModel.Draw(skyWorld, camera.GetView(), camera.GetProjection());
 
 
                 AircraftEffect.beu(GameAssets.FoliageSprites[(int) level.GameMap.AreaType]);
-                AircraftEffect.bew(Palette.aru);
+                AircraftEffect.bew(Palette.WhiteVector);
 
                 // draw ground ex
                 Matrix terranExWorld = Matrix.CreateScale(0.75f, 0.1f, 0.51f);
                 terranExWorld *= Matrix.CreateTranslation(new Vector3(-270.0f, 0.0f, -55.0f));
-                GameAssets.TerrainModel.Draw(terranExWorld, camera.dfx(), camera.dge());
+                GameAssets.TerrainModel.Draw(terranExWorld, camera.GetView(), camera.GetProjection());
 
                 if (Controller.HasAnyPlayer())
                 {
@@ -125,7 +125,7 @@ namespace FENNOMEX.Scene
                     AircraftEffect.beu(ScorePanelTexture);
                     AircraftEffect.bex(true);
                     AircraftEffect.bey(0.2f);
-                    GameAssets.TerrainModel.Draw(terranExWorld1, camera.dfx(), camera.dge());
+                    GameAssets.TerrainModel.Draw(terranExWorld1, camera.GetView(), camera.GetProjection());
                 }
 
                 // Restores the value after the 0.2 overlay so later AircraftEffect draws do not
@@ -143,21 +143,21 @@ namespace FENNOMEX.Scene
                 VehicleEffect.bev(lightPosition);
                 if (isDayEnded)
                 {
-                    VehicleEffect.bew(Palette.arz);
+                    VehicleEffect.bew(Palette.SoftGreenVector);
                 }
                 else
                 {
-                    VehicleEffect.bew(Palette.aru);
+                    VehicleEffect.bew(Palette.WhiteVector);
                 }
                 // Sign 1 is used when either GrandMa or GrandPa extension is above zero, otherwise
                 // sign 0.
                 if ((level.MansionExtensionGrandMa > 0) || (level.MansionExtensionGrandPa > 0))
                 {
-                    GameAssets.SignModels[1].Draw(armorWorld, camera.dfx(), camera.dge());
+                    GameAssets.SignModels[1].Draw(armorWorld, camera.GetView(), camera.GetProjection());
                 }
                 else
                 {
-                    GameAssets.SignModels[0].Draw(armorWorld, camera.dfx(), camera.dge());
+                    GameAssets.SignModels[0].Draw(armorWorld, camera.GetView(), camera.GetProjection());
                 }
                 //////////////////////////////////////////////////////////////////////////
                 Controller.DrawScene(dt, camera);
@@ -165,32 +165,32 @@ namespace FENNOMEX.Scene
                 //////////////////////////////////////////////////////////////////////////
                 // draw Particle System
 
-                mSmokeFirePoisonParticleSystem.ip(camera.dfx(), camera.dge());
+                mSmokeFirePoisonParticleSystem.ip(camera.GetView(), camera.GetProjection());
                 mSmokeFirePoisonParticleSystem.iq(gameTime);
 
-                mGreenExhalationParticleSystem.ip(camera.dfx(), camera.dge());
+                mGreenExhalationParticleSystem.ip(camera.GetView(), camera.GetProjection());
                 mGreenExhalationParticleSystem.iq(gameTime);
 
-                mFastSplashParticleSystem.ip(camera.dfx(), camera.dge());
+                mFastSplashParticleSystem.ip(camera.GetView(), camera.GetProjection());
                 mFastSplashParticleSystem.iq(gameTime);
 
-                mQuickStatusParticleSystem.ip(camera.dfx(), camera.dge());
+                mQuickStatusParticleSystem.ip(camera.GetView(), camera.GetProjection());
                 mQuickStatusParticleSystem.iq(gameTime);
 
-                mSlowSplatterParticleSystem.ip(camera.dfx(), camera.dge());
+                mSlowSplatterParticleSystem.ip(camera.GetView(), camera.GetProjection());
                 mSlowSplatterParticleSystem.iq(gameTime);
 
-                mSpecialSplatterParticleSystem.ip(camera.dfx(), camera.dge());
+                mSpecialSplatterParticleSystem.ip(camera.GetView(), camera.GetProjection());
                 mSpecialSplatterParticleSystem.iq(gameTime);
 
-                mGroundSplatterStaticParticleSystemEx.SetCamera(camera.dfx(), camera.dge());
+                mGroundSplatterStaticParticleSystemEx.SetCamera(camera.GetView(), camera.GetProjection());
                 mGroundSplatterStaticParticleSystemEx.Draw(gameTime);
 
 
-                mExplosionParticleSystem.ip(camera.dfx(), camera.dge());
+                mExplosionParticleSystem.ip(camera.GetView(), camera.GetProjection());
                 mExplosionParticleSystem.iq(gameTime);
 
-                mComicLetterParticleSystemEx.ip(camera.dfx(), camera.dge());
+                mComicLetterParticleSystemEx.ip(camera.GetView(), camera.GetProjection());
                 mComicLetterParticleSystemEx.iq(gameTime);
 
                 //////////////////////////////////////////////////////////////////////////
@@ -215,11 +215,11 @@ namespace FENNOMEX.Scene
                             SplashOffset.Z = Controller.uvCoordinates[currPlayer.Index].Y;
                             Viewport viewPort = game.GraphicsDevice.Viewport;
                             // Viewport.Project takes (source, projection, view, world), so
-                            // camera.dge() fills the projection slot and camera.dfx() the view
+                            // camera.GetProjection() fills the projection slot and camera.GetView() the view
                             // slot here. This is the reverse of the order passed to the Draw
                             // calls.
-                            tempPosition = viewPort.Project(SplashOffset, camera.dge(),
-                                                                            camera.dfx(), Matrix.Identity);
+                            tempPosition = viewPort.Project(SplashOffset, camera.GetProjection(),
+                                                                            camera.GetView(), Matrix.Identity);
                             int x = Controller.playerTilePositions[currPlayer.Index].X;
                             int y = Controller.playerTilePositions[currPlayer.Index].Y;
                             // Standing on tile Id 3000 sets isDayEnded. This is read at the
@@ -314,7 +314,7 @@ namespace FENNOMEX.Scene
                     {
                         game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
-                                        null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
+                                        null, Palette.WithAlpha(Palette.WhiteColor, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
@@ -345,7 +345,7 @@ namespace FENNOMEX.Scene
                     {
                         game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
-                                        null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
+                                        null, Palette.WithAlpha(Palette.WhiteColor, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
@@ -375,7 +375,7 @@ namespace FENNOMEX.Scene
                     {
                         game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
-                                        null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
+                                        null, Palette.WithAlpha(Palette.WhiteColor, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
@@ -395,7 +395,7 @@ namespace FENNOMEX.Scene
                     {
                         game.GetBatch().Draw(particle.GetCurrentTexture(),
                                         particle.Pos,
-                                        null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
+                                        null, Palette.WithAlpha(Palette.WhiteColor, particle.CurrentAlpha), 0.0f,
                                         Vector2.Zero, particle.Scale,
                                         SpriteEffects.None, 0.0f);
                     }
@@ -411,7 +411,7 @@ namespace FENNOMEX.Scene
                 var barYPos = game.GetTargetHeight() - (game.SafeTop + 60);
                 game.DrawLabel(LocalizedText.byx(184331979),
                                                   WaveTexture, GameAssets.TileOverlays[9], (Texture2D) null, barXPos,
-                                                  barYPos, Palette.arh);
+                                                  barYPos, Palette.ShadowBlack);
             }
 
             //////////////////////////////////////////////////////////////////////////
@@ -441,7 +441,7 @@ namespace FENNOMEX.Scene
                 {
                     game.GetBatch().Draw(particle.GetCurrentTexture(),
                                     particle.Pos,
-                                    null, Palette.ath(Palette.ars, particle.CurrentAlpha), 0.0f,
+                                    null, Palette.WithAlpha(Palette.WhiteColor, particle.CurrentAlpha), 0.0f,
                                     Vector2.Zero, particle.Scale,
                                     SpriteEffects.None, 0.0f);
                 }
@@ -715,8 +715,8 @@ namespace FENNOMEX.Scene
             }
             if (alpha > 1.0f) alpha = 1.0f;
             if (alpha < 0.0f) alpha = 0.0f;
-            var aa = Palette.ath(Color.White, alpha);
-            var aaRed = Palette.ath(Color.Pink, alpha);
+            var aa = Palette.WithAlpha(Color.White, alpha);
+            var aaRed = Palette.WithAlpha(Color.Pink, alpha);
 
             drawPosition.X -= 86;
             drawPosition.Y -= 10;
@@ -764,8 +764,8 @@ namespace FENNOMEX.Scene
             var alpha = fadeTimer/4.0f;
 
             if (alpha > 1.0f) alpha = 1.0f;
-            var aa = Palette.ath(Color.White, alpha);
-            var aaRed = Palette.ath(Color.Pink, alpha);
+            var aa = Palette.WithAlpha(Color.White, alpha);
+            var aaRed = Palette.WithAlpha(Color.Pink, alpha);
 
 
             game.GetBatch().Draw(DropTexture, drawPosition,

@@ -32,9 +32,9 @@ namespace FENNOMEX.Scene
 
             transparency = transparency < 0.2f ? 0.2f : transparency;
 
-            // A full-screen fill with Palette.arm, drawn first so the tiles and frame that follow
+            // A full-screen fill with Palette.BlackColor, drawn first so the tiles and frame that follow
             // sit on top of it.
-            game.GetBatch().Draw(game.WhiteTexture, new Rectangle(0, 0, game.GetTargetWidth(), game.GetTargetHeight()), Palette.arm);
+            game.GetBatch().Draw(game.WhiteTexture, new Rectangle(0, 0, game.GetTargetWidth(), game.GetTargetHeight()), Palette.BlackColor);
 
             FaceRect.Y = 0;
             FaceRect.Width = 64;
@@ -46,7 +46,7 @@ namespace FENNOMEX.Scene
                 // Each tile value selects a 64-pixel-wide column of the PickupBomb sheet. For
                 // example, a value of 3 gives source X = 192.
                 FaceRect.X = tileIndices[tileIndex] * 64;
-                game.GetBatch().Draw(GameAssets.PickupBomb, tilePositions[tileIndex], FaceRect, Palette.arg, tileScales[tileIndex], Vector2.Zero, tileRotations[tileIndex], SpriteEffects.None, 0f);
+                game.GetBatch().Draw(GameAssets.PickupBomb, tilePositions[tileIndex], FaceRect, Palette.WhiteGhost, tileScales[tileIndex], Vector2.Zero, tileRotations[tileIndex], SpriteEffects.None, 0f);
             }
 
             // The frame starts at -33,-33 and is drawn at four times its texture size, so its
@@ -55,7 +55,7 @@ namespace FENNOMEX.Scene
             FaceRect.Y = -33;
             FaceRect.Width = GameAssets.HudFrame.Width * 4;
             FaceRect.Height = GameAssets.HudFrame.Height * 4;
-            game.GetBatch().Draw(GameAssets.HudFrame, FaceRect, Palette.arg);
+            game.GetBatch().Draw(GameAssets.HudFrame, FaceRect, Palette.WhiteGhost);
 
             // The first batch is closed before backgroundLayer.jn gets the sprite batch. The
             // background layer therefore runs between the two batches, after the tiles and the
@@ -73,9 +73,9 @@ namespace FENNOMEX.Scene
             // down use the unclamped value.
             float lScaleSq = 1f - resultsTimer / 8f;
 
-            Color shadow = Palette.ath(Color.Black, lScaleSq, 0f, .5f);
-            Color lBorder = Palette.ath(Color.White, lScaleSq, 0f, .50f);
-            Color lFinalOverlayColor = Palette.ath(Color.White, lScaleSq, 0, 1f);
+            Color shadow = Palette.ClampAlpha(Color.Black, lScaleSq, 0f, .5f);
+            Color lBorder = Palette.ClampAlpha(Color.White, lScaleSq, 0f, .50f);
+            Color lFinalOverlayColor = Palette.ClampAlpha(Color.White, lScaleSq, 0, 1f);
 
             elapsedTime += pElapsedTime;
 
@@ -104,10 +104,10 @@ namespace FENNOMEX.Scene
                 // The right strip reuses the left texture, mirrored horizontally.
                 game.GetBatch().Draw(GameAssets.HudMeter, DestRect, null, lFinalOverlayColor, 0f, Vector2.Zero, SpriteEffects.FlipHorizontally, 0f);
 
-                shadow = Palette.ath(Color.Black, lScaleSq, 0f, .50f);
-                Color lScoreBoxTopColor = Palette.ath(new Color(44, 44, 44), lScaleSq, 0, 0.8f);
+                shadow = Palette.ClampAlpha(Color.Black, lScaleSq, 0f, .50f);
+                Color lScoreBoxTopColor = Palette.ClampAlpha(new Color(44, 44, 44), lScaleSq, 0, 0.8f);
 
-                shadow = Palette.ath(Color.Black, lScaleSq, 0f, .50f);
+                shadow = Palette.ClampAlpha(Color.Black, lScaleSq, 0f, .50f);
                 drawPosition.Y += 30;
                 game.GetBatch().DrawString(game.BodyFont, TopRightLabel, drawPosition, Color.White);
 
@@ -141,8 +141,8 @@ namespace FENNOMEX.Scene
                 BarRect.Width = 960 - 20;
                 BarRect.Height = 55;
 
-                Color lContinueOverlayColor = Palette.ath(Color.White, lScaleSq, 0, 1f);
-                Color lScoreTextShadowColor = Palette.ath(Color.Black, lScaleSq, 0, .50f);
+                Color lContinueOverlayColor = Palette.ClampAlpha(Color.White, lScaleSq, 0, 1f);
+                Color lScoreTextShadowColor = Palette.ClampAlpha(Color.Black, lScaleSq, 0, .50f);
 
                 drawPosition.X = BottomLeftPosition.X;
                 drawPosition.Y += 47;
@@ -169,9 +169,9 @@ namespace FENNOMEX.Scene
                     FaceRect.Width = 160;
                     FaceRect.Height = 85;
 
-                    // Each slot is tinted with Palette.arc[playerIndex], so Palette.arc needs at
+                    // Each slot is tinted with Palette.TeamColorsFaded[playerIndex], so Palette.TeamColorsFaded needs at
                     // least four entries.
-                    Color lStarScoreOverlayColor = Palette.ath(Palette.arc[playerIndex], lScaleSq, 0, .50f);
+                    Color lStarScoreOverlayColor = Palette.ClampAlpha(Palette.TeamColorsFaded[playerIndex], lScaleSq, 0, .50f);
 
                     game.GetBatch().Draw(game.WhiteTexture, FaceRect, lScoreTextShadowColor);
                     game.GetBatch().Draw(game.WhiteTexture, BarRect, lStarScoreOverlayColor);
@@ -225,10 +225,10 @@ namespace FENNOMEX.Scene
                 // Each stat row is a 625-wide label bar followed by a 210-wide value bar, both 30
                 // high. The rows sit at Y offsets 180, 213, 247 and 283.
                 lContinueOverlayColor = Color.Black;
-                lContinueOverlayColor = Palette.ath(lContinueOverlayColor, lScaleSq, 0, 0.5f);
-                lScoreTextShadowColor = Palette.ath(lContinueOverlayColor, lScaleSq, 0, 0.7f);
-                Color lScoreBarOverlayColor = Palette.ath(Color.Gold, lScaleSq, 0, 1);
-                Color lBarShadowColor = Palette.ath(Color.White, lScaleSq, 0, 1f);
+                lContinueOverlayColor = Palette.ClampAlpha(lContinueOverlayColor, lScaleSq, 0, 0.5f);
+                lScoreTextShadowColor = Palette.ClampAlpha(lContinueOverlayColor, lScaleSq, 0, 0.7f);
+                Color lScoreBarOverlayColor = Palette.ClampAlpha(Color.Gold, lScaleSq, 0, 1);
+                Color lBarShadowColor = Palette.ClampAlpha(Color.White, lScaleSq, 0, 1f);
 
                 BarRect.X = lX + 20;
                 BarRect.Y = (int)BasePosition.Y + 180;
@@ -248,7 +248,7 @@ namespace FENNOMEX.Scene
                 TooltipPosition.X = BasePosition.X + 450;
                 TooltipPosition.Y = BasePosition.Y + 140;
 
-                lFinalOverlayColor = Palette.ath(Color.Gold, 1);
+                lFinalOverlayColor = Palette.WithAlpha(Color.Gold, 1);
 
                 MessageTextSize = drawPosition;
                 MessageTextSize.X -= 80;
@@ -259,12 +259,12 @@ namespace FENNOMEX.Scene
                 FaceRect.Height = 25;
 
                 // The clamp applies only to the colours built after this point. Earlier colours
-                // may pass an alpha factor above 1 to Palette.ath.
+                // may pass an alpha factor above 1 to Palette.WithAlpha.
                 if (lScaleSq > 1)
                     lScaleSq = 1;
 
-                Color lOverlayColor2 = Palette.ath(Color.White, lScaleSq);
-                Color lShadowColor2 = Palette.ath(Color.Gold, lScaleSq);
+                Color lOverlayColor2 = Palette.WithAlpha(Color.White, lScaleSq);
+                Color lShadowColor2 = Palette.WithAlpha(Color.Gold, lScaleSq);
                 
 	            // The days target is CurrentDay - 1. Each frame adds 5% of CurrentDay, so the
 	            // count finishes in about 20 frames. For example, on day 11 it adds 0.55 per frame
@@ -278,7 +278,7 @@ namespace FENNOMEX.Scene
 	
 	                if (KillTickTimer <= 0)
 	                {
-	                    SoundPlayer.aqc(SfxType.ScoreRollingByMissionStar);
+	                    SoundPlayer.PlaySfx(SfxType.ScoreRollingByMissionStar);
 	                    KillTickTimer = 0.3f;
 	                }
 	                
@@ -290,7 +290,7 @@ namespace FENNOMEX.Scene
 	            if (displayedDays > level.CurrentDay - 1)
 	            {
 	                displayedDays = level.CurrentDay - 1;
-                    SoundPlayer.aqc(SfxType.ScoreRollingByStopped);
+                    SoundPlayer.PlaySfx(SfxType.ScoreRollingByStopped);
 	            }
 	
                 drawPosition.X += 30;
@@ -306,8 +306,8 @@ namespace FENNOMEX.Scene
 
                 // Draw "hit" zombies
                 shadow = Color.Gray;
-                shadow = Palette.ath(shadow, lScaleSq, 0, 0.5f);
-                Color lGrayShadowColor = Palette.ath(shadow, lScaleSq, 0, 0.7f);
+                shadow = Palette.ClampAlpha(shadow, lScaleSq, 0, 0.5f);
+                Color lGrayShadowColor = Palette.ClampAlpha(shadow, lScaleSq, 0, 0.7f);
 
                 BarRect.X = lX + 20;
                 BarRect.Y = (int)BasePosition.Y + 213;
@@ -333,13 +333,13 @@ namespace FENNOMEX.Scene
 	
 	                if (KillTickTimer <= 0)
 	                {
-                        SoundPlayer.aqc(SfxType.ScoreRollingByMissionStar);
+                        SoundPlayer.PlaySfx(SfxType.ScoreRollingByMissionStar);
 	                    KillTickTimer = 0.3f;
 	                }
 	            }
 	            if (displayedKills > level.KilledEnemiesTotal)
 	            {
-                    SoundPlayer.aqc(SfxType.ScoreRollingByStopped);
+                    SoundPlayer.PlaySfx(SfxType.ScoreRollingByStopped);
 
 	                displayedKills = level.KilledEnemiesTotal;	
 	            }
@@ -358,9 +358,9 @@ namespace FENNOMEX.Scene
                 game.GetBatch().DrawString(game.BodyFont, LocalizedText.byx(184329568), drawPosition, lBarShadowColor);
                 game.GetBatch().DrawString(game.BodyFont, ((int)displayedKills).ToString(), TooltipPosition, lScoreBarOverlayColor);
 
-                lContinueOverlayColor = Palette.arm;
-                lContinueOverlayColor = Palette.ath(lContinueOverlayColor, lScaleSq, 0, 0.5f);
-                lScoreTextShadowColor = Palette.ath(lContinueOverlayColor, lScaleSq, 0, 0.7f);
+                lContinueOverlayColor = Palette.BlackColor;
+                lContinueOverlayColor = Palette.ClampAlpha(lContinueOverlayColor, lScaleSq, 0, 0.5f);
+                lScoreTextShadowColor = Palette.ClampAlpha(lContinueOverlayColor, lScaleSq, 0, 0.7f);
 
                 BarRect.X = lX + 20;
                 BarRect.Y = (int)BasePosition.Y + 247;
@@ -385,7 +385,7 @@ namespace FENNOMEX.Scene
 
                     if (KillTickTimer <= 0)
                     {
-                        SoundPlayer.aqc(SfxType.ScoreRollingByMissionStar);
+                        SoundPlayer.PlaySfx(SfxType.ScoreRollingByMissionStar);
                         KillTickTimer = 0.3f;
                     }
                 }
@@ -393,7 +393,7 @@ namespace FENNOMEX.Scene
                 if (displayedCash > level.CashCollectedTotal)
                 {
                     displayedCash = level.CashCollectedTotal;
-                    SoundPlayer.aqc(SfxType.ScoreRollingByStopped);
+                    SoundPlayer.PlaySfx(SfxType.ScoreRollingByStopped);
                 }
 
                 // Cash text is drawn 25 pixels above its bar offset of 270, so the text sits
@@ -415,7 +415,7 @@ namespace FENNOMEX.Scene
                 BarRect.Width = 625;
                 BarRect.Height = 30;
 
-                lFinalOverlayColor = Palette.ath(Color.Gold, 1);
+                lFinalOverlayColor = Palette.WithAlpha(Color.Gold, 1);
 
                 game.GetBatch().Draw(game.WhiteTexture, BarRect, shadow);
 
@@ -436,14 +436,14 @@ namespace FENNOMEX.Scene
 
                     if (KillTickTimer <= 0)
                     {
-                        SoundPlayer.aqc(SfxType.ScoreRollingByMissionStar);
+                        SoundPlayer.PlaySfx(SfxType.ScoreRollingByMissionStar);
                         KillTickTimer = 0.3f;
                     }
                 }
                 if (displayedBrains > level.BrainsCollectedTotal)
                 {
                     displayedBrains = level.BrainsCollectedTotal;
-                    SoundPlayer.aqc(SfxType.ScoreRollingByStopped);
+                    SoundPlayer.PlaySfx(SfxType.ScoreRollingByStopped);
                 }
 
                 // Brains text is pulled up 55 pixels from 335 to line up with the bar at 283.
@@ -467,7 +467,7 @@ namespace FENNOMEX.Scene
                 wobblePhase += pElapsedTime * 20f;
 
                 lFinalOverlayColor = lFinalOverlayShaded;
-                lFinalOverlayColor = Palette.ath(Color.Orange, lScaleSq, 0, .50f);
+                lFinalOverlayColor = Palette.ClampAlpha(Color.Orange, lScaleSq, 0, .50f);
 
                 BarRect.X = lX + 20;
                 BarRect.Y = (int)BasePosition.Y + 330;
@@ -485,7 +485,7 @@ namespace FENNOMEX.Scene
 
                     if (KillTickTimer <= 0)
                     {
-                        SoundPlayer.aqc(SfxType.ScoreRollingByMissionStar);
+                        SoundPlayer.PlaySfx(SfxType.ScoreRollingByMissionStar);
                         KillTickTimer = 0.3f;
                     }
 
@@ -494,7 +494,7 @@ namespace FENNOMEX.Scene
                 if (displayedScore > level.CalculateTotalScore(playerTeam.Players.Count))
                 {
                     displayedScore = level.CalculateTotalScore(playerTeam.Players.Count);
-                    SoundPlayer.aqc(SfxType.ScoreRollingByStopped);
+                    SoundPlayer.PlaySfx(SfxType.ScoreRollingByStopped);
                 }
 
                 TooltipPosition.X = BasePosition.X + 600;
@@ -537,7 +537,7 @@ namespace FENNOMEX.Scene
 
             if (CashTickTimer <= 0)
             {
-                SoundPlayer.aqe();
+                SoundPlayer.PlayRandomSfx();
                 CashTickTimer = 4f;
             }
 
@@ -547,8 +547,8 @@ namespace FENNOMEX.Scene
             // the results.
             if (showButtons)
             {
-                game.DrawLabel(LocalizedText.byx(184329532), FrameTexture2, GameAssets.TileOverlays[10], GameAssets.TileOverlays[5], 670, game.GetTargetHeight() - (game.SafeTop + 55), Palette.aro);
-                game.DrawLabel(LocalizedText.byx(184329474), WaveTexture, GameAssets.TileOverlays[9], GameAssets.TileOverlays[8], 270, game.GetTargetHeight() - (game.SafeTop + 55), Palette.aro);
+                game.DrawLabel(LocalizedText.byx(184329532), FrameTexture2, GameAssets.TileOverlays[10], GameAssets.TileOverlays[5], 670, game.GetTargetHeight() - (game.SafeTop + 55), Palette.ShadowDeep);
+                game.DrawLabel(LocalizedText.byx(184329474), WaveTexture, GameAssets.TileOverlays[9], GameAssets.TileOverlays[8], 270, game.GetTargetHeight() - (game.SafeTop + 55), Palette.ShadowDeep);
             }
 
             // This closes the batch opened before the score box. It must be reached on every call
@@ -599,7 +599,7 @@ namespace FENNOMEX.Scene
             {
                 // The colour swings between light gray and yellow as the cosine of animationTimer
                 // changes.
-                game.GetBatch().Draw(GroundTexture, BarRect, FaceRect, Palette.ath(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
+                game.GetBatch().Draw(GroundTexture, BarRect, FaceRect, Palette.LerpColor(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
 
                 // A 25x25 logo sits 15 pixels above the top of the fill, so it rises with the
                 // value.
@@ -607,7 +607,7 @@ namespace FENNOMEX.Scene
                 BarRect.Width = 25;
                 BarRect.Height = 25;
 
-                game.GetBatch().Draw(pLogoT2D, BarRect, null, Palette.ath(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
+                game.GetBatch().Draw(pLogoT2D, BarRect, null, Palette.LerpColor(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
 
             }
             else
@@ -652,10 +652,10 @@ namespace FENNOMEX.Scene
                 }
             }
 
-            Color lOverlayColor = Palette.ath(Color.White, FadeAmount);
-            Color lOverlayColor2 = Palette.ath(Color.Yellow, FadeAmount);
+            Color lOverlayColor = Palette.WithAlpha(Color.White, FadeAmount);
+            Color lOverlayColor2 = Palette.WithAlpha(Color.Yellow, FadeAmount);
 
-            Color lOverlayColor3 = Palette.ath(Color.Red, FadeAmount);
+            Color lOverlayColor3 = Palette.WithAlpha(Color.Red, FadeAmount);
 
             DestRect.X = 230;
             DestRect.Y = 139;
@@ -754,7 +754,7 @@ namespace FENNOMEX.Scene
             drawPosition.X = ScreenOrigin.X + 130;
             drawPosition.Y = ScreenOrigin.Y + 430;
 
-            game.GetBatch().DrawString(game.TitleFont, LocalizedText.byx(184329334), drawPosition, Palette.ath(Color.Orange, Color.Red, flashPhase));
+            game.GetBatch().DrawString(game.TitleFont, LocalizedText.byx(184329334), drawPosition, Palette.LerpColor(Color.Orange, Color.Red, flashPhase));
 
             BarRect.X = (int)ScreenOrigin.X - 10;
             BarRect.Y = (int)ScreenOrigin.Y + 240;
@@ -774,7 +774,7 @@ namespace FENNOMEX.Scene
             BarRect.Height = 100;
             game.GetBatch().Draw(GameAssets.RibbonFrames[0], BarRect, lOverlayColor);
 
-            game.DrawLabel(LocalizedText.byx(184329300), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], SelectionTexture, 550, 600, Palette.arh);
+            game.DrawLabel(LocalizedText.byx(184329300), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], SelectionTexture, 550, 600, Palette.ShadowBlack);
         }
 
         /// <summary>
@@ -823,8 +823,8 @@ namespace FENNOMEX.Scene
             int lX = game.SafeLeft + 20;
             int lY = game.GetTargetHeight() - (game.SafeTop + 80);
 
-            game.DrawLabel(LocalizedText.byx(184329263), GameAssets.TileOverlays[5], GameAssets.TileOverlays[10], FrameTexture2, lX, lY, Palette.arh);
-            game.DrawLabel(LocalizedText.byx(184329227), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], WaveTexture, lX, lY + 35, Palette.arh);
+            game.DrawLabel(LocalizedText.byx(184329263), GameAssets.TileOverlays[5], GameAssets.TileOverlays[10], FrameTexture2, lX, lY, Palette.ShadowBlack);
+            game.DrawLabel(LocalizedText.byx(184329227), GameAssets.TileOverlays[8], GameAssets.TileOverlays[9], WaveTexture, lX, lY + 35, Palette.ShadowBlack);
         }
 
         #endregion Update

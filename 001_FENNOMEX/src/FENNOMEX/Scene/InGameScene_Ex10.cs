@@ -42,11 +42,11 @@ namespace FENNOMEX.Scene
 
             alpha = alpha < 0f ? 0f : alpha;
 
-            GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0f, 0.5f));
+            GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ClampAlpha(Colors.WhiteColor, alpha, 0f, 0.5f));
 
             drawPosition.X = BarRect.X + 5;
             drawPosition.Y = BarRect.Y + 5;
-            GameApp.GetBatch().DrawString(GameApp.BodyFont, popupText, drawPosition, Colors.ath(Colors.ars, alpha));
+            GameApp.GetBatch().DrawString(GameApp.BodyFont, popupText, drawPosition, Colors.WithAlpha(Colors.WhiteColor, alpha));
         }
 
         private void DrawBanner(float elapsed, float top)
@@ -103,11 +103,11 @@ namespace FENNOMEX.Scene
                     else
                         pulse = 1f - (PulseTimer - 1f);
 
-                    color = Colors.ath(Microsoft.Xna.Framework.Color.Yellow, Microsoft.Xna.Framework.Color.DarkRed, pulse);
+                    color = Colors.LerpColor(Microsoft.Xna.Framework.Color.Yellow, Microsoft.Xna.Framework.Color.DarkRed, pulse);
                 }
                 else
                 {
-                    color = Colors.ath(Colors.ars, alpha);
+                    color = Colors.WithAlpha(Colors.WhiteColor, alpha);
                 }
 
                 MessageTextSize = GameApp.BodyFont.MeasureString(bannerText);
@@ -126,7 +126,7 @@ namespace FENNOMEX.Scene
                 // at 70.
                 BarRect.Y = BarRect.Y = (int)top;
 
-                GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0f, 0.5f));
+                GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ClampAlpha(Colors.WhiteColor, alpha, 0f, 0.5f));
 
                 drawPosition.X = BarRect.X + 10;
 
@@ -135,7 +135,7 @@ namespace FENNOMEX.Scene
                     // The icon is centred vertically in the 70 px bar, and the text then starts
                     // after the icon width plus 20 px.
                     drawPosition.Y = BarRect.Y + (BarRect.Height - bannerIcon.Height) / 2;
-                    GameApp.GetBatch().Draw(bannerIcon, drawPosition, Colors.ath(Colors.ars, alpha, 0f, 1f));
+                    GameApp.GetBatch().Draw(bannerIcon, drawPosition, Colors.ClampAlpha(Colors.WhiteColor, alpha, 0f, 1f));
 
                     drawPosition.X += bannerIcon.Width;
                 }
@@ -173,14 +173,14 @@ namespace FENNOMEX.Scene
                 if (playerActive[playerTeam.Players[i].Index])
                 {
                     playerTimers[playerTeam.Players[i].Index] -= elapsed;
-                    RendaTro.GameModel.GunType gun = ItemCatalog.cex[playerGunIndex[playerTeam.Players[i].Index]];
+                    RendaTro.GameModel.GunType gun = ItemCatalog.GunTypesById[playerGunIndex[playerTeam.Players[i].Index]];
 
                     MessageTextSize = GameApp.BodyFont.MeasureString(gun.DisplayName);
 
                     // The card follows the player on screen. The world position is projected with
                     // the camera matrices, then the 300x105 card is placed 135 px left and 180 px
                     // above that point.
-                    AnchorPosition = GameApp.GraphicsDevice.Viewport.Project(playerTeam.Players[i].DrawPosition, camera.dge(), camera.dfx(), Microsoft.Xna.Framework.Matrix.Identity);
+                    AnchorPosition = GameApp.GraphicsDevice.Viewport.Project(playerTeam.Players[i].DrawPosition, camera.GetProjection(), camera.GetView(), Microsoft.Xna.Framework.Matrix.Identity);
 
                     BarRect.X = (int)AnchorPosition.X - 135;
                     BarRect.Y = (int)AnchorPosition.Y - 180;
@@ -202,16 +202,16 @@ namespace FENNOMEX.Scene
                     }
                     alpha = alpha < 0f ? 0f : alpha;
 
-                    GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ath(Colors.ars, alpha, 0, 0.5f));
+                    GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect, Colors.ClampAlpha(Colors.WhiteColor, alpha, 0, 0.5f));
 
                     drawPosition.X = BarRect.X + 45;
                     drawPosition.Y = BarRect.Y + 05;
-                    GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328296), drawPosition, Colors.ath(Colors.ars, alpha));
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328296), drawPosition, Colors.WithAlpha(Colors.WhiteColor, alpha));
 
                     drawPosition.X = BarRect.X + 80;
                     drawPosition.Y = BarRect.Y + 35;
 
-                    GameApp.GetBatch().Draw(gun.IconSprite, drawPosition, Colors.ath(Colors.ars, alpha));
+                    GameApp.GetBatch().Draw(gun.IconSprite, drawPosition, Colors.WithAlpha(Colors.WhiteColor, alpha));
 
                     // This centres the gun name in the fixed 300 px card width. A name wider than
                     // 300 px gives a negative offset and starts left of the card.
@@ -219,7 +219,7 @@ namespace FENNOMEX.Scene
                     drawPosition.X = BarRect.X + gunNameWidth;
                     drawPosition.Y = BarRect.Y + 65;
 
-                    GameApp.GetBatch().DrawString(GameApp.BodyFont, gun.DisplayName ?? string.Empty, drawPosition, Colors.ath(Colors.ars, alpha));
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, gun.DisplayName ?? string.Empty, drawPosition, Colors.WithAlpha(Colors.WhiteColor, alpha));
 
                     // The card is still drawn in the frame its timer reaches zero, at alpha 0, and
                     // is deactivated only afterwards.
@@ -297,12 +297,12 @@ namespace FENNOMEX.Scene
             BarRect.Y = (int)position.Y + 24;
             BarRect.Width = 256;
             BarRect.Height = 128;
-            GameApp.GetBatch().Draw(this.BannerTexture, BarRect, Colors.ars);
+            GameApp.GetBatch().Draw(this.BannerTexture, BarRect, Colors.WhiteColor);
             FaceRect.X = BarRect.X;
             FaceRect.Y = BarRect.Y + 100;
             FaceRect.Width = BarRect.Width;
             FaceRect.Height = 36;
-            GameApp.GetBatch().Draw(ItemCatalog.cby, FaceRect, Colors.ars);
+            GameApp.GetBatch().Draw(ItemCatalog.ToolbarTop, FaceRect, Colors.WhiteColor);
             // iconPos is reused as a draw position here, overwriting line4's measurement. This is
             // harmless because line4 is the last line and its height is never needed.
             iconPos.X = BarRect.X - 10;
@@ -366,7 +366,7 @@ namespace FENNOMEX.Scene
             // every few seconds at typical frame rates.
             if (RendaTro.GameUtilities.Rand.Next(0, 200) == 0)
             {
-                SoundPlayer.aqe();
+                SoundPlayer.PlayRandomSfx();
             }
 
             // This method opens and closes its own sprite batch. The caller must not have a batch
@@ -388,11 +388,11 @@ namespace FENNOMEX.Scene
                 alpha = this.characterTimer / 2f;
             }
 
-            // Both colours are built before alpha is clamped, so Colors.ath receives the raw
+            // Both colours are built before alpha is clamped, so Colors.ClampAlpha receives the raw
             // value. For example, with characterTimer above 10, alpha is negative. The clamp only
             // affects the particle tint.
-            Microsoft.Xna.Framework.Color color = Colors.ath(Colors.ars, alpha, 0f, 1f);
-            Microsoft.Xna.Framework.Color color2 = Colors.ath(Colors.ars, alpha, 0f, 0.5f);
+            Microsoft.Xna.Framework.Color color = Colors.ClampAlpha(Colors.WhiteColor, alpha, 0f, 1f);
+            Microsoft.Xna.Framework.Color color2 = Colors.ClampAlpha(Colors.WhiteColor, alpha, 0f, 0.5f);
             alpha = alpha < 0f ? 0f : alpha;
 
             GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect,  color2);
@@ -427,7 +427,7 @@ namespace FENNOMEX.Scene
         {
             if (RendaTro.GameUtilities.Rand.Next(0, 200) == 0)
             {
-                SoundPlayer.aqe();
+                SoundPlayer.PlayRandomSfx();
             }
 
             GameApp.GetBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
@@ -449,9 +449,9 @@ namespace FENNOMEX.Scene
                 alpha = areaTimer / 2f;
             }
 
-            Microsoft.Xna.Framework.Color color = Colors.ath(Colors.ars, alpha, 0f, 1f);
-            Microsoft.Xna.Framework.Color color2 = Colors.ath(Colors.asa, alpha, 0f, 1f);
-            Microsoft.Xna.Framework.Color color3 = Colors.ath(Colors.ars, alpha, 0f, 0.5f);
+            Microsoft.Xna.Framework.Color color = Colors.ClampAlpha(Colors.WhiteColor, alpha, 0f, 1f);
+            Microsoft.Xna.Framework.Color color2 = Colors.ClampAlpha(Colors.ErrorRed, alpha, 0f, 1f);
+            Microsoft.Xna.Framework.Color color3 = Colors.ClampAlpha(Colors.WhiteColor, alpha, 0f, 0.5f);
             alpha = alpha < 0f ? 0f : alpha;
 
             GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect,color3);
@@ -513,12 +513,12 @@ namespace FENNOMEX.Scene
                 BarRect.Width = 400;
                 BarRect.Height = 185;
 
-                GameApp.GetBatch().Draw(ItemCatalog.ccx, BarRect, Colors.aqq);
-                GameApp.DrawLabel(TextLookup.byx(184328199), ItemCatalog.cek[24], null, ItemCatalog.cat[24], x, y + 5, Colors.arh);
-                GameApp.DrawLabel(TextLookup.byx(184328428), ItemCatalog.cek[6], null, PauseTexture, x, y + 40, Colors.arh);
-                GameApp.DrawLabel(TextLookup.byx(184328393), null, null, SelectionTexture, x, y + 75, Colors.arh);
-                GameApp.DrawLabel(TextLookup.byx(184328415), null, ItemCatalog.cek[10], FrameTexture2, x, y + 110, Colors.arh);
-                GameApp.DrawLabel(TextLookup.byx(184328382), ItemCatalog.cek[9], WaveTexture, null, x, y + 145, Colors.arh);
+                GameApp.GetBatch().Draw(ItemCatalog.ButtonIdle, BarRect, Colors.GreyLow);
+                GameApp.DrawLabel(TextLookup.byx(184328199), ItemCatalog.TileOverlays[24], null, ItemCatalog.MenuIcons[24], x, y + 5, Colors.ShadowBlack);
+                GameApp.DrawLabel(TextLookup.byx(184328428), ItemCatalog.TileOverlays[6], null, PauseTexture, x, y + 40, Colors.ShadowBlack);
+                GameApp.DrawLabel(TextLookup.byx(184328393), null, null, SelectionTexture, x, y + 75, Colors.ShadowBlack);
+                GameApp.DrawLabel(TextLookup.byx(184328415), null, ItemCatalog.TileOverlays[10], FrameTexture2, x, y + 110, Colors.ShadowBlack);
+                GameApp.DrawLabel(TextLookup.byx(184328382), ItemCatalog.TileOverlays[9], WaveTexture, null, x, y + 145, Colors.ShadowBlack);
             }
 
             if (messageTimer > 0f)
@@ -556,25 +556,25 @@ namespace FENNOMEX.Scene
                 switch (RendaTro.GameUtilities.Rand.Next(0, 7))
                 {
                     case 0:
-                        SoundPlayer.aqc(SfxType.Polichinela_45);
+                        SoundPlayer.PlaySfx(SfxType.Polichinela_45);
                         break;
                     case 1:
-                        SoundPlayer.aqc(SfxType.Fire5x0);
+                        SoundPlayer.PlaySfx(SfxType.Fire5x0);
                         break;
                     case 2:
-                        SoundPlayer.aqc(SfxType.OprichnikShoot);
+                        SoundPlayer.PlaySfx(SfxType.OprichnikShoot);
                         break;
                     case 3:
-                        SoundPlayer.aqc(SfxType.SfxDoorLok2);
+                        SoundPlayer.PlaySfx(SfxType.SfxDoorLok2);
                         break;
                     case 4:
-                        SoundPlayer.aqc(SfxType.Gasp1);
+                        SoundPlayer.PlaySfx(SfxType.Gasp1);
                         break;
                     case 5:
-                        SoundPlayer.aqc(SfxType.Sabre2);
+                        SoundPlayer.PlaySfx(SfxType.Sabre2);
                         break;
                     default:
-                        SoundPlayer.aqc(SfxType.GunClipIn1);
+                        SoundPlayer.PlaySfx(SfxType.GunClipIn1);
                         break;
                 }
 
@@ -602,7 +602,7 @@ namespace FENNOMEX.Scene
                 return;
             }
 
-            Microsoft.Xna.Framework.Color color = Colors.ath(Microsoft.Xna.Framework.Color.White, alpha);
+            Microsoft.Xna.Framework.Color color = Colors.WithAlpha(Microsoft.Xna.Framework.Color.White, alpha);
             // The shown number is CurrentDay minus 1.
             string text = TextLookup.byx(184331822) + (this.level.CurrentDay - 1) + TextLookup.byx(184328327);
 
