@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 /// <summary>
 /// The models' effect: texture, fog, ambient and diffuse colour, a point light, clipping and
 /// distortion, over a model shader from content. Every mesh part of a model carries one (see
-/// beu(Model, EffectSource)); Model.Draw sets the matrices through IEffectMatrices, and the values
+/// ApplyToModel(Model, EffectSource)); Model.Draw sets the matrices through IEffectMatrices, and the values
 /// reach the shader whenever a pass is applied.
 /// </summary>
 public class EffectSource : Effect, IEffectFog, IEffectMatrices
@@ -49,7 +49,7 @@ public class EffectSource : Effect, IEffectFog, IEffectMatrices
     /// <summary>
     /// Puts source on every mesh part of model, so the model draws with it.
     /// </summary>
-    public static void beu(Model model, EffectSource source)
+    public static void ApplyToModel(Model model, EffectSource source)
     {
         foreach (ModelMesh mesh in model.Meshes)
         {
@@ -63,7 +63,7 @@ public class EffectSource : Effect, IEffectFog, IEffectMatrices
     /// <summary>
     /// Gets the shader this effect was copied from.
     /// </summary>
-    public Effect dhv()
+    public Effect GetSourceEffect()
     {
         return sourceEffect;
     }
@@ -169,7 +169,7 @@ public class EffectSource : Effect, IEffectFog, IEffectMatrices
     /// <summary>
     /// Sets the texture.
     /// </summary>
-    public void beu(Texture2D value)
+    public void SetTexture(Texture2D value)
     {
         texture = value;
     }
@@ -177,7 +177,7 @@ public class EffectSource : Effect, IEffectFog, IEffectMatrices
     /// <summary>
     /// Sets how far the point light reaches.
     /// </summary>
-    public void bew(float value)
+    public void SetLightRange(float value)
     {
         lightRange = value;
     }
@@ -185,7 +185,7 @@ public class EffectSource : Effect, IEffectFog, IEffectMatrices
     /// <summary>
     /// Sets the point light's position.
     /// </summary>
-    public void bev(Vector3 value)
+    public void SetLightPosition(Vector3 value)
     {
         lightPosition = value;
     }
@@ -193,20 +193,10 @@ public class EffectSource : Effect, IEffectFog, IEffectMatrices
     /// <summary>
     /// Sets the opacity (1 is opaque).
     /// </summary>
-    public void bey(float value)
+    public void SetAlpha(float value)
     {
         alpha = value;
     }
-
-    // The scene sets the same values under these short names, in the order FlagScene sets its
-    // water effect with the readable ones.
-    public void beu(bool value) { SetClipEnabled(value); }
-    public void bev(bool value) { SetDistortionEnabled(value); }
-    public void bev(float value) { SetDistortionScale(value); }
-    public void beu(Vector3 value) { SetAmbientColor(value); }
-    public void bex(bool value) { SetTextureEnabled(value); }
-    public void bew(Vector3 value) { SetDiffuseColor(value); }
-    public void bew(bool value) { SetPerPixelLighting(value); }
 
     #endregion
 

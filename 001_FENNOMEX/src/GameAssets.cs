@@ -560,7 +560,7 @@ public static class GameAssets {
                 Effect modelEffect=c_m.Load<Effect>("Shaders/ModelShaderDefault");
                 // The sky, prop and terrain models all share one default model effect. The two
                 // sign models share a single lit EffectSource instance.
-                EffectSource.beu(SkyModel,new EffectSource(modelEffect));
+                EffectSource.ApplyToModel(SkyModel,new EffectSource(modelEffect));
 				
                 PropModel=c_m.Load<Model>("Models/barrel_modelJUNGLE");
                 SignModels=new Model[2];
@@ -568,14 +568,14 @@ public static class GameAssets {
                 {
                     SignModels[i] = c_m.Load<Model>("Models/3dTileCrate" + (i+1));
                 }
-                EffectSource.beu(PropModel,new EffectSource(modelEffect));
-                EffectSource.beu(TerrainModel,new EffectSource(modelEffect));
+                EffectSource.ApplyToModel(PropModel,new EffectSource(modelEffect));
+                EffectSource.ApplyToModel(TerrainModel,new EffectSource(modelEffect));
 
                 Effect litEffect=c_m.Load<Effect>("Shaders/LitDefault");
                 EffectSource litSource=new EffectSource(litEffect);
                 for (int i=0; i<2; i++)
                 {
-                    EffectSource.beu(SignModels[i],litSource);
+                    EffectSource.ApplyToModel(SignModels[i],litSource);
                 }
                 SetLoadProgress(0.18f);
                 break;

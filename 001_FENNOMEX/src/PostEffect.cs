@@ -89,7 +89,7 @@ public sealed class ExtendedEffect : Effect, IEffectFog, IEffectMatrices
                 // Throws if a part's effect is not an EffectSource.
                 EffectSource modelpawn = (EffectSource)(object)part.Effect;
 
-                def.SetBaseEffect(modelpawn.dhv());
+                def.SetBaseEffect(modelpawn.GetSourceEffect());
 
                 part.Effect = def;
             }

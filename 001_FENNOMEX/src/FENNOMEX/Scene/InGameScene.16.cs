@@ -33,16 +33,16 @@ namespace FENNOMEX.Scene
                 SoldierEffect.FogStart = 150;
                 SoldierEffect.FogEnd = 400;
                 SoldierEffect.FogColor = level.FogColor.ToVector3();
-                SoldierEffect.bev(false);
-                SoldierEffect.bev(0.1f);
-                SoldierEffect.beu(Palette.BlackVector);
-                SoldierEffect.beu(GameAssets.CloudSprites[(int) level.GameMap.AreaType]);
-                SoldierEffect.bex(true);
-                SoldierEffect.bew(Palette.WhiteVector);
+                SoldierEffect.SetDistortionEnabled(false);
+                SoldierEffect.SetDistortionScale(0.1f);
+                SoldierEffect.SetAmbientColor(Palette.BlackVector);
+                SoldierEffect.SetTexture(GameAssets.CloudSprites[(int) level.GameMap.AreaType]);
+                SoldierEffect.SetTextureEnabled(true);
+                SoldierEffect.SetDiffuseColor(Palette.WhiteVector);
                 SoldierEffect.LightingEnabled = true;
-                SoldierEffect.bew(true);
-                SoldierEffect.bew(CurrentLightDistance);
-                SoldierEffect.bev(lightPosition);
+                SoldierEffect.SetPerPixelLighting(true);
+                SoldierEffect.SetLightRange(CurrentLightDistance);
+                SoldierEffect.SetLightPosition(lightPosition);
 
                 // Scale comes before translation, so the offset is applied in world units and is
                 // not stretched by the 3x X scale.
@@ -53,37 +53,37 @@ namespace FENNOMEX.Scene
 
                 ///////////////////////////////////////////////////////////////////////////////////////////////////////////
 
-                AircraftEffect.beu(false);
+                AircraftEffect.SetClipEnabled(false);
                 AircraftEffect.FogEnabled = true;
                 AircraftEffect.FogStart = 150;
                 AircraftEffect.FogEnd = 400;
                 AircraftEffect.FogColor = level.FogColor.ToVector3();
-                AircraftEffect.bev(false);
-                AircraftEffect.bev(0.1f);
-                AircraftEffect.beu(Palette.BlackVector);
-                AircraftEffect.beu(GameAssets.ShadowSprites[(int) level.GameMap.AreaType]);
-                AircraftEffect.bex(true);
-                AircraftEffect.bew(Palette.WhiteVector);
+                AircraftEffect.SetDistortionEnabled(false);
+                AircraftEffect.SetDistortionScale(0.1f);
+                AircraftEffect.SetAmbientColor(Palette.BlackVector);
+                AircraftEffect.SetTexture(GameAssets.ShadowSprites[(int) level.GameMap.AreaType]);
+                AircraftEffect.SetTextureEnabled(true);
+                AircraftEffect.SetDiffuseColor(Palette.WhiteVector);
                 AircraftEffect.LightingEnabled = true;
-                AircraftEffect.bew(true);
-                AircraftEffect.bew(CurrentLightDistance);
-                AircraftEffect.bev(lightPosition);
+                AircraftEffect.SetPerPixelLighting(true);
+                AircraftEffect.SetLightRange(CurrentLightDistance);
+                AircraftEffect.SetLightPosition(lightPosition);
 
-                HeavyEffect.beu(false);
+                HeavyEffect.SetClipEnabled(false);
                 HeavyEffect.FogEnabled = true;
                 HeavyEffect.FogStart = 150;
                 HeavyEffect.FogEnd = 400;
                 HeavyEffect.FogColor = level.FogColor.ToVector3();
-                HeavyEffect.bev(false);
-                HeavyEffect.bev(0.1f);
-                HeavyEffect.beu(Palette.BlackVector);
-                HeavyEffect.beu(GameAssets.WaterSprites[(int) level.GameMap.AreaType]);
-                HeavyEffect.bex(true);
-                HeavyEffect.bew(Palette.WhiteVector);
+                HeavyEffect.SetDistortionEnabled(false);
+                HeavyEffect.SetDistortionScale(0.1f);
+                HeavyEffect.SetAmbientColor(Palette.BlackVector);
+                HeavyEffect.SetTexture(GameAssets.WaterSprites[(int) level.GameMap.AreaType]);
+                HeavyEffect.SetTextureEnabled(true);
+                HeavyEffect.SetDiffuseColor(Palette.WhiteVector);
                 HeavyEffect.LightingEnabled = true;
-                HeavyEffect.bew(true);
-                HeavyEffect.bew(CurrentLightDistance);
-                HeavyEffect.bev(lightPosition);
+                HeavyEffect.SetPerPixelLighting(true);
+                HeavyEffect.SetLightRange(CurrentLightDistance);
+                HeavyEffect.SetLightPosition(lightPosition);
 
                 game.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
                 game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
@@ -108,8 +108,8 @@ namespace FENNOMEX.Scene
                 GameAssets.SkyModel.Draw(skyWorld, camera.GetView(), camera.GetProjection());
 
 
-                AircraftEffect.beu(GameAssets.FoliageSprites[(int) level.GameMap.AreaType]);
-                AircraftEffect.bew(Palette.WhiteVector);
+                AircraftEffect.SetTexture(GameAssets.FoliageSprites[(int) level.GameMap.AreaType]);
+                AircraftEffect.SetDiffuseColor(Palette.WhiteVector);
 
                 // draw ground ex
                 Matrix terranExWorld = Matrix.CreateScale(0.75f, 0.1f, 0.51f);
@@ -122,32 +122,32 @@ namespace FENNOMEX.Scene
                     terranExWorld1 *= Matrix.CreateTranslation(new Vector3(-270.0f, 0.005f, -55.0f));
                     // This copy sits 0.005 above the ground drawn just before, at the same place
                     // and scale, so the score texture lies on top of it.
-                    AircraftEffect.beu(ScorePanelTexture);
-                    AircraftEffect.bex(true);
-                    AircraftEffect.bey(0.2f);
+                    AircraftEffect.SetTexture(ScorePanelTexture);
+                    AircraftEffect.SetTextureEnabled(true);
+                    AircraftEffect.SetAlpha(0.2f);
                     GameAssets.TerrainModel.Draw(terranExWorld1, camera.GetView(), camera.GetProjection());
                 }
 
                 // Restores the value after the 0.2 overlay so later AircraftEffect draws do not
                 // keep it. This runs whether or not the overlay was drawn.
-                AircraftEffect.bey(1.0f);
+                AircraftEffect.SetAlpha(1.0f);
 
                 VehicleEffect.FogEnabled = true;
                 VehicleEffect.FogStart = 150;
                 VehicleEffect.FogEnd = 450;
                 VehicleEffect.FogColor = level.FogColor.ToVector3();
-                VehicleEffect.beu(GameAssets.CursorSprites[level.MansionExtensionArmor]);
+                VehicleEffect.SetTexture(GameAssets.CursorSprites[level.MansionExtensionArmor]);
                 VehicleEffect.LightingEnabled = true;
-                VehicleEffect.bew(true);
-                VehicleEffect.bew(CurrentLightDistance);
-                VehicleEffect.bev(lightPosition);
+                VehicleEffect.SetPerPixelLighting(true);
+                VehicleEffect.SetLightRange(CurrentLightDistance);
+                VehicleEffect.SetLightPosition(lightPosition);
                 if (isDayEnded)
                 {
-                    VehicleEffect.bew(Palette.SoftGreenVector);
+                    VehicleEffect.SetDiffuseColor(Palette.SoftGreenVector);
                 }
                 else
                 {
-                    VehicleEffect.bew(Palette.WhiteVector);
+                    VehicleEffect.SetDiffuseColor(Palette.WhiteVector);
                 }
                 // Sign 1 is used when either GrandMa or GrandPa extension is above zero, otherwise
                 // sign 0.
