@@ -4,8 +4,8 @@ using Microsoft.Xna.Framework;
 
 /// <summary>
 /// One pooled projectile. Shots, casings, smoke, gore, shards and puddles all fly as Bullets:
-/// BulletPool launches one with ajo(velocity, position, type, power, range), the scene moves it
-/// with ajo(elapsed) every frame, tests its hits and deactivates it, and FlagScene draws it.
+/// BulletPool launches one with Launch(velocity, position, type, power, range), the scene moves
+/// it with Update(elapsed) every frame, tests its hits and deactivates it, and FlagScene draws it.
 /// </summary>
 public sealed class Bullet
 {
@@ -78,7 +78,7 @@ public sealed class Bullet
 	/// Launches it from position at velocity as type; power multiplies its damage and range is
 	/// the distance it flies. Everything else starts afresh.
 	/// </summary>
-	public void ajo(Vector3 velocity, Vector3 position, BulletType type, float power, float range)
+	public void Launch(Vector3 velocity, Vector3 position, BulletType type, float power, float range)
 	{
 		this.IsActive = true;
 		this.Direction = velocity;
@@ -106,16 +106,16 @@ public sealed class Bullet
 	/// <summary>
 	/// Launches it with its type's own range.
 	/// </summary>
-	public void ajo(Vector3 velocity, Vector3 position, BulletType type, float power)
+	public void Launch(Vector3 velocity, Vector3 position, BulletType type, float power)
 	{
-		this.ajo(velocity, position, type, power, GameAssets.ObjectRanges[(int)type]);
+		this.Launch(velocity, position, type, power, GameAssets.ObjectRanges[(int)type]);
 	}
 
 	/// <summary>
 	/// Moves it by elapsed seconds (falling if IsAffectedByGravity, bouncing off the ground while
 	/// ricochets are left), runs the splash trigger and ends it once its range is flown.
 	/// </summary>
-	public void ajo(float elapsed)
+	public void Update(float elapsed)
 	{
 		if (!this.IsActive)
 		{

@@ -78,7 +78,7 @@ public sealed class BulletPool
 		// passed in.
 		x.Y = 0f;
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokePuff1, GameAssets.ObjectScales[(int)BulletType.SmokePuff1], GameAssets.ObjectRanges[(int)BulletType.SmokePuff1]);
+		this.Bullets[num].Launch(x * 0.5f, e, BulletType.SmokePuff1, GameAssets.ObjectScales[(int)BulletType.SmokePuff1], GameAssets.ObjectRanges[(int)BulletType.SmokePuff1]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -98,7 +98,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Scale is the asset scale times speed times a random 0.5 to 1.5. With speed = 2, each
 		// puff ends up 1 to 3 times the base size.
-		this.Bullets[num].ajo(x * (deltaRand), e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2] * (speed * GameUtilities.RandomFloat(0.5f, 1.5f)), GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
+		this.Bullets[num].Launch(x * (deltaRand), e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2] * (speed * GameUtilities.RandomFloat(0.5f, 1.5f)), GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -114,7 +114,7 @@ public sealed class BulletPool
 		e.Y = 0.5f + GameUtilities.RandomFloat(0, 0.1f);
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * (1.8f), e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs] * (speed * GameUtilities.RandomFloat(0.5f, 1.5f)), GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
+		this.Bullets[num].Launch(x * (1.8f), e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs] * (speed * GameUtilities.RandomFloat(0.5f, 1.5f)), GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 
@@ -134,7 +134,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs], GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
+		this.Bullets[num].Launch(x * 0.5f, e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs], GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -150,7 +150,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs], GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
+		this.Bullets[num].Launch(x * 0.5f, e, BulletType.SmokeParticleGs, GameAssets.ObjectScales[(int)BulletType.SmokeParticleGs], GameAssets.ObjectRanges[(int)BulletType.SmokeParticleGs]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		// Tagged shots set ajh and store room and row. Only the Tagged, Typed and Playerless paths
@@ -171,7 +171,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2], GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
+		this.Bullets[num].Launch(x * 0.5f, e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2], GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -187,7 +187,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 0.5f, e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2], GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
+		this.Bullets[num].Launch(x * 0.5f, e, BulletType.SmokeParticle2, GameAssets.ObjectScales[(int)BulletType.SmokeParticle2], GameAssets.ObjectRanges[(int)BulletType.SmokeParticle2]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		this.Bullets[num].ActivateAttackTileEnable = true;
@@ -208,7 +208,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Multiplier 5 after spread: with y = 0 and a unit direction, the launch speed is exactly
 		// 5.
-		this.Bullets[num].ajo(x * 5f, e, BulletType.SmartBullet, GameAssets.ObjectScales[(int)BulletType.SmartBullet], GameAssets.ObjectRanges[(int)BulletType.SmartBullet]);
+		this.Bullets[num].Launch(x * 5f, e, BulletType.SmartBullet, GameAssets.ObjectScales[(int)BulletType.SmartBullet], GameAssets.ObjectRanges[(int)BulletType.SmartBullet]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -224,7 +224,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 6f, e, BulletType.Bullet, GameAssets.ObjectScales[(int)BulletType.Bullet], GameAssets.ObjectRanges[(int)BulletType.Bullet]);
+		this.Bullets[num].Launch(x * 6f, e, BulletType.Bullet, GameAssets.ObjectScales[(int)BulletType.Bullet], GameAssets.ObjectRanges[(int)BulletType.Bullet]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -240,7 +240,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 6f, e, BulletType.Bullet, GameAssets.ObjectScales[(int)BulletType.Bullet], GameAssets.ObjectRanges[(int)BulletType.Bullet]);
+		this.Bullets[num].Launch(x * 6f, e, BulletType.Bullet, GameAssets.ObjectScales[(int)BulletType.Bullet], GameAssets.ObjectRanges[(int)BulletType.Bullet]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].ActivateAttackTileEnable = true;
 		this.Bullets[num].ActivateAttackTileX = room;
@@ -260,7 +260,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 6.5 after spread. A unit direction with y = 0 moves at 6.5.
-		this.Bullets[num].ajo(x * 6.5f, e, BulletType.BmpFrnBullet1, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet1], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet1]);
+		this.Bullets[num].Launch(x * 6.5f, e, BulletType.BmpFrnBullet1, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet1], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet1]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -277,7 +277,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 2.9 after spread.
-		this.Bullets[num].ajo(x * 2.9f, e, BulletType.MtrS, GameAssets.ObjectScales[(int)BulletType.MtrS], GameAssets.ObjectRanges[(int)BulletType.MtrS]);
+		this.Bullets[num].Launch(x * 2.9f, e, BulletType.MtrS, GameAssets.ObjectScales[(int)BulletType.MtrS], GameAssets.ObjectRanges[(int)BulletType.MtrS]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -294,7 +294,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 0.9 after spread.
-		this.Bullets[num].ajo(x * 0.9f, e, BulletType.BmpBullet, GameAssets.ObjectScales[(int)BulletType.BmpBullet], GameAssets.ObjectRanges[(int)BulletType.BmpBullet]);
+		this.Bullets[num].Launch(x * 0.9f, e, BulletType.BmpBullet, GameAssets.ObjectScales[(int)BulletType.BmpBullet], GameAssets.ObjectRanges[(int)BulletType.BmpBullet]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -310,7 +310,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 0.9f, e, BulletType.BmpFrnBullet3, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet3], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet3]);
+		this.Bullets[num].Launch(x * 0.9f, e, BulletType.BmpFrnBullet3, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet3], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet3]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -327,7 +327,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Y = 0f;
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 4.5f, e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet]);
+		this.Bullets[num].Launch(x * 4.5f, e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -347,7 +347,7 @@ public sealed class BulletPool
 		vector.Z += GameUtilities.RandomFloat(-y, y);
 		// The speed factor is 4.5 plus a random value in [-1, 1], so it varies from 3.5 to 5.5 per
 		// shot.
-		this.Bullets[num].ajo(vector * (GameUtilities.RandomFloat(-1f, 1f) + 4.5f), e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet]);
+		this.Bullets[num].Launch(vector * (GameUtilities.RandomFloat(-1f, 1f) + 4.5f), e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], GameAssets.ObjectRanges[(int)BulletType.BmpFrnBullet]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -367,7 +367,7 @@ public sealed class BulletPool
 		vector.X += GameUtilities.RandomFloat(-y, y);
 		vector.Z += GameUtilities.RandomFloat(-y, y);
 		// The speed factor spans 0.5 to 2.5, so gore pieces scatter at different distances.
-		this.Bullets[num].ajo(vector * (GameUtilities.RandomFloat(0f, 2f) + 0.5f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
+		this.Bullets[num].Launch(vector * (GameUtilities.RandomFloat(0f, 2f) + 0.5f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
@@ -386,7 +386,7 @@ public sealed class BulletPool
 		Vector3 vector = new Vector3(x.X, 0f, x.Y);
 		vector.X += GameUtilities.RandomFloat(-y, y);
 		vector.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(vector * (2.9f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
+		this.Bullets[num].Launch(vector * (2.9f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
@@ -406,7 +406,7 @@ public sealed class BulletPool
 		Vector3 vector = new Vector3(x.X, 0f, x.Y);
 		vector.X += GameUtilities.RandomFloat(-y, y);
 		vector.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(vector * (GameUtilities.RandomFloat(0f, 2f) + 0.5f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
+		this.Bullets[num].Launch(vector * (GameUtilities.RandomFloat(0f, 2f) + 0.5f), e, bulletType, GameAssets.ObjectScales[(int)bulletType], GameAssets.ObjectRanges[(int)bulletType]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -424,7 +424,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 1.1 for the untagged launch and 2.5 for the tagged one, with the same asset
 		// scale.
-		this.Bullets[num].ajo(x * 1.1f, e, BulletType.Armor, GameAssets.ObjectScales[(int)BulletType.Armor], GameAssets.ObjectRanges[(int)BulletType.Armor]);
+		this.Bullets[num].Launch(x * 1.1f, e, BulletType.Armor, GameAssets.ObjectScales[(int)BulletType.Armor], GameAssets.ObjectRanges[(int)BulletType.Armor]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -440,7 +440,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 2.5f, e, BulletType.Armor, GameAssets.ObjectScales[(int)BulletType.Armor], GameAssets.ObjectRanges[(int)BulletType.Armor]);
+		this.Bullets[num].Launch(x * 2.5f, e, BulletType.Armor, GameAssets.ObjectScales[(int)BulletType.Armor], GameAssets.ObjectRanges[(int)BulletType.Armor]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].ActivateAttackTileEnable = true;
 		this.Bullets[num].ActivateAttackTileX = room;
@@ -454,7 +454,7 @@ public sealed class BulletPool
 	{
 		for (int i = 0; i < this.Bullets.Count; i++)
 		{
-			this.Bullets[i].ajo(e);
+			this.Bullets[i].Update(e);
 		}
 	}
 	public Bullet FireRandomRangeTagged(Vector3 e, Vector3 x, float y, Player z, float bDir, float wayDir, int room, int row)
@@ -505,7 +505,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Here bDir is the speed multiplier. It is not an angle.
-		this.Bullets[num].ajo(x * bDir, e, (BulletType)num2, GameAssets.ObjectScales[num2], GameAssets.ObjectRanges[num2]);
+		this.Bullets[num].Launch(x * bDir, e, (BulletType)num2, GameAssets.ObjectScales[num2], GameAssets.ObjectRanges[num2]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
@@ -530,7 +530,7 @@ public sealed class BulletPool
 		int num2 = GameUtilities.Rand.Next(6, 9);
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * bDir, e, (BulletType)num2, GameAssets.ObjectScales[num2], GameAssets.ObjectRanges[num2]);
+		this.Bullets[num].Launch(x * bDir, e, (BulletType)num2, GameAssets.ObjectScales[num2], GameAssets.ObjectRanges[num2]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		this.Bullets[num].ActivateAttackTileX = room;
@@ -565,7 +565,7 @@ public sealed class BulletPool
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// wayDir is passed where other calls pass the asset scale. The range still comes from the
 		// drawn type.
-		this.Bullets[num].ajo(x * bDir, e, (BulletType)num2, wayDir, GameAssets.ObjectRanges[num2]);
+		this.Bullets[num].Launch(x * bDir, e, (BulletType)num2, wayDir, GameAssets.ObjectRanges[num2]);
 		this.Bullets[num].PlayerOwner = z;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 		return this.Bullets[num];
@@ -594,7 +594,7 @@ public sealed class BulletPool
 		position.Y = 0.5f;
 		// After normalizing, the speed is 0.07 to 0.12, independent of the input direction's
 		// length.
-		this.Bullets[num].ajo(vel * GameUtilities.RandomFloat(0.07f, 0.12f), position, (BulletType)casingType, GameAssets.ObjectScales[casingType], GameAssets.ObjectRanges[casingType]);
+		this.Bullets[num].Launch(vel * GameUtilities.RandomFloat(0.07f, 0.12f), position, (BulletType)casingType, GameAssets.ObjectScales[casingType], GameAssets.ObjectRanges[casingType]);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -611,7 +611,7 @@ public sealed class BulletPool
 			num = this.Bullets.IndexOf(item);
 		}
 		position.Y = 0.5f;
-		this.Bullets[num].ajo(vector * 0.15f, position, (BulletType)meatSliver, GameAssets.ObjectScales[meatSliver], GameAssets.ObjectRanges[meatSliver]);
+		this.Bullets[num].Launch(vector * 0.15f, position, (BulletType)meatSliver, GameAssets.ObjectScales[meatSliver], GameAssets.ObjectRanges[meatSliver]);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -635,7 +635,7 @@ public sealed class BulletPool
 		position.Y = 0.5f;
 		// The random factor may be negative, which sends the sliver forward instead of back. The
 		// magnitude is at most 0.01 times wayDir, and the scale is multiplied by mult.
-		this.Bullets[num].ajo(vector * GameUtilities.RandomFloat(-0.01f, 0.01f) * wayDir, position, (BulletType)meatSliver, GameAssets.ObjectScales[meatSliver] * mult, GameAssets.ObjectRanges[meatSliver]);
+		this.Bullets[num].Launch(vector * GameUtilities.RandomFloat(-0.01f, 0.01f) * wayDir, position, (BulletType)meatSliver, GameAssets.ObjectScales[meatSliver] * mult, GameAssets.ObjectRanges[meatSliver]);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 360f);
 	}
@@ -654,7 +654,7 @@ public sealed class BulletPool
 		// carries straight into the speed.
 		direction.X = direction.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
-		this.Bullets[num].ajo(direction * 1.1f, position, (BulletType)beretsimCas, GameAssets.ObjectScales[beretsimCas], GameAssets.ObjectRanges[beretsimCas]);
+		this.Bullets[num].Launch(direction * 1.1f, position, (BulletType)beretsimCas, GameAssets.ObjectScales[beretsimCas], GameAssets.ObjectRanges[beretsimCas]);
 		this.Bullets[num].PlayerOwner = owner;
 		// Casing spin starts in [0, 30]. Smoke and gore start anywhere in [0, 360].
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
@@ -672,7 +672,7 @@ public sealed class BulletPool
 		int mechanCas = (int)BulletType.MechanCas;
 		direction.X = direction.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
-		this.Bullets[num].ajo(direction * 1.1f, position, (BulletType)mechanCas, GameAssets.ObjectScales[mechanCas], GameAssets.ObjectRanges[mechanCas]);
+		this.Bullets[num].Launch(direction * 1.1f, position, (BulletType)mechanCas, GameAssets.ObjectScales[mechanCas], GameAssets.ObjectRanges[mechanCas]);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
@@ -689,7 +689,7 @@ public sealed class BulletPool
 		int m16Cas = (int)BulletType.M16Cas;
 		direction.X = direction.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
-		this.Bullets[num].ajo(direction * 1.1f, position, (BulletType)m16Cas, GameAssets.ObjectScales[m16Cas], GameAssets.ObjectRanges[m16Cas]);
+		this.Bullets[num].Launch(direction * 1.1f, position, (BulletType)m16Cas, GameAssets.ObjectScales[m16Cas], GameAssets.ObjectRanges[m16Cas]);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
@@ -707,7 +707,7 @@ public sealed class BulletPool
 		direction.X = direction.X + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-0.1f, 0.1f);
 		// The speed factor is 0.95 here, while the other casing types use 1.1.
-		this.Bullets[num].ajo(direction * 0.95f, position, (BulletType)slugCas, GameAssets.ObjectScales[slugCas], GameAssets.ObjectRanges[slugCas]);
+		this.Bullets[num].Launch(direction * 0.95f, position, (BulletType)slugCas, GameAssets.ObjectScales[slugCas], GameAssets.ObjectRanges[slugCas]);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
@@ -727,7 +727,7 @@ public sealed class BulletPool
 		direction.X = direction.X + GameUtilities.RandomFloat(-height, height);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-height, height);
 		// ejectSpeed and MaxAngle fill the scale and range slots in place of the asset values.
-		this.Bullets[num].ajo(direction * 0.7f, position, (BulletType)beretsimCas, ejectSpeed, MaxAngle);
+		this.Bullets[num].Launch(direction * 0.7f, position, (BulletType)beretsimCas, ejectSpeed, MaxAngle);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
@@ -745,7 +745,7 @@ public sealed class BulletPool
 		int beretsimCas = (int)BulletType.BrtsmCas;
 		direction.X = direction.X + GameUtilities.RandomFloat(-height, height);
 		direction.Z = direction.Z + GameUtilities.RandomFloat(-height, height);
-		this.Bullets[num].ajo(direction * 0.7f, position, (BulletType)beretsimCas, ejectSpeed, MaxAngle);
+		this.Bullets[num].Launch(direction * 0.7f, position, (BulletType)beretsimCas, ejectSpeed, MaxAngle);
 		this.Bullets[num].PlayerOwner = owner;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
 	}
@@ -763,7 +763,7 @@ public sealed class BulletPool
 		e.Y = height;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 4.5f, e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], bDir);
+		this.Bullets[num].Launch(x * 4.5f, e, BulletType.BmpFrnBullet, GameAssets.ObjectScales[(int)BulletType.BmpFrnBullet], bDir);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -782,7 +782,7 @@ public sealed class BulletPool
 		Vector3 value = new Vector3(GameUtilities.RandomFloat(-1f, 1f), 0f, GameUtilities.RandomFloat(-1f, 1f));
 		value.Normalize();
 		// This four-argument launch passes no range value.
-		this.Bullets[num].ajo(value * 0.75f, e, BulletType.Armor2, GameAssets.ObjectScales[(int)BulletType.Armor2]);
+		this.Bullets[num].Launch(value * 0.75f, e, BulletType.Armor2, GameAssets.ObjectScales[(int)BulletType.Armor2]);
 		this.Bullets[num].PlayerOwner = x;
 	}
 	public void FireRandomTypeTwentyEight(Vector3 e, Vector3 x, float y)
@@ -798,7 +798,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// The type is 28, 29 or 30, but all three use the scale and range of type 28.
-		this.Bullets[num].ajo(x * 0.5f, e, (BulletType)GameUtilities.Rand.Next(28, 31), GameAssets.ObjectScales[28], GameAssets.ObjectRanges[28]);
+		this.Bullets[num].Launch(x * 0.5f, e, (BulletType)GameUtilities.Rand.Next(28, 31), GameAssets.ObjectScales[28], GameAssets.ObjectRanges[28]);
 		// The owner is always cleared, so a reused entry cannot keep a previous Player.
 		this.Bullets[num].PlayerOwner = null;
 		this.Bullets[num].RotationAngle = GameUtilities.RandomFloat(0f, 30f);
@@ -815,7 +815,7 @@ public sealed class BulletPool
 		e.Y = 0.5f;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * GameUtilities.RandomFloat(0.2f, 0.35f), e, BulletType.ExplTest, GameAssets.ObjectScales[(int)BulletType.ExplTest], GameAssets.ObjectRanges[(int)BulletType.ExplTest]);
+		this.Bullets[num].Launch(x * GameUtilities.RandomFloat(0.2f, 0.35f), e, BulletType.ExplTest, GameAssets.ObjectScales[(int)BulletType.ExplTest], GameAssets.ObjectRanges[(int)BulletType.ExplTest]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -843,7 +843,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Y is not zeroed, so any vertical component in x survives into the velocity.
-		this.Bullets[num].ajo(x * 0.15f, e, typ, GameAssets.ObjectScales[(int)typ], GameAssets.ObjectRanges[(int)typ]);
+		this.Bullets[num].Launch(x * 0.15f, e, typ, GameAssets.ObjectScales[(int)typ], GameAssets.ObjectRanges[(int)typ]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -860,7 +860,7 @@ public sealed class BulletPool
 		e.Y = height;
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
-		this.Bullets[num].ajo(x * 0.15f, e, typ, GameAssets.ObjectScales[(int)typ], GameAssets.ObjectRanges[(int)typ]);
+		this.Bullets[num].Launch(x * 0.15f, e, typ, GameAssets.ObjectScales[(int)typ], GameAssets.ObjectRanges[(int)typ]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
@@ -923,7 +923,7 @@ public sealed class BulletPool
 		x.X += GameUtilities.RandomFloat(-y, y);
 		x.Z += GameUtilities.RandomFloat(-y, y);
 		// Speed factor 5.5 after spread.
-		this.Bullets[num].ajo(x * 5.5f, e, BulletType.FleshPiece32, GameAssets.ObjectScales[(int)BulletType.FleshPiece32], GameAssets.ObjectRanges[(int)BulletType.FleshPiece32]);
+		this.Bullets[num].Launch(x * 5.5f, e, BulletType.FleshPiece32, GameAssets.ObjectScales[(int)BulletType.FleshPiece32], GameAssets.ObjectRanges[(int)BulletType.FleshPiece32]);
 		this.Bullets[num].PlayerOwner = z;
 		return this.Bullets[num];
 	}
