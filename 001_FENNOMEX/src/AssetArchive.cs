@@ -18,9 +18,9 @@ public sealed class AssetArchive : ZipFile
 	/// not found as given is looked up again with '\\' turned into '/' and empty and "." parts
 	/// dropped ("Content\\.//img//Bar.xnb" finds "Content/img/Bar.xnb").
 	/// </summary>
-	public AssetEntry dca(String name)
+	public ZipEntry dca(String name)
 	{
-		AssetEntry entry = GetEntry(name);
+		ZipEntry entry = GetEntry(name);
 
 		if(entry == null)
 			entry = GetEntry(String.Join("/", Array.FindAll(name.Split('/', '\\'), part => part.Length > 0 && part != ".")));
@@ -32,7 +32,7 @@ public sealed class AssetArchive : ZipFile
 	/// Opens the data of an entry, read whole into memory so that the reader may seek (MonoGame's
 	/// LZX decoder does).
 	/// </summary>
-	public Stream vx(AssetEntry entry)
+	public Stream vx(ZipEntry entry)
 	{
 		MemoryStream data = new MemoryStream();
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
 /// Reads a stream through a fixed buffer. With a transform set, each fill is also transformed into
@@ -180,7 +181,7 @@ public sealed class BufferedTransformReader
 			if (remaining <= 0)
 			{
 				// End of stream throws rather than returning -1.
-				throw new StorageException(LocalizedText.DecodeString(184350014));
+				throw new ZipException(LocalizedText.DecodeString(184350014));
 			}
 		}
 		byte result = buffer[bufferedCount - remaining];

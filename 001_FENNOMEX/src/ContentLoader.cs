@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework.Content;
+using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
 /// Overrides ContentManager behavior by providing a resource resolution of our own.
@@ -28,7 +29,7 @@ public sealed class ContentLoader : ContentManager
 	{
 		// Backslashes are turned into forward slashes and ".xnb" is appended to match archive
 		// entry names.
-		AssetEntry node = file.dca(RootDirectory + '/' + assetName.Replace('\\', '/') + ".xnb");
+		ZipEntry node = file.dca(RootDirectory + '/' + assetName.Replace('\\', '/') + ".xnb");
 
 		if(node != null)
 			return file.vx(node);

@@ -1,4 +1,5 @@
 using System;
+using ICSharpCode.SharpZipLib;
 
 /// <summary>
 /// Reads the code-length section of a dynamic deflate block and builds its two trees. State
@@ -93,7 +94,7 @@ internal sealed class DeflateDecoder {
                         lastLength = 0;
                     }
                     else if (index == 0) {
-                        throw new CorruptDataException();
+                        throw new SharpZipBaseException();
                     }
 
                     repeatSymbol = symbol - 16;
@@ -109,7 +110,7 @@ internal sealed class DeflateDecoder {
 
                     // Symbol 18 with extra bits 127 writes 138 zeros. A run past totalCount is
                     // rejected.
-                    if (index + repeatCount > totalCount) throw new CorruptDataException();
+                    if (index + repeatCount > totalCount) throw new SharpZipBaseException();
 
                     while (repeatCount-- > 0) lengths[index++] = lastLength;
 

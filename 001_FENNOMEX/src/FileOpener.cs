@@ -1,4 +1,5 @@
 using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
 /// Opens asset streams directly from files.
@@ -18,7 +19,7 @@ public sealed class FileOpener : IStreamOpener
     /// <param name="content">Asset being read</param>
     /// <param name="path">Physical path to the data</param>
     /// <returns>The opened stream, or null when no path is given.</returns>
-    public Stream OpenStreamFor(AssetEntry content, string path)
+    public Stream OpenStreamFor(ZipEntry content, string path)
     {
         Stream result = null;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
 /// Provides a writeable storage directly on a physical file.
@@ -15,20 +16,20 @@ public sealed class FileStorage : StorageBase
     #region constructor
     /// <param name="archive">The archive whose file receives all contents.</param>
     /// <param name="target">The storage target.</param>
-    public FileStorage(AssetArchive archive, StorageTarget target)
+    public FileStorage(AssetArchive archive, FileUpdateMode target)
         : base(target)
     {
         // The storage swaps files at this path, so an archive without one is rejected.
         if (archive.GetFilePath() == null)
         {
-            throw new StorageException("Archive has no file path.");
+            throw new ZipException("Archive has no file path.");
         }
 
         _filePath = archive.GetFilePath();
     }
 
     public FileStorage(AssetArchive archive)
-        : this(archive, default(StorageTarget))
+        : this(archive, default(FileUpdateMode))
     {
     }
     #endregion
@@ -65,7 +66,7 @@ public sealed class FileStorage : StorageBase
         // GetOutputStream or CreateTempFile must have run first.
         if (_stream == null)
         {
-            throw new StorageException("No filesystem data.");
+            throw new ZipException("No filesystem data.");
         }
 
         Stream inputStream = null;

@@ -179,7 +179,7 @@ public sealed partial class FlagScene
 
 	private void BuildBuffers()
 	{
-		FloorVertices = new MeshBatch[4];
+		FloorVertices = new VertexPositionColorTexture[4];
 		// Vertex 0 takes UV (1,1) and the corners go round the quad in order. Every quad below
 		// uses the same corner order, so one index buffer serves them all.
 		FloorVertices[0].TextureCoordinate = new Vector2(1.0f, 1.0f);
@@ -197,7 +197,7 @@ public sealed partial class FlagScene
 
 		FloorBounds = new BoundingBox(new Vector3(-0.5f, 0.0f, -0.5f), new Vector3(0.5f, 0.01f, 0.5f));
 
-		HighlightVertices = new MeshBatch[4];
+		HighlightVertices = new VertexPositionColorTexture[4];
 		HighlightVertices[0].TextureCoordinate = new Vector2(1.0f, 1.0f);
 		HighlightVertices[1].TextureCoordinate = new Vector2(0.0f, 1.0f);
 		HighlightVertices[2].TextureCoordinate = new Vector2(0.0f, 0.0f);
@@ -211,7 +211,7 @@ public sealed partial class FlagScene
 		HighlightVertices[2].Color = Color.OrangeRed;
 		HighlightVertices[3].Color = Color.OrangeRed;
 
-		BannerVertices = new PropInstance[4];
+		BannerVertices = new VertexPositionTexture[4];
 		BannerVertices[0].TextureCoordinate = new Vector2(1.0f, 1.0f);
 		BannerVertices[1].TextureCoordinate = new Vector2(0.0f, 1.0f);
 		BannerVertices[2].TextureCoordinate = new Vector2(0.0f, 0.0f);
@@ -223,7 +223,7 @@ public sealed partial class FlagScene
 		BannerVertices[2].Position = new Vector3(0.5f * GetMapSize(), 1.0f * GetMapSize(), 0.0f);
 		BannerVertices[3].Position = new Vector3(-0.5f * GetMapSize(), 1.0f * GetMapSize(), 0.0f);
 
-		WallVertices = new MeshBatch[4];
+		WallVertices = new VertexPositionColorTexture[4];
 		WallVertices[0].TextureCoordinate = new Vector2(1.0f, 1.0f);
 		WallVertices[1].TextureCoordinate = new Vector2(0.0f, 1.0f);
 		WallVertices[2].TextureCoordinate = new Vector2(0.0f, 0.0f);
@@ -235,7 +235,7 @@ public sealed partial class FlagScene
 
 		WallBounds = new BoundingBox(new Vector3(-0.5f, 0.0f, 0.0f), new Vector3(0.5f, 1.0f, 1.0f));
 
-		SideVertices = new MeshBatch[4];
+		SideVertices = new VertexPositionColorTexture[4];
 		SideVertices[0].TextureCoordinate = new Vector2(1.0f, 1.0f);
 		SideVertices[1].TextureCoordinate = new Vector2(0.0f, 1.0f);
 		SideVertices[2].TextureCoordinate = new Vector2(0.0f, 0.0f);
@@ -264,25 +264,25 @@ public sealed partial class FlagScene
 
 		// WriteOnly buffers cannot be read back, so the vertex arrays remain the only CPU-side
 		// copy of the data.
-		FloorBuffer = new VertexBuffer(game.GraphicsDevice, MeshBatch.VertexDeclaration,
+		FloorBuffer = new VertexBuffer(game.GraphicsDevice, VertexPositionColorTexture.VertexDeclaration,
 		FloorVertices.Length, BufferUsage.WriteOnly);
 		FloorBuffer.SetData(FloorVertices);
 
-		HighlightBuffer = new VertexBuffer(game.GraphicsDevice, MeshBatch.VertexDeclaration,
+		HighlightBuffer = new VertexBuffer(game.GraphicsDevice, VertexPositionColorTexture.VertexDeclaration,
 		HighlightVertices.Length, BufferUsage.WriteOnly);
 		HighlightBuffer.SetData(HighlightVertices);
 
-		WallBuffer = new VertexBuffer(game.GraphicsDevice, MeshBatch.VertexDeclaration,
+		WallBuffer = new VertexBuffer(game.GraphicsDevice, VertexPositionColorTexture.VertexDeclaration,
 		WallVertices.Length, BufferUsage.WriteOnly);
 		WallBuffer.SetData(WallVertices);
 
-		SideBuffer = new VertexBuffer(game.GraphicsDevice, MeshBatch.VertexDeclaration,
+		SideBuffer = new VertexBuffer(game.GraphicsDevice, VertexPositionColorTexture.VertexDeclaration,
 		SideVertices.Length, BufferUsage.WriteOnly);
 		SideBuffer.SetData(SideVertices);
 
-		// Banner vertices use PropInstance, so this buffer needs that type's declaration rather
-		// than MeshBatch's.
-		BannerBuffer = new VertexBuffer(game.GraphicsDevice, PropInstance.VertexDeclaration,
+		// Banner vertices use VertexPositionTexture, so this buffer needs that type's declaration rather
+		// than VertexPositionColorTexture's.
+		BannerBuffer = new VertexBuffer(game.GraphicsDevice, VertexPositionTexture.VertexDeclaration,
 		BannerVertices.Length, BufferUsage.WriteOnly);
 		BannerBuffer.SetData(BannerVertices);
 		// These prop transforms are placed relative to the flag's X and Z, so they move with

@@ -60,12 +60,12 @@ public sealed partial class FlagScene
     private Vector3 mapOrigin;
 
     private Vector3 itemPosition;
-    private MeshBatch[] FloorVertices;
+    private VertexPositionColorTexture[] FloorVertices;
 
-    private MeshBatch[] WallVertices;
-    private MeshBatch[] SideVertices;
-    private MeshBatch[] HighlightVertices;
-    private PropInstance[] BannerVertices;
+    private VertexPositionColorTexture[] WallVertices;
+    private VertexPositionColorTexture[] SideVertices;
+    private VertexPositionColorTexture[] HighlightVertices;
+    private VertexPositionTexture[] BannerVertices;
     private VertexBuffer FloorBuffer;
     private VertexBuffer WallBuffer;
     private VertexBuffer SideBuffer;

@@ -1,4 +1,5 @@
 using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
 /// Maps text ids to display strings.
@@ -23,7 +24,7 @@ public interface IStreamProvider
 
 public interface IStreamOpener
 {
-    Stream OpenStreamFor(AssetEntry entry, string key);
+    Stream OpenStreamFor(ZipEntry entry, string key);
 }
 
 public interface IStreamFilter
@@ -51,10 +52,10 @@ internal interface IBlockFactory
 /// </summary>
 public interface IContentSource
 {
-    AssetEntry OpenFile(string path);
-    AssetEntry OpenFile(string path, bool required);
-    AssetEntry ReadFile(string path);
-    AssetEntry ReadFile(string path, bool required);
+    ZipEntry OpenFile(string path);
+    ZipEntry OpenFile(string path, bool required);
+    ZipEntry ReadFile(string path);
+    ZipEntry ReadFile(string path, bool required);
     ILocalizer Localizer();
     void Localizer(ILocalizer localizer);
 }

@@ -1,7 +1,3 @@
-// FlagScene's floor, wall and banner vertices are MonoGame's stock vertex types under these names.
-global using MeshBatch = Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture;
-global using PropInstance = Microsoft.Xna.Framework.Graphics.VertexPositionTexture;
-
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

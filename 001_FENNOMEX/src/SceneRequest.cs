@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ICSharpCode.SharpZipLib.Tar;
 
 /// <summary>
 /// Adds files to and extracts files from an archive.
@@ -774,7 +775,7 @@ public sealed class SceneRequest : IDisposable
 
 	static void CreateDirectory(string directory)
 	{
-		// Existing directories are left alone. Failures are rethrown as ArchiveException with the
+		// Existing directories are left alone. Failures are rethrown as TarException with the
 		// path in the message.
 		if( !Directory.Exists(directory) )
 		{
@@ -784,7 +785,7 @@ public sealed class SceneRequest : IDisposable
 			}
 			catch( Exception e )
 			{
-				throw new ArchiveException("Cannot create directory '" + directory + "': " + e.Message, e);
+				throw new TarException("Cannot create directory '" + directory + "': " + e.Message, e);
 			}
 		}
 	}

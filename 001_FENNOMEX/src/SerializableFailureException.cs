@@ -1,7 +1,8 @@
 using System;
+using ICSharpCode.SharpZipLib;
 
 [Serializable]
-public sealed class SerializableFailureException : CorruptDataException
+public sealed class SerializableFailureException : SharpZipBaseException
 {
     public SerializableFailureException()
     {

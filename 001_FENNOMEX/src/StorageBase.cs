@@ -1,11 +1,12 @@
 using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
 /// Base class for storages that provide the streams of an archive.
 /// </summary>
 public abstract class StorageBase : IStreamFilter
 {
-	private StorageTarget target;
+	private FileUpdateMode target;
 
 	#region stream methods
 	public abstract Stream GetStream();
@@ -26,12 +27,12 @@ public abstract class StorageBase : IStreamFilter
 	/// <summary>
 	/// The target is fixed at construction and exposed through Target.
 	/// </summary>
-	protected StorageBase(StorageTarget target)
+	protected StorageBase(FileUpdateMode target)
 	{
 		this.target = target;
 	}
 
-	public StorageTarget Target
+	public FileUpdateMode Target
 	{
 		get { return target; }
 	}

@@ -1,2 +1,0 @@
-// One entry of the content archive (AssetArchive): SharpZipLib's ZipEntry.
-global using AssetEntry = ICSharpCode.SharpZipLib.Zip.ZipEntry;
