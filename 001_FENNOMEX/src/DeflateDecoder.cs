@@ -1,5 +1,7 @@
 using System;
 using ICSharpCode.SharpZipLib;
+using ICSharpCode.SharpZipLib.Zip.Compression;
+using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 /// <summary>
 /// Reads the code-length section of a dynamic deflate block and builds its two trees. State
@@ -22,7 +24,7 @@ internal sealed class DeflateDecoder {
 
     private Byte[] codeLengthLengths;
     private Byte[] lengths;
-    private HuffmanTree codeLengthTree;
+    private InflaterHuffmanTree codeLengthTree;
     private Int32 state = 0;
     private Int32 literalCount;
     private Int32 distanceCount;
@@ -32,36 +34,36 @@ internal sealed class DeflateDecoder {
     private Byte lastLength;
     private Int32 index;
 
-    public Boolean DecodeDynamicBlock(BitReader input) {
+    public Boolean DecodeDynamicBlock(StreamManipulator input) {
         Int32 bits, symbol, repeatBitCount, repeatCount;
 
         while (true) {
             switch (state) {
                 case 0:
-                    literalCount = input.avj(5);
+                    literalCount = input.PeekBits(5);
                     if (literalCount < 0) return false;
                     // For example, a 5-bit value of 29 gives 286 literal/length codes.
                     literalCount += 257;
-                    input.dhl(5);
+                    input.DropBits(5);
                     state = 1;
                     continue;
 
                 case 1:
-                    distanceCount = input.avj(5);
+                    distanceCount = input.PeekBits(5);
                     if (distanceCount < 0) return false;
                     distanceCount++;
-                    input.dhl(5);
+                    input.DropBits(5);
                     totalCount = literalCount + distanceCount;
                     lengths = new Byte[totalCount];
                     state = 2;
                     continue;
 
                 case 2:
-                    codeLengthCount = input.avj(4);
+                    codeLengthCount = input.PeekBits(4);
                     if (codeLengthCount < 0) return false;
                     // Between 4 and 19 entries follow, 3 bits each.
                     codeLengthCount += 4;
-                    input.dhl(4);
+                    input.DropBits(4);
                     codeLengthLengths = new Byte[19];
                     index = 0;
                     state = 3;
@@ -69,12 +71,12 @@ internal sealed class DeflateDecoder {
 
                 case 3:
                     for (; index < codeLengthCount; index++) {
-                        if ((bits = input.avj(3)) < 0) return false;
-                        input.dhl(3);
+                        if ((bits = input.PeekBits(3)) < 0) return false;
+                        input.DropBits(3);
                         codeLengthLengths[CodeLengthOrder[index]] = (Byte)bits;
                     }
 
-                    codeLengthTree = new HuffmanTree(codeLengthLengths);
+                    codeLengthTree = new InflaterHuffmanTree(codeLengthLengths);
                     codeLengthLengths = null;
                     index = 0;
                     state = 4;
@@ -83,7 +85,7 @@ internal sealed class DeflateDecoder {
                 case 4:
                     // Clearing the low four bits leaves zero only for 0..15, the direct lengths. A
                     // negative result fails this test and is handled below.
-                    while (((symbol = codeLengthTree.bgf(input)) & ~15) == 0) {
+                    while (((symbol = codeLengthTree.GetSymbol(input)) & ~15) == 0) {
                         lengths[index++] = lastLength = (Byte)symbol;
                         if (index == totalCount) return true;
                     }
@@ -103,9 +105,9 @@ internal sealed class DeflateDecoder {
 
                 case 5:
                     repeatBitCount = RepeatBits[repeatSymbol];
-                    repeatCount = input.avj(repeatBitCount);
+                    repeatCount = input.PeekBits(repeatBitCount);
                     if (repeatCount < 0) return false;
-                    input.dhl(repeatBitCount);
+                    input.DropBits(repeatBitCount);
                     repeatCount += RepeatMinimums[repeatSymbol];
 
                     // Symbol 18 with extra bits 127 writes 138 zeros. A run past totalCount is
@@ -129,15 +131,15 @@ internal sealed class DeflateDecoder {
     /// Valid only after DecodeDynamicBlock returned true. Literal lengths come first in the array
     /// and distance lengths follow.
     /// </summary>
-    public HuffmanTree GetLiteralLengths() {
+    public InflaterHuffmanTree GetLiteralLengths() {
         Byte[] literalLengths = new Byte[literalCount];
         Array.Copy(lengths, 0, literalLengths, 0, literalCount);
-        return new HuffmanTree(literalLengths);
+        return new InflaterHuffmanTree(literalLengths);
     }
 
-    public HuffmanTree GetDistanceLengths() {
+    public InflaterHuffmanTree GetDistanceLengths() {
         Byte[] distanceLengths = new Byte[distanceCount];
         Array.Copy(lengths, literalCount, distanceLengths, 0, distanceCount);
-        return new HuffmanTree(distanceLengths);
+        return new InflaterHuffmanTree(distanceLengths);
     }
 }
