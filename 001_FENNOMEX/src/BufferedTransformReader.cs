@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using ICSharpCode.SharpZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip.Compression;
 
 /// <summary>
 /// Reads a stream through a fixed buffer. With a transform set, each fill is also transformed into
@@ -74,11 +75,11 @@ public sealed class BufferedTransformReader
 		this.remaining = remaining;
 	}
 
-	public void FlushTo(ByteSink sink)
+	public void FlushTo(Inflater sink)
 	{
 		if (remaining > 0)
 		{
-			sink.Write(output, transformedCount - remaining, remaining);
+			sink.SetInput(output, transformedCount - remaining, remaining);
 			remaining = 0;
 		}
 	}

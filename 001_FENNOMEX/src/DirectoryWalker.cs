@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ICSharpCode.SharpZipLib.Core;
 
 /// <summary>
 /// Performs file and directory navigation with file discrimination.
@@ -52,11 +53,11 @@ public sealed class DirectoryWalker
 		// Returns whether a handler was present; with no handler the caller rethrows.
 		if(passCheck = (errorCallback != null))
 		{
-			DataPacket exceptionArgs = new DataPacket(path, e);
+			ScanFailureEventArgs exceptionArgs = new ScanFailureEventArgs(path, e);
 
 			errorCallback(this, exceptionArgs);
 
-			this.passCheck = exceptionArgs.ddi();
+			this.passCheck = exceptionArgs.ContinueRunning;
 		}
 
 		return passCheck;
@@ -69,11 +70,11 @@ public sealed class DirectoryWalker
 
 		if(passCheck = (errorCallback != null))
 		{
-			DataPacket exceptionArgs = new DataPacket(path, e);
+			ScanFailureEventArgs exceptionArgs = new ScanFailureEventArgs(path, e);
 
 			DirectoryError(this, exceptionArgs);
 
-			this.passCheck = exceptionArgs.ddi();
+			this.passCheck = exceptionArgs.ContinueRunning;
 		}
 
 		return passCheck;
@@ -85,10 +86,10 @@ public sealed class DirectoryWalker
 
 		if(stringCallback != null)
 		{
-			PathEventArgs stringArgs = new PathEventArgs(path);
+			ScanEventArgs stringArgs = new ScanEventArgs(path);
 
 			stringCallback(this, stringArgs);
-			passCheck = stringArgs.dnv();
+			passCheck = stringArgs.ContinueRunning;
 		}
 	}
 
@@ -98,10 +99,10 @@ public sealed class DirectoryWalker
 
 		if(stringCallback != null)
 		{
-			PathEventArgs stringArgs = new PathEventArgs(path);
+			ScanEventArgs stringArgs = new ScanEventArgs(path);
 
 			stringCallback(this, stringArgs);
-			passCheck = stringArgs.dnv();
+			passCheck = stringArgs.ContinueRunning;
 		}
 	}
 
@@ -114,7 +115,7 @@ public sealed class DirectoryWalker
 			DirectoryEventArgs enteredArgs = new DirectoryEventArgs(path, hasFile);
 
 			enteredCallback(this, enteredArgs);
-			passCheck = enteredArgs.dnv();
+			passCheck = enteredArgs.ContinueRunning;
 		}
 	}
 

@@ -1,12 +1,13 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using ICSharpCode.SharpZipLib.Core;
 
 public delegate void ResultHandler(object sender, DirectoryEventArgs e);
-public delegate void DataHandler(object sender, PathEventArgs e);
-public delegate void ItemHandler(object sender, PathEventArgs e);
+public delegate void DataHandler(object sender, ScanEventArgs e);
+public delegate void ItemHandler(object sender, ScanEventArgs e);
 public delegate void FrameHandler(object sender, InputEvent e);
-public delegate void PacketHandler(object sender, DataPacket packet);
-public delegate void ValueHandler(object sender, DataPacket packet);
+public delegate void PacketHandler(object sender, ScanFailureEventArgs packet);
+public delegate void ValueHandler(object sender, ScanFailureEventArgs packet);
 public delegate void ErrorHandler(SceneRequest request, ArchiveEntry entry, string message);
 public delegate void StatusHandler(Bullet bullet);
 public delegate void MessageHandler(ProgressBase sender, string message);
