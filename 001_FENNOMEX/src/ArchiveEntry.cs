@@ -43,8 +43,8 @@ public sealed class ArchiveEntry : ICloneable
 	}
 
 	/// <summary>
-	/// The entries of the files and directories in this directory entry's folder. While Profiler
-	/// is running they take its user and group.
+	/// The entries of the files and directories in this directory entry's folder. While
+	/// TarHeaderDefaults is running they take its user and group.
 	/// </summary>
 	public ArchiveEntry[] GetEntries()
 	{
@@ -52,7 +52,7 @@ public sealed class ArchiveEntry : ICloneable
 		ArchiveEntry[] entries = new ArchiveEntry[found.Length];
 		for( int i = 0; i < found.Length; i++ )
 		{
-			Profiler.Apply(found[i]);
+			TarHeaderDefaults.Apply(found[i]);
 			entries[i] = new ArchiveEntry(found[i]);
 		}
 		return entries;
@@ -66,7 +66,7 @@ public sealed class ArchiveEntry : ICloneable
 	/// <summary>
 	/// The user id.
 	/// </summary>
-	public int GetTime()
+	public int GetUserId()
 	{
 		return entry.UserId;
 	}
@@ -74,7 +74,7 @@ public sealed class ArchiveEntry : ICloneable
 	/// <summary>
 	/// Sets the user id.
 	/// </summary>
-	public void SetTime(int userId)
+	public void SetUserId(int userId)
 	{
 		entry.UserId = userId;
 	}
@@ -82,7 +82,7 @@ public sealed class ArchiveEntry : ICloneable
 	/// <summary>
 	/// The user name.
 	/// </summary>
-	public string GetAttributes()
+	public string GetUserName()
 	{
 		return entry.UserName;
 	}
@@ -90,7 +90,7 @@ public sealed class ArchiveEntry : ICloneable
 	/// <summary>
 	/// Sets the user name.
 	/// </summary>
-	public void SetComment(string userName)
+	public void SetUserName(string userName)
 	{
 		entry.UserName = userName;
 	}
@@ -98,12 +98,12 @@ public sealed class ArchiveEntry : ICloneable
 	/// <summary>
 	/// The group id.
 	/// </summary>
-	public int GetNumber()
+	public int GetGroupId()
 	{
 		return entry.GroupId;
 	}
 
-	public void SetNumber(int groupId)
+	public void SetGroupId(int groupId)
 	{
 		entry.GroupId = groupId;
 	}
@@ -111,12 +111,12 @@ public sealed class ArchiveEntry : ICloneable
 	/// <summary>
 	/// The group name.
 	/// </summary>
-	public string GetDate()
+	public string GetGroupName()
 	{
 		return entry.GroupName;
 	}
 
-	public void SetDate(string groupName)
+	public void SetGroupName(string groupName)
 	{
 		entry.GroupName = groupName;
 	}

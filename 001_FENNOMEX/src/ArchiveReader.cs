@@ -24,7 +24,7 @@ public sealed class ArchiveReader : TarInputStream
 	/// <summary>
 	/// Sets whether closing this reader also closes the stream beneath it.
 	/// </summary>
-	public void SetCompressed(bool owner)
+	public void SetStreamOwner(bool owner)
 	{
 		IsStreamOwner = owner;
 	}

@@ -16,8 +16,8 @@ public sealed class SceneRequest : IDisposable
 	bool overwriteOnExtract;
 	bool convertLineEndings;
 
-	int entryFlags;
-	int entryNumber;
+	int userId;
+	int groupId;
 	string stripPrefix;
 	string addPrefix;
 	bool metadataOverride;
@@ -34,8 +34,8 @@ public sealed class SceneRequest : IDisposable
 	/// </summary>
 	bool closed;
 
-	string entryComment = string.Empty;
-	string entryDate = string.Empty;
+	string userName = string.Empty;
+	string groupName = string.Empty;
 	#endregion
 
 	#region constructor
@@ -298,16 +298,16 @@ public sealed class SceneRequest : IDisposable
 	/// <summary>
 	/// Sets metadata that replaces the metadata of added entries.
 	/// </summary>
-	public void SetEntryMetadata(int flags, string comment, int number, string date)
+	public void SetEntryMetadata(int userId, string userName, int groupId, string groupName)
 	{
 		if( closed )
 		{
 			throw new ObjectDisposedException("ZipExtractor");
 		}
-		this.entryFlags = flags;
-		this.entryComment = comment;
-		this.entryNumber = number;
-		this.entryDate = date;
+		this.userId = userId;
+		this.userName = userName;
+		this.groupId = groupId;
+		this.groupName = groupName;
 		this.metadataOverride = true;
 	}
 
@@ -335,40 +335,40 @@ public sealed class SceneRequest : IDisposable
 		this.metadataOverride = value;
 	}
 
-	public int GetEntryFlags()
+	public int GetUserId()
 	{
 		if( closed )
 		{
 			throw new ObjectDisposedException("ZipExtractor");
 		}
-		return entryFlags;
+		return userId;
 	}
 
-	public string GetEntryComment()
+	public string GetUserName()
 	{
 		if( closed )
 		{
 			throw new ObjectDisposedException("ZipExtractor");
 		}
-		return entryComment;
+		return userName;
 	}
 
-	public int GetEntryNumber()
+	public int GetGroupId()
 	{
 		if( closed )
 		{
 			throw new ObjectDisposedException("ZipExtractor");
 		}
-		return entryNumber;
+		return groupId;
 	}
 
-	public string GetEntryDate()
+	public string GetGroupName()
 	{
 		if( closed )
 		{
 			throw new ObjectDisposedException("ZipExtractor");
 		}
-		return entryDate;
+		return groupName;
 	}
 
 	/// <summary>
@@ -396,14 +396,14 @@ public sealed class SceneRequest : IDisposable
 	/// <summary>
 	/// Sets whether closing the archive also closes the stream beneath it.
 	/// </summary>
-	public void SetCompressed(bool compressed)
+	public void SetStreamOwner(bool streamOwner)
 	{
 		if( reader != null )
 		{
-			reader.SetCompressed(compressed);
+			reader.SetStreamOwner(streamOwner);
 			return;
 		}
-		writer.SetCompressed(compressed);
+		writer.SetStreamOwner(streamOwner);
 	}
 
 	/// <summary>
@@ -592,7 +592,7 @@ public sealed class SceneRequest : IDisposable
 			{
 				// Begin and End are paired through finally so End runs even when AddEntry throws.
 				// Both happen only for recursive adds.
-				Profiler.Begin(entry.GetTime(), entry.GetAttributes(), entry.GetNumber(), entry.GetDate());
+				TarHeaderDefaults.Begin(entry.GetUserId(), entry.GetUserName(), entry.GetGroupId(), entry.GetGroupName());
 			}
 			AddEntry(entry, recursive);
 		}
@@ -600,7 +600,7 @@ public sealed class SceneRequest : IDisposable
 		{
 			if( recursive )
 			{
-				Profiler.End();
+				TarHeaderDefaults.End();
 			}
 		}
 	}
@@ -614,10 +614,10 @@ public sealed class SceneRequest : IDisposable
 		// written to the archive.
 		if( metadataOverride )
 		{
-			target.SetNumber(entryNumber);
-			target.SetDate(entryDate);
-			target.SetTime(entryFlags);
-			target.SetComment(entryComment);
+			target.SetGroupId(groupId);
+			target.SetGroupName(groupName);
+			target.SetUserId(userId);
+			target.SetUserName(userName);
 		}
 
 		OnEntryProcessed(target, null);

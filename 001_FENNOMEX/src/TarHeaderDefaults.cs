@@ -4,7 +4,7 @@ using ICSharpCode.SharpZipLib.Tar;
 /// While a directory is added recursively (from Begin to End), the entries found beneath it take
 /// its user and group, as TarHeader's value defaults do in SharpZipLib's TarArchive.
 /// </summary>
-public static class Profiler
+public static class TarHeaderDefaults
 {
 	static bool running;
 	static int userId;
@@ -14,10 +14,10 @@ public static class Profiler
 
 	public static void Begin(int userId, string userName, int groupId, string groupName)
 	{
-		Profiler.userId = userId;
-		Profiler.userName = userName;
-		Profiler.groupId = groupId;
-		Profiler.groupName = groupName;
+		TarHeaderDefaults.userId = userId;
+		TarHeaderDefaults.userName = userName;
+		TarHeaderDefaults.groupId = groupId;
+		TarHeaderDefaults.groupName = groupName;
 		running = true;
 	}
 
