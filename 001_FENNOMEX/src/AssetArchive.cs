@@ -18,7 +18,7 @@ public sealed class AssetArchive : ZipFile
 	/// not found as given is looked up again with '\\' turned into '/' and empty and "." parts
 	/// dropped ("Content\\.//img//Bar.xnb" finds "Content/img/Bar.xnb").
 	/// </summary>
-	public ZipEntry dca(String name)
+	public ZipEntry FindEntry(String name)
 	{
 		ZipEntry entry = GetEntry(name);
 
@@ -32,7 +32,7 @@ public sealed class AssetArchive : ZipFile
 	/// Opens the data of an entry, read whole into memory so that the reader may seek (MonoGame's
 	/// LZX decoder does).
 	/// </summary>
-	public Stream vx(ZipEntry entry)
+	public Stream OpenEntry(ZipEntry entry)
 	{
 		MemoryStream data = new MemoryStream();
 

@@ -29,10 +29,10 @@ public sealed class ContentLoader : ContentManager
 	{
 		// Backslashes are turned into forward slashes and ".xnb" is appended to match archive
 		// entry names.
-		ZipEntry node = file.dca(RootDirectory + '/' + assetName.Replace('\\', '/') + ".xnb");
+		ZipEntry node = file.FindEntry(RootDirectory + '/' + assetName.Replace('\\', '/') + ".xnb");
 
 		if(node != null)
-			return file.vx(node);
+			return file.OpenEntry(node);
 		else
 			MainGame.LogMessage("Resource request died on " + assetName);
 

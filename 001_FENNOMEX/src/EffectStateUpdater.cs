@@ -11,7 +11,7 @@ public static class EffectStateUpdater
     /// Writes world * view * projection when the matrices changed and the fog vector when fog or
     /// its range changed (zero when fog is off); returns the flags with those bits cleared.
     /// </summary>
-    public static EffectDirtyFlags jo(EffectDirtyFlags dirtyFlags,
+    public static EffectDirtyFlags SetWorldViewProjAndFog(EffectDirtyFlags dirtyFlags,
         ref Matrix world, ref Matrix view, ref Matrix projection, ref Matrix worldView,
         bool fogEnabled, float fogStart, float fogEnd,
         EffectParameter worldViewProjParam, EffectParameter fogVectorParam)

@@ -183,22 +183,6 @@ public abstract class ParticleEffectBase
     }
 
     /// <summary>
-    /// SetCamera, under the name the scene calls.
-    /// </summary>
-    public void ip(Matrix view, Matrix projection)
-    {
-        SetCamera(view, projection);
-    }
-
-    /// <summary>
-    /// Draw, under the name the scene calls.
-    /// </summary>
-    public void iq(GameTime gameTime)
-    {
-        Draw(gameTime);
-    }
-
-    /// <summary>
     /// Shared by all effects; Random is not thread-safe, so use it only from the game thread.
     /// </summary>
     protected static Random random = new Random();

@@ -147,14 +147,6 @@ public sealed class ParticleEmitter
     }
 
     /// <summary>
-    /// The name the in-game scene uses for Draw.
-    /// </summary>
-    public void jn(float elapsedSeconds, SpriteBatch batch)
-    {
-        Draw(elapsedSeconds, batch);
-    }
-
-    /// <summary>
     /// Revives a dead slot somewhere in sourceArea (shifted by the start position) with the
     /// emitter's velocity and acceleration, a random sprite, rotation, lifetime and scales; it
     /// starts transparent and fades in through Update.

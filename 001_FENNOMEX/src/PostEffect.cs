@@ -469,7 +469,7 @@ public sealed class ExtendedEffect : Effect, IEffectFog, IEffectMatrices
         const float halfStep = 0.0019607844f;
 
         // Recompute the world+view+projection matrix.
-        dirtyFlags = EffectStateUpdater.jo(dirtyFlags, ref world, ref view, ref projection, ref worldView, fogEnabled, fogStart, fogEnd, worldViewProjParam, fogVectorParam);
+        dirtyFlags = EffectStateUpdater.SetWorldViewProjAndFog(dirtyFlags, ref world, ref view, ref projection, ref worldView, fogEnabled, fogStart, fogEnd, worldViewProjParam, fogVectorParam);
 
         if ((dirtyFlags & EffectDirtyFlags.MaterialColor) != 0)
         {

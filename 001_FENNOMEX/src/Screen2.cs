@@ -111,15 +111,10 @@ public class Screen2
     }
 
     /// <summary>
-    /// The game, under the names the in-game pieces use.
+    /// The game, under the name the in-game pieces use.
     /// </summary>
     protected MainGame GameApp
     {
         get { return game; }
-    }
-
-    protected MainGame dbb()
-    {
-        return game;
     }
 }

@@ -165,33 +165,33 @@ namespace FENNOMEX.Scene
                 //////////////////////////////////////////////////////////////////////////
                 // draw Particle System
 
-                mSmokeFirePoisonParticleSystem.ip(camera.GetView(), camera.GetProjection());
-                mSmokeFirePoisonParticleSystem.iq(gameTime);
+                mSmokeFirePoisonParticleSystem.SetCamera(camera.GetView(), camera.GetProjection());
+                mSmokeFirePoisonParticleSystem.Draw(gameTime);
 
-                mGreenExhalationParticleSystem.ip(camera.GetView(), camera.GetProjection());
-                mGreenExhalationParticleSystem.iq(gameTime);
+                mGreenExhalationParticleSystem.SetCamera(camera.GetView(), camera.GetProjection());
+                mGreenExhalationParticleSystem.Draw(gameTime);
 
-                mFastSplashParticleSystem.ip(camera.GetView(), camera.GetProjection());
-                mFastSplashParticleSystem.iq(gameTime);
+                mFastSplashParticleSystem.SetCamera(camera.GetView(), camera.GetProjection());
+                mFastSplashParticleSystem.Draw(gameTime);
 
-                mQuickStatusParticleSystem.ip(camera.GetView(), camera.GetProjection());
-                mQuickStatusParticleSystem.iq(gameTime);
+                mQuickStatusParticleSystem.SetCamera(camera.GetView(), camera.GetProjection());
+                mQuickStatusParticleSystem.Draw(gameTime);
 
-                mSlowSplatterParticleSystem.ip(camera.GetView(), camera.GetProjection());
-                mSlowSplatterParticleSystem.iq(gameTime);
+                mSlowSplatterParticleSystem.SetCamera(camera.GetView(), camera.GetProjection());
+                mSlowSplatterParticleSystem.Draw(gameTime);
 
-                mSpecialSplatterParticleSystem.ip(camera.GetView(), camera.GetProjection());
-                mSpecialSplatterParticleSystem.iq(gameTime);
+                mSpecialSplatterParticleSystem.SetCamera(camera.GetView(), camera.GetProjection());
+                mSpecialSplatterParticleSystem.Draw(gameTime);
 
                 mGroundSplatterStaticParticleSystemEx.SetCamera(camera.GetView(), camera.GetProjection());
                 mGroundSplatterStaticParticleSystemEx.Draw(gameTime);
 
 
-                mExplosionParticleSystem.ip(camera.GetView(), camera.GetProjection());
-                mExplosionParticleSystem.iq(gameTime);
+                mExplosionParticleSystem.SetCamera(camera.GetView(), camera.GetProjection());
+                mExplosionParticleSystem.Draw(gameTime);
 
-                mComicLetterParticleSystemEx.ip(camera.GetView(), camera.GetProjection());
-                mComicLetterParticleSystemEx.iq(gameTime);
+                mComicLetterParticleSystemEx.SetCamera(camera.GetView(), camera.GetProjection());
+                mComicLetterParticleSystemEx.Draw(gameTime);
 
                 //////////////////////////////////////////////////////////////////////////
 

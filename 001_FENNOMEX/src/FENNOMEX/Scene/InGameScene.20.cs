@@ -57,12 +57,12 @@ namespace FENNOMEX.Scene
             FaceRect.Height = GameAssets.HudFrame.Height * 4;
             game.GetBatch().Draw(GameAssets.HudFrame, FaceRect, Palette.WhiteGhost);
 
-            // The first batch is closed before backgroundLayer.jn gets the sprite batch. The
+            // The first batch is closed before backgroundLayer.Draw gets the sprite batch. The
             // background layer therefore runs between the two batches, after the tiles and the
             // frame.
             game.GetBatch().End();
 
-            backgroundLayer.jn(pElapsedTime, game.GetBatch());
+            backgroundLayer.Draw(pElapsedTime, game.GetBatch());
 
             drawPosition = BasePosition;
             drawPosition.X += 130;

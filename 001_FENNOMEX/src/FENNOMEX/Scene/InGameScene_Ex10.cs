@@ -406,7 +406,7 @@ namespace FENNOMEX.Scene
 
             drawPosition.X = BarRect.X + 10;
             drawPosition.Y = BarRect.Y + 10;
-            GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328314), drawPosition, color);
+            GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328314), drawPosition, color);
 
             BarRect.X += 50;
             BarRect.Y += 50;
@@ -419,7 +419,7 @@ namespace FENNOMEX.Scene
             drawPosition.X = BarRect.X + 130;
             drawPosition.Y = BarRect.Y + 30;
 
-            GameApp.GetBatch().DrawString(dbb().TitleFont, CharacterKind.Name ?? string.Empty, drawPosition, color);
+            GameApp.GetBatch().DrawString(GameApp.TitleFont, CharacterKind.Name ?? string.Empty, drawPosition, color);
             GameApp.GetBatch().End();
         }
 
@@ -457,7 +457,7 @@ namespace FENNOMEX.Scene
             GameApp.GetBatch().Draw(this.mGunInfoBackT2D, BarRect,color3);
             drawPosition.X = BarRect.X + 45;
             drawPosition.Y = BarRect.Y + 30;
-            GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328280), drawPosition, color2);
+            GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328280), drawPosition, color2);
 
             if (RendaTro.GameUtilities.Rand.Next(0, 3) == 0)
             {
@@ -481,19 +481,19 @@ namespace FENNOMEX.Scene
                     // each label lands 170 px right of and 60 px below the title text.
                     drawPosition.X += 170;
                     drawPosition.Y += 60;
-                    GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328225), drawPosition, color);
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328225), drawPosition, color);
                     break;
                 case RendaTro.GameModel.AreaType.Forest:
                     GameApp.GetBatch().Draw(this.MarkerFrames[1], BarRect, color);
                     drawPosition.X += 170;
                     drawPosition.Y += 60;
-                    GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328255), drawPosition, color);
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328255), drawPosition, color);
                     break;
                 case RendaTro.GameModel.AreaType.SkyBridge:
                     GameApp.GetBatch().Draw(this.MarkerFrames[2], BarRect, color);
                     drawPosition.X += 170;
                     drawPosition.Y += 60;
-                    GameApp.GetBatch().DrawString(dbb().BodyFont, TextLookup.byx(184328204), drawPosition, color);
+                    GameApp.GetBatch().DrawString(GameApp.BodyFont, TextLookup.byx(184328204), drawPosition, color);
                     break;
             }
 
