@@ -2,16 +2,16 @@ using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
 /// Turns file and directory paths into zip entry names through SharpZipLib's ZipNameTransform: the
-/// prefix set by hm is trimmed (ignoring case), '\\' becomes '/', the root, outer '/' and doubled
-/// '/' are dropped, and characters invalid in entry names become '_' (ZipNameTransform holds the
-/// same tables as the static constructor builds).
+/// prefix set by SetTrimPrefix is trimmed (ignoring case), '\\' becomes '/', the root, outer '/'
+/// and doubled '/' are dropped, and characters invalid in entry names become '_' (ZipNameTransform
+/// holds the same tables as the static constructor builds).
 /// </summary>
 public sealed partial class FileNameValidator
 {
     /// <summary>
     /// Sets the prefix trimmed from the front of each path.
     /// </summary>
-    public void hm(string prefix)
+    public void SetTrimPrefix(string prefix)
     {
         value = prefix;
     }

@@ -37,6 +37,6 @@ public sealed partial class FileNameValidator : ILocalizer
 
     public FileNameValidator(string e)
     {
-        hm(e);
+        SetTrimPrefix(e);
     }
 }
