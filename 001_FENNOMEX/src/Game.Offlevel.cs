@@ -1323,12 +1323,12 @@ public sealed partial class FlagScene
 				extra += player.HasYetiBullets > 0f ? 1 : 0;
 
 				int currentExtra = 0;
-				float abc = player.DrawPositionWithMovementUpDown.X + 1f * extra;
+				float iconX = player.DrawPositionWithMovementUpDown.X + 1f * extra;
 				if (player.IsRageTime > 0f)
 				{
 					lookTarget = player.DrawPositionWithMovementUpDown;
 					lookTarget.Y += 18f;
-					lookTarget.X = abc;
+					lookTarget.X = iconX;
 					if (player.IsJumping)
 					{
 						lookTarget.Y += player.JumpingY;
@@ -1340,7 +1340,7 @@ public sealed partial class FlagScene
 					effect.GetCurrentTechnique().Passes[0].Apply();
 					game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
-					abc -= 4f;
+					iconX -= 4f;
 					currentExtra++;
 				}
 
@@ -1348,7 +1348,7 @@ public sealed partial class FlagScene
 				{
 					lookTarget = player.DrawPositionWithMovementUpDown;
 					lookTarget.Y += 16f;
-					lookTarget.X = abc;
+					lookTarget.X = iconX;
 					// Alternate icons are pushed 0.1 along Z by currentExtra % 2. Neighbouring
 					// quads then never share a depth, which would make them flicker where they
 					// overlap.
@@ -1364,7 +1364,7 @@ public sealed partial class FlagScene
 					effect.GetCurrentTechnique().Passes[0].Apply();
 					game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
-					abc -= 4f;
+					iconX -= 4f;
 					currentExtra++;
 				}
 
@@ -1373,7 +1373,7 @@ public sealed partial class FlagScene
 					lookTarget = player.DrawPositionWithMovementUpDown;
 					lookTarget.Z += currentExtra % 2 * 0.1f;
 					lookTarget.Y += 16f;
-					lookTarget.X = abc;
+					lookTarget.X = iconX;
 					if (player.IsJumping)
 					{
 						lookTarget.Y += player.JumpingY;
@@ -1397,14 +1397,14 @@ public sealed partial class FlagScene
 					effect.GetCurrentTechnique().Passes[0].Apply();
 					game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
-					abc -= 4f;
+					iconX -= 4f;
 					currentExtra++;
 				}
 				if (player.IsPowerUpGun > 0f)
 				{
 					lookTarget = player.DrawPositionWithMovementUpDown;
 					lookTarget.Y += 16f;
-					lookTarget.X = abc;
+					lookTarget.X = iconX;
 					lookTarget.Z += currentExtra % 2 * 0.1f;
 					if (player.IsJumping)
 					{
@@ -1419,7 +1419,7 @@ public sealed partial class FlagScene
 					effect.GetCurrentTechnique().Passes[0].Apply();
 					game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
-					abc -= 4f;
+					iconX -= 4f;
 					currentExtra++;
 				}
 
@@ -1427,7 +1427,7 @@ public sealed partial class FlagScene
 				{
 					lookTarget = player.DrawPositionWithMovementUpDown;
 					lookTarget.Y += 16f;
-					lookTarget.X = abc;
+					lookTarget.X = iconX;
 					lookTarget.Z += currentExtra % 2 * 0.1f;
 					if (player.IsJumping)
 					{
@@ -1441,7 +1441,7 @@ public sealed partial class FlagScene
 					effect.GetCurrentTechnique().Passes[0].Apply();
 					game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
-					abc -= 4f;
+					iconX -= 4f;
 					currentExtra++;
 				}
 
@@ -1449,7 +1449,7 @@ public sealed partial class FlagScene
 				{
 					lookTarget = player.DrawPositionWithMovementUpDown;
 					lookTarget.Y += 16f;
-					lookTarget.X = abc;
+					lookTarget.X = iconX;
 					lookTarget.Z += currentExtra % 2 * 0.1f;
 					if (player.IsJumping)
 					{
@@ -1463,7 +1463,7 @@ public sealed partial class FlagScene
 					effect.GetCurrentTechnique().Passes[0].Apply();
 					game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
-					abc -= 4f;
+					iconX -= 4f;
 					currentExtra++;
 				}
 
@@ -1471,7 +1471,7 @@ public sealed partial class FlagScene
 				{
 					lookTarget = player.DrawPositionWithMovementUpDown;
 					lookTarget.Y += 16f;
-					lookTarget.X = abc;
+					lookTarget.X = iconX;
 					lookTarget.Z += currentExtra % 2 * 0.1f;
 					if (player.IsJumping)
 					{
@@ -1485,7 +1485,7 @@ public sealed partial class FlagScene
 					effect.GetCurrentTechnique().Passes[0].Apply();
 					game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
 
-					abc -= 4f;
+					iconX -= 4f;
 					currentExtra++;
 				}
 

@@ -75,14 +75,14 @@ namespace FENNOMEX.Scene
                    // and charge use still happen in the dark.
                    if (lightIntensity > 0.1f)
                     {
-                     cmd.X = enemy.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                     cmd.Y = GameUtilities.RandomFloat(0.5f, 3);
-                     cmd.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
+                     effectPosition.X = enemy.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                     effectPosition.Y = GameUtilities.RandomFloat(0.5f, 3);
+                     effectPosition.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
                      
                      int numParticles = MainGame.ScaleValue(6);
                      for (int i=0; i < numParticles; i++)
                       {
-                       AddStandardSplatterAt(cmd, new Vector3(GameUtilities.RandomFloat(-0.2f, 0.2f), GameUtilities.RandomFloat(-0.3f, 0.3f), GameUtilities.RandomFloat(-0.1f, -0.2f)));
+                       AddStandardSplatterAt(effectPosition, new Vector3(GameUtilities.RandomFloat(-0.2f, 0.2f), GameUtilities.RandomFloat(-0.3f, 0.3f), GameUtilities.RandomFloat(-0.1f, -0.2f)));
                       }
                      
                      // Next(0, 40) returns 0 to 39, so the sound is requested about once in 40
@@ -239,9 +239,9 @@ namespace FENNOMEX.Scene
                          tempPosition.Y = enemy.DrawPosition.Y;
                          tempPosition.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-4, 4);
 
-                         cmd.X = enemy.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                         cmd.Y = GameUtilities.RandomFloat(0.5f, 3);
-                         cmd.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
+                         effectPosition.X = enemy.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                         effectPosition.Y = GameUtilities.RandomFloat(0.5f, 3);
+                         effectPosition.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
 
 
 
@@ -271,7 +271,7 @@ namespace FENNOMEX.Scene
                          int j = MainGame.ScaleValue(4);
                          for (int i = 0; i < j; i++)
                           {
-                           mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(cmd);
+                           mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(effectPosition);
                           }
 
                          for (int i = 0; i < j; i++)
@@ -295,9 +295,9 @@ namespace FENNOMEX.Scene
                        tempPosition.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-4, 4);
 
                        int l;
-                       cmd.X = enemy.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                       cmd.Y = GameUtilities.RandomFloat(0.5f, 3);
-                       cmd.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
+                       effectPosition.X = enemy.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                       effectPosition.Y = GameUtilities.RandomFloat(0.5f, 3);
+                       effectPosition.Z = enemy.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
 
                        if ((enemy.EnemyType.Category.ToString() != Defines.EnemyCategoryBelow) &&
                          (enemy.EnemyType.Category.ToString() != Defines.EnemyCategoryBelow2))
@@ -389,12 +389,12 @@ namespace FENNOMEX.Scene
                   ExplosionEffects.UpdateBulletHitBox(mapX, mapZ, level);
                  }
 
-                cmd.X = player.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                cmd.Y = GameUtilities.RandomFloat(0.5f, 3);
-                cmd.Z = player.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
+                effectPosition.X = player.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                effectPosition.Y = GameUtilities.RandomFloat(0.5f, 3);
+                effectPosition.Z = player.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
                 for (int i = 0, n = 6; i < n; i++)
                  {
-                  AddStandardSplatterAt(cmd, new Vector3(GameUtilities.RandomFloat(-0.2f, 0.2f), GameUtilities.RandomFloat(-0.3f, 0.3f), GameUtilities.RandomFloat(-0.1f, -0.2f)));
+                  AddStandardSplatterAt(effectPosition, new Vector3(GameUtilities.RandomFloat(-0.2f, 0.2f), GameUtilities.RandomFloat(-0.3f, 0.3f), GameUtilities.RandomFloat(-0.1f, -0.2f)));
                  }
 
                 if (GameUtilities.Rand.Next(0, 6) == 0)
@@ -512,13 +512,13 @@ namespace FENNOMEX.Scene
                 player.ApplyPressureForceFrom(tempPosition, false, 1.0f, 1.0f);
 
 
-                cmd.X = player.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                cmd.Y = GameUtilities.RandomFloat(0.5f, 3);
-                cmd.Z = player.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
+                effectPosition.X = player.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                effectPosition.Y = GameUtilities.RandomFloat(0.5f, 3);
+                effectPosition.Z = player.DrawPosition.Z + GameUtilities.RandomFloat(-1.0f, 0);
                 int j = MainGame.ScaleValue(3);
                 for (int i = 0; i < j; i++)
                  {
-                  mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(cmd);
+                  mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(effectPosition);
                  }
 
                 if (GameUtilities.Rand.Next(0, 6) == 0)
@@ -556,7 +556,7 @@ namespace FENNOMEX.Scene
                   player.CurrentHealth -= GameUtilities.RandomFloat(player.CharacterType.MaxHealth / 20.0f, player.CharacterType.MaxHealth / 20.0f * 2.0f);
                   for (int i = 0; i < j; i++)
                    {
-                    mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(cmd);
+                    mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(effectPosition);
                    }
 
                   for (int i = 0; i < j; i++)

@@ -13,11 +13,11 @@ namespace FENNOMEX.Scene
 
     public partial class InGameScene : GameSceneBase
     {
-        private void SnowWalkerRoutine()
+        private void UpdateItemPickups()
         {
-            // Items picked up this frame are collected in csr and removed only after both loops
-            // finish, so indices into DroppedItems stay valid while scanning.
-            csr.Clear();
+            // Items picked up this frame are collected in pickedUpItems and removed only after both
+            // loops finish, so indices into DroppedItems stay valid while scanning.
+            pickedUpItems.Clear();
 
             Matrix worldMatrix;
 
@@ -42,7 +42,7 @@ namespace FENNOMEX.Scene
                 // item, both can trigger its effect in the same frame before removal.
                 for (int i = 0; i < this.DroppedItems.Count; ++i)
                 {
-                    worldMatrix = css * Matrix.CreateTranslation(this.DroppedItems[i].Position);
+                    worldMatrix = droppedItemScale * Matrix.CreateTranslation(this.DroppedItems[i].Position);
 
                     ib.Min = Vector3.Transform(CullBox.Min, worldMatrix);
                     ib.Max = Vector3.Transform(CullBox.Max, worldMatrix);
@@ -305,15 +305,16 @@ namespace FENNOMEX.Scene
                                 SoundPlayer.Play2DSfx(this.DroppedItems[i].mItemType.DropSound);
                             }
 
-                            // The same item can be added to csr more than once when several
-                            // players touch it. Remove then simply finds nothing the second time.
-                            this.csr.Add(this.DroppedItems[i]);
+                            // The same item can be added to pickedUpItems more than once when
+                            // several players touch it. Remove then simply finds nothing the
+                            // second time.
+                            this.pickedUpItems.Add(this.DroppedItems[i]);
                         }
                     }
                 }
             }
 
-            foreach (DroppedItem d in this.csr)
+            foreach (DroppedItem d in this.pickedUpItems)
             {
                 this.DroppedItems.Remove(d);
             }
@@ -518,7 +519,7 @@ namespace FENNOMEX.Scene
         /// resolves one attack against its target player, any player at a hand slot, a targeted
         /// tile, or the house.
         /// </summary>
-        private void SnowBossRoutine()
+        private void UpdateEnemyAttacks()
         {
             bool biteAttack = false;
 
@@ -559,9 +560,9 @@ namespace FENNOMEX.Scene
                     // damage every frame.
                     if (e.AttackCoolDown <= 0)
                     {
-                        // The enemy's box uses the csu scale, while player boxes use cst. Both are
-                        // moved to the draw positions.
-                        mp = csu * Matrix.CreateTranslation(this.enemies[i].DrawPosition);
+                        // The enemy's box uses enemyHitBoxScale, while player boxes use
+                        // playerHitBoxScale. Both are moved to the draw positions.
+                        mp = enemyHitBoxScale * Matrix.CreateTranslation(this.enemies[i].DrawPosition);
                         mb.Min = Vector3.Transform(CullBox.Min, mp);
 
                         mb.Max = Vector3.Transform(CullBox.Max, mp);
@@ -570,7 +571,7 @@ namespace FENNOMEX.Scene
                         if (e.PrimaryTarget != null && e.CurrentAction == EnemyAction.PlayerAttackNormal
                             && e.PrimaryTarget.CurrentHealth > 0)
                         {
-                            mp = cst * Matrix.CreateTranslation(e.PrimaryTarget.DrawPosition);
+                            mp = playerHitBoxScale * Matrix.CreateTranslation(e.PrimaryTarget.DrawPosition);
                             pb.Min = Vector3.Transform(CullBox.Min, mp);
 
                             pb.Max = Vector3.Transform(CullBox.Max, mp);
@@ -693,7 +694,7 @@ namespace FENNOMEX.Scene
                             {
                                 Player target = this.playerTeam.Players[targ];
 
-                                mp = cst * Matrix.CreateTranslation(target.DrawPosition);
+                                mp = playerHitBoxScale * Matrix.CreateTranslation(target.DrawPosition);
                                 pb.Min = Vector3.Transform(CullBox.Min, mp);
 
                                 pb.Max = Vector3.Transform(CullBox.Max, mp);
@@ -914,8 +915,8 @@ namespace FENNOMEX.Scene
         }
 
         /// <summary>
-        /// Updates every flying object and handles its landing. Objects to drop are gathered in csv
-        /// and removed after the loop so the index walk stays valid.
+        /// Updates every flying object and handles its landing. Objects to drop are gathered in
+        /// landedObjects and removed after the loop so the index walk stays valid.
         /// </summary>
         private void UpdateSceneEffects(float dt)
         {
@@ -938,7 +939,7 @@ namespace FENNOMEX.Scene
                     }
                     else if (b.InGameObjectType.Id == 0 && b.Position.Y < -2.0f) // bullet
                     {
-                        this.csv.Add(b);
+                        this.landedObjects.Add(b);
 
                         this.tempPosition = b.Position;
 
@@ -952,17 +953,17 @@ namespace FENNOMEX.Scene
 
                         for (int r = 0; r < 8; ++r)
                         {
-                            cmd = b.Position;
+                            effectPosition = b.Position;
 
-                            cmd.Y = 2.0f;
+                            effectPosition.Y = 2.0f;
 
-                            this.mFastSplashParticleSystem.AddNewStandardSplashSmallParticle(cmd,
+                            this.mFastSplashParticleSystem.AddNewStandardSplashSmallParticle(effectPosition,
                                 new Vector3(GameUtilities.RandomFloat(-.2f, .2f), GameUtilities.RandomFloat(-.3f, .3f), GameUtilities.RandomFloat(-.1f, -.2f)));
                         }
                     }
                     else if (b.InGameObjectType.Id == 1 && b.Position.Y < -2.0f)
                     {
-                        this.csv.Add(b);
+                        this.landedObjects.Add(b);
 
                         this.tempPosition = b.Position;
 
@@ -978,16 +979,16 @@ namespace FENNOMEX.Scene
 
                         for (int r = 0; r < 3; ++r)
                         {
-                            this.cmd = b.Position;
+                            this.effectPosition = b.Position;
 
-                            cmd.Y = 1f;
+                            effectPosition.Y = 1f;
 
-                            this.mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(cmd);
+                            this.mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(effectPosition);
                         }
                     }
                     else if (b.InGameObjectType.Id == 2 && b.Position.Y < -2.0f)
                     {
-                        this.csv.Add(b);
+                        this.landedObjects.Add(b);
 
                         this.tempPosition = b.Position;
 
@@ -1008,7 +1009,7 @@ namespace FENNOMEX.Scene
                     }
                     else if (b.InGameObjectType.Id == 3 && b.Position.Y < -2.0f)
                     {
-                        this.csv.Add(b);
+                        this.landedObjects.Add(b);
 
                         this.tempPosition = b.Position;
 
@@ -1020,11 +1021,11 @@ namespace FENNOMEX.Scene
 
                         for (int r = 0; r < 3; ++r)
                         {
-                            cmd = b.Position;
+                            effectPosition = b.Position;
 
-                            cmd.Y = 1f;
+                            effectPosition.Y = 1f;
 
-                            AddStandardSplatterAt(this.cmd,
+                            AddStandardSplatterAt(this.effectPosition,
                                 new Vector3(GameUtilities.RandomFloat(-0.4f, 0.4f), GameUtilities.RandomFloat(-0.4f, 0.4f), GameUtilities.RandomFloat(-0.2f, -0.1f)));
                         }
                     }
@@ -1041,7 +1042,7 @@ namespace FENNOMEX.Scene
                         // range it drops a bomb (id 11) on about 1 in 200 frames.
                         if (b.Position.X > 20 || b.Position.X < -600)
                         {
-                            this.csv.Add(b);
+                            this.landedObjects.Add(b);
                         }
                         else
                         {
@@ -1059,7 +1060,7 @@ namespace FENNOMEX.Scene
                     }
                     else if (b.InGameObjectType.Id == 11 && b.Position.Y < -2.0f) // bomb
                     {
-                        this.csv.Add(b);
+                        this.landedObjects.Add(b);
 
                         this.tempPosition = b.Position;
 
@@ -1071,11 +1072,11 @@ namespace FENNOMEX.Scene
 
                         for (int r = 0; r < 3; ++r)
                         {
-                            cmd = b.Position;
+                            effectPosition = b.Position;
 
-                            cmd.Y = 3f;
+                            effectPosition.Y = 3f;
 
-                            this.AddStandardSplatterAt(this.cmd,
+                            this.AddStandardSplatterAt(this.effectPosition,
                                 new Vector3(GameUtilities.RandomFloat(-0.4f, 0.4f), GameUtilities.RandomFloat(-0.4f, 0.4f), GameUtilities.RandomFloat(-0.2f, -0.1f)));
                         }
                     }
@@ -1083,9 +1084,9 @@ namespace FENNOMEX.Scene
                 }
             }
 
-            // csv is not cleared in the code shown, so objects already removed may be passed to
-            // Remove again, which then finds nothing.
-            foreach (InGameObject r in this.csv)
+            // landedObjects is not cleared in the code shown, so objects already removed may be
+            // passed to Remove again, which then finds nothing.
+            foreach (InGameObject r in this.landedObjects)
             {
                 this.GameObjects.Remove(r);
             }

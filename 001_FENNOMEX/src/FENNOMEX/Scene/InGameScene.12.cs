@@ -99,10 +99,10 @@ namespace FENNOMEX.Scene
                     int max = MainGame.ScaleValue(5);
                     for (int c = 0; c < max; c++)
                     {
-                        cmd.X = e.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                        cmd.Y = 1;
-                        cmd.Z = e.DrawPosition.Z + GameUtilities.RandomFloat(-1, -4);
-                        mFastSplashParticleSystem.AddNewStandardSplashSmallParticle(cmd, new Vector3(GameUtilities.RandomFloat(-0.2F, 0.2F), GameUtilities.RandomFloat(0.2F, 0.4F), GameUtilities.RandomFloat(-0.1F, -0.2F)));
+                        effectPosition.X = e.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                        effectPosition.Y = 1;
+                        effectPosition.Z = e.DrawPosition.Z + GameUtilities.RandomFloat(-1, -4);
+                        mFastSplashParticleSystem.AddNewStandardSplashSmallParticle(effectPosition, new Vector3(GameUtilities.RandomFloat(-0.2F, 0.2F), GameUtilities.RandomFloat(0.2F, 0.4F), GameUtilities.RandomFloat(-0.1F, -0.2F)));
                     }
                     if (GameUtilities.Rand.Next(0, 2) == 0)
                         AddGroundSplatterAt(e.DrawPosition.X, e.DrawPosition.Z, e);
@@ -110,20 +110,20 @@ namespace FENNOMEX.Scene
 
                 if (e.IsFrozenTime > 0 && lightValue > 0.3F && e.FrozenNextDamageTimer <= 0)
                 {
-                    cmd.X = e.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                    cmd.Y = 1;
-                    cmd.Z = e.DrawPosition.Z + GameUtilities.RandomFloat(-1, -4);
-                    mQuickStatusParticleSystem.AddNewFrozenParticle(cmd);
+                    effectPosition.X = e.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                    effectPosition.Y = 1;
+                    effectPosition.Z = e.DrawPosition.Z + GameUtilities.RandomFloat(-1, -4);
+                    mQuickStatusParticleSystem.AddNewFrozenParticle(effectPosition);
                     // The frozen particle is spaced by the same interval as the splatter timer.
                     e.FrozenNextDamageTimer = NewCrapSplatterTime;
                 }
 
                 if (e.IsPoisonTime > 0 && lightValue > 0.3F && e.PoisonNextDamageTimer <= 0)
                 {
-                    cmd.X = e.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
-                    cmd.Y = 1;
-                    cmd.Z = e.DrawPosition.Z + GameUtilities.RandomFloat(-1, -4);
-                    mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(cmd);
+                    effectPosition.X = e.DrawPosition.X + GameUtilities.RandomFloat(-2, 2);
+                    effectPosition.Y = 1;
+                    effectPosition.Z = e.DrawPosition.Z + GameUtilities.RandomFloat(-1, -4);
+                    mSlowSplatterParticleSystem.AddNewPoisonSplatterParticle(effectPosition);
                     e.PoisonNextDamageTimer = 0.8F;
                 }
 

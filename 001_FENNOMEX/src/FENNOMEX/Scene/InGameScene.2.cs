@@ -125,11 +125,11 @@ namespace FENNOMEX.Scene
             hardEventSpeedFactors = new float[] { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1.25f, 1.5f, 1.75f, 2f, 2.25f, 2.5f, 2.75f, 3f, 3.25f, 3.5f, 3.75f, 4f, 4.25f, 4.5f, 4.75f, 5f, 5.25f, 5.5f, 5.75f, 6f, 6.25f, 6.5f, 6.75f, 7f, 7.25f, 7.5f, 7.75f, 8f, 8.25f, 8.5f };
             enemiesToRemove = new List<EffectParticle>(Max_EnemyHandSlots);
             mBulletsToRemove = new List<int>(MaxSplashes);
-            csr = new List<DroppedItem>(Max_EnemyHandSlots);
-            css = Matrix.CreateScale(2f, 1f, 2f);
-            cst = Matrix.CreateScale(9f, 1f, 7f);
-            csu = Matrix.CreateScale(4f, 1f, 4f);
-            csv = new List<InGameObject>();
+            pickedUpItems = new List<DroppedItem>(Max_EnemyHandSlots);
+            droppedItemScale = Matrix.CreateScale(2f, 1f, 2f);
+            playerHitBoxScale = Matrix.CreateScale(9f, 1f, 7f);
+            enemyHitBoxScale = Matrix.CreateScale(4f, 1f, 4f);
+            landedObjects = new List<InGameObject>();
             enemiesToRemove2 = new List<Enemy>();
             CurrentDay_EnemySlots = new int[] { 1, 1, 1, 1, 1 };
             CurrentDay_UsedEnemySlots = new int[5];

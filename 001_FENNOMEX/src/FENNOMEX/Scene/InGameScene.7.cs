@@ -799,10 +799,10 @@ namespace FENNOMEX.Scene
                     }
                     else
                     {
-                        SnowBossRoutine();
+                        UpdateEnemyAttacks();
                         if (!arePlayersSuspended)
                         {
-                            SnowWalkerRoutine();
+                            UpdateItemPickups();
                         }
                         mSnowWalkersCounter = 0;
                     }

@@ -88,7 +88,7 @@ namespace FENNOMEX.Scene
         private int HeaderLine;
         private string TitleText;
         private Vector2 BannerOffset;
-        private Vector3 cmd;
+        private Vector3 effectPosition;
         private Vector3 AnchorPosition;
         private RendaTro.GameModel.Team playerTeam;
         private int InGameHIDSpaceSize;
@@ -326,11 +326,11 @@ namespace FENNOMEX.Scene
         private float sfxCooldown;
         private List<int> mBulletsToRemove;
         private BoundingSphere mBulletBoundingSphere;
-        private List<DroppedItem> csr;
-        private Matrix css;
-        private Matrix cst;
-        private Matrix csu;
-        private List<InGameObject> csv;
+        private List<DroppedItem> pickedUpItems;
+        private Matrix droppedItemScale;
+        private Matrix playerHitBoxScale;
+        private Matrix enemyHitBoxScale;
+        private List<InGameObject> landedObjects;
         private List<Enemy> enemiesToRemove2;
         /// <summary>
         /// These slot arrays are public and null until assigned. Any caller reading them before
