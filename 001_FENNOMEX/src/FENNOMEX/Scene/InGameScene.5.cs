@@ -429,30 +429,30 @@ namespace FENNOMEX.Scene
 		}
 
 		/// <summary>
-		/// Lighting is recomputed at most once per second of e. In between, the timer just counts
-		/// down.
+		/// Lighting is recomputed at most once per second. In between, the timer just counts down by
+		/// elapsed.
 		/// </summary>
-		private void UpdateNightLighting(float e)
+		private void UpdateNightLighting(float elapsed)
 		{
 			if (this.lightTimer <= 0f)
 			{
-				// num and num2 skip 5 columns on each side. Rows start at 0 and leave out the last
+				// minX and maxX skip 5 columns on each side. Rows start at 0 and leave out the last
 				// 4.
-				int num = 5;
-				int num2 = this.level.GameMap.WidthInTiles - 5;
-				int num3 = 0;
-				int num4 = this.level.GameMap.HeightInTiles - 5;
+				int minX = 5;
+				int maxX = this.level.GameMap.WidthInTiles - 5;
+				int minY = 0;
+				int maxY = this.level.GameMap.HeightInTiles - 5;
 				this.LightDistanceDay = 25000f;
 				this.LightDistanceNight = 10200f;
-				float num5 = 0f;
-				float num6 = 0f;
+				float light = 0f;
+				float lightStep = 0f;
 				if (this.gameStatus == InGameStatus.FightStatus)
 				{
 					if (this.CurrentGameStatusTime < 112f && !this.isCountdownEnding)
 					{
 						this.CurrentLightDistance = this.LightDistanceNight;
-						num5 = 1f;
-						num6 = 0.1f;
+						light = 1f;
+						lightStep = 0.1f;
 						this.DayNightColorV3 = this.NightColorV3;
 					}
 					else if (this.CurrentGameStatusTime >= 112f)
@@ -461,43 +461,43 @@ namespace FENNOMEX.Scene
 						// 116, r is 0.5. Past 120, r goes negative and SmoothStep clamps it.
 						float r = (120f - this.CurrentGameStatusTime) / 8f;
 						this.CurrentLightDistance = MathHelper.SmoothStep(this.LightDistanceDay, this.LightDistanceNight, r);
-						num5 = 1f;
-						num6 = MathHelper.SmoothStep(0.05f, 0.1f, r);
+						light = 1f;
+						lightStep = MathHelper.SmoothStep(0.05f, 0.1f, r);
 						this.DayNightColorV3 = Colors.Blend(this.DayColor, this.NightColor, r).ToVector3();
 					}
 					else if (this.isCountdownEnding)
 					{
 						this.CurrentLightDistance = this.LightDistanceDay;
-						num5 = 1f;
-						num6 = 0.05f;
+						light = 1f;
+						lightStep = 0.05f;
 						this.DayNightColorV3 = this.DayColorV3;
 					}
 				}
 				else if (this.gameStatus == InGameStatus.SummaryStatus)
 				{
 					this.CurrentLightDistance = this.LightDistanceDay;
-					num5 = 1f;
-					num6 = 0.05f;
+					light = 1f;
+					lightStep = 0.05f;
 					this.DayNightColorV3 = this.DayColorV3;
 				}
 				else if (this.gameStatus == InGameStatus.PrepareStatus)
 				{
 					this.CurrentLightDistance = MathHelper.SmoothStep(this.LightDistanceDay, this.LightDistanceNight, this.fadeTimer / 5f);
-					num5 = 1f;
-					num6 = MathHelper.SmoothStep(0.07f, 0.05f, this.fadeTimer / 5f);
+					light = 1f;
+					lightStep = MathHelper.SmoothStep(0.07f, 0.05f, this.fadeTimer / 5f);
 					this.DayNightColorV3 = Colors.Blend(this.DayColor, this.NightColor, this.fadeTimer / 5f).ToVector3();
 				}
 				else
 				{
 					this.CurrentLightDistance = this.LightDistanceDay;
-					num5 = 1f;
-					num6 = 0.05f;
+					light = 1f;
+					lightStep = 0.05f;
 					this.DayNightColorV3 = this.DayColorV3;
 				}
 				// Only the inner band is cleared. Tiles outside it keep their earlier values.
-				for (int i = num; i <= num2; i++)
+				for (int i = minX; i <= maxX; i++)
 				{
-					for (int j = num3; j <= num4; j++)
+					for (int j = minY; j <= maxY; j++)
 					{
 						this.level.GameMap.LightValues[i, j] = 0f;
 					}
@@ -505,37 +505,37 @@ namespace FENNOMEX.Scene
 				int house00Pos_X2 = this.level.GameMap.House00Pos.X;
 				int house00Pos_Y2 = this.level.GameMap.House00Pos.Y;
 				this.level.GameMap.LightValues[house00Pos_X2, house00Pos_Y2] = 1f;
-				int num7 = house00Pos_X2 - 1;
-				int num8 = house00Pos_X2 + 1;
-				int num9 = house00Pos_Y2 - 1;
-				int num10 = house00Pos_Y2 + 1;
+				int ringMinX = house00Pos_X2 - 1;
+				int ringMaxX = house00Pos_X2 + 1;
+				int ringMinY = house00Pos_Y2 - 1;
+				int ringMaxY = house00Pos_Y2 + 1;
 				// Light spreads outward in square rings, one step per pass, and fills only tiles
-				// that are still 0. Each ring is dimmer by num6. Example: with step 0.1, ring 1
+				// that are still 0. Each ring is dimmer by lightStep. Example: with step 0.1, ring 1
 				// gets 0.9 and ring 9 gets 0.1; ring 10 would get about 0, which is not above
 				// zero, so it stays 0.
 				for (int k = 0; k < 11; k++)
 				{
-					num5 -= num6;
-					for (int l = num7; l <= num8; l++)
+					light -= lightStep;
+					for (int l = ringMinX; l <= ringMaxX; l++)
 					{
-						for (int m = num9; m <= num10; m++)
+						for (int m = ringMinY; m <= ringMaxY; m++)
 						{
-							if (this.level.GameMap.IsInsideMapBounds(l, m) && num5 > 0f && this.level.GameMap.LightValues[l, m] == 0f)
+							if (this.level.GameMap.IsInsideMapBounds(l, m) && light > 0f && this.level.GameMap.LightValues[l, m] == 0f)
 							{
-								this.level.GameMap.LightValues[l, m] = num5;
+								this.level.GameMap.LightValues[l, m] = light;
 							}
 						}
 					}
-					num7--;
-					num8++;
-					num9--;
-					num10++;
+					ringMinX--;
+					ringMaxX++;
+					ringMinY--;
+					ringMaxY++;
 				}
 				this.UpdatePlayerLights();
 				this.lightTimer = 1f;
 				return;
 			}
-			this.lightTimer -= e;
+			this.lightTimer -= elapsed;
 		}
 
 		private void UpdatePlayerLights()
@@ -546,53 +546,53 @@ namespace FENNOMEX.Scene
 			}
 		}
 
-		private void ApplyLightAtTile(Point e, int x, float y)
+		private void ApplyLightAtTile(Point tile, int radius, float light)
 		{
-			this.AddLightInRadius(e.X, e.Y, x, y);
+			this.AddLightInRadius(tile.X, tile.Y, radius, light);
 		}
 
 		/// <summary>
-		/// e and x give the tile, y is the radius, and z is the light added to it. A radius of 0
-		/// lights one tile. A radius greater than 0 lights a (2y+1) by (2y+1) square. A negative
-		/// radius does nothing.
+		/// Adds light to the tiles within radius of tileX, tileY. A radius of 0 lights one tile. A
+		/// radius greater than 0 lights a (2 radius + 1) by (2 radius + 1) square. A negative radius
+		/// does nothing.
 		/// </summary>
-		private void AddLightInRadius(int e, int x, int y, float z)
+		private void AddLightInRadius(int tileX, int tileY, int radius, float light)
 		{
-			if (y == 0)
+			if (radius == 0)
 			{
-				if (this.level.IsMapTilePointValid(e, x))
+				if (this.level.IsMapTilePointValid(tileX, tileY))
 				{
-					this.level.GameMap.LightValues[e, x] += z;
+					this.level.GameMap.LightValues[tileX, tileY] += light;
 				}
 				return;
 			}
-			if (y > 0)
+			if (radius > 0)
 			{
-				int num2 = e - y;
-				int num3 = x - y;
-				int num4 = e + y + 1;
-				int num5 = x + y + 1;
-				int num6 = num2;
-				while (num6 < num4)
+				int minX = tileX - radius;
+				int minY = tileY - radius;
+				int maxX = tileX + radius + 1;
+				int maxY = tileY + radius + 1;
+				int x = minX;
+				while (x < maxX)
 				{
-					int num8 = num3;
-					while (num8 < num5)
+					int y = minY;
+					while (y < maxY)
 					{
-						if (this.level.IsMapTilePointValid(num6, num8))
+						if (this.level.IsMapTilePointValid(x, y))
 						{
-							this.level.GameMap.LightValues[num6, num8] += z;
+							this.level.GameMap.LightValues[x, y] += light;
 						}
-						num8++;
+						y++;
 					}
-					num6++;
+					x++;
 				}
 			}
 		}
 
 		private void ApplyWindowLight()
 		{
-			Vector2 v = Vector2.Zero;
-			Vector2 v2 = Vector2.Zero;
+			Vector2 tilePos = Vector2.Zero;
+			Vector2 housePos = Vector2.Zero;
 			if (this.gameStatus == InGameStatus.FightStatus || this.gameStatus == InGameStatus.SummaryStatus)
 			{
 				this.CurrentLightDistance = this.LightDistanceNight;
@@ -608,44 +608,44 @@ namespace FENNOMEX.Scene
 			// Covers X from -8 to +10 and Y from -1 to +7 around the house, since the upper bounds
 			// are exclusive. Each WindWheel level widens the area by one on the left, the right
 			// and the bottom.
-			int num = this.level.GameMap.House00Pos.X - 8;
-			int num2 = this.level.GameMap.House00Pos.Y - 1;
-			int num3 = this.level.GameMap.House00Pos.X + 11;
-			int num4 = this.level.GameMap.House00Pos.Y + 8;
-			float num5 = 0f;
+			int minX = this.level.GameMap.House00Pos.X - 8;
+			int minY = this.level.GameMap.House00Pos.Y - 1;
+			int maxX = this.level.GameMap.House00Pos.X + 11;
+			int maxY = this.level.GameMap.House00Pos.Y + 8;
+			float baseLight = 0f;
 			if (this.level.MansionExtensionWindWheel > 0)
 			{
 				// Base strength is 0.6, plus 0.11 per level. Example: level 2 gives 0.82.
-				num5 = 0.6f + this.level.MansionExtensionWindWheel * 0.11f;
-				num -= this.level.MansionExtensionWindWheel;
-				num3 += this.level.MansionExtensionWindWheel;
-				num4 += this.level.MansionExtensionWindWheel;
+				baseLight = 0.6f + this.level.MansionExtensionWindWheel * 0.11f;
+				minX -= this.level.MansionExtensionWindWheel;
+				maxX += this.level.MansionExtensionWindWheel;
+				maxY += this.level.MansionExtensionWindWheel;
 			}
 			else
 			{
-				num5 = 0.6f;
+				baseLight = 0.6f;
 			}
-			v2.X = this.level.GameMap.House00Pos.X;
-			v2.Y = this.level.GameMap.House00Pos.Y;
-			int num6 = num;
-			while (num6 < num3)
+			housePos.X = this.level.GameMap.House00Pos.X;
+			housePos.Y = this.level.GameMap.House00Pos.Y;
+			int x = minX;
+			while (x < maxX)
 			{
-				int num8 = num2;
-				while (num8 < num4)
+				int y = minY;
+				while (y < maxY)
 				{
-					if (num6 >= 0 && num8 >= 0 && num6 < this.level.GameMap.WidthInTiles && num8 < this.level.GameMap.HeightInTiles)
+					if (x >= 0 && y >= 0 && x < this.level.GameMap.WidthInTiles && y < this.level.GameMap.HeightInTiles)
 					{
-						v.X = num6;
-						v.Y = num8;
-						float num10 = Vector2.Distance(v, v2);
+						tilePos.X = x;
+						tilePos.Y = y;
+						float distance = Vector2.Distance(tilePos, housePos);
 						// Light drops 0.002 per tile of distance from the house origin. Example:
 						// 10 tiles away with base 0.6 gives 0.58.
-						float num11 = num5 - num10 * 0.002f;
-						this.AddLightInRadius(num6, num8, (int)this.lightRadius, num11);
+						float light = baseLight - distance * 0.002f;
+						this.AddLightInRadius(x, y, (int)this.lightRadius, light);
 					}
-					num8++;
+					y++;
 				}
-				num6++;
+				x++;
 			}
 		}
 	}
