@@ -323,7 +323,7 @@ namespace FENNOMEX.Scene
             IsFinishedConstructor = true;
 		} 
 
-        private void UpdateAimDirection(Vector2 e, int x)
+        private void UpdateAimDirection(Vector2 stick, int controllerId)
         {
 
             // Every input handler returns early while hudBuilt or arePlayersSuspended is set, so
@@ -332,7 +332,7 @@ namespace FENNOMEX.Scene
 
             if (arePlayersSuspended) return; //no aiming...
 
-            Player player = playerTeam.GetPlayerForControllerId(x);
+            Player player = playerTeam.GetPlayerForControllerId(controllerId);
             if (player == null) return;
 
             // Stick aiming is ignored while this player's build menu is open.
@@ -360,7 +360,7 @@ namespace FENNOMEX.Scene
             // The stick input is added to the current aim, not substituted for it, so the aim
             // turns gradually toward the stick. Stick X is negated to match the world X axis, and
             // stick Y maps to world Z.
-            player.PlayerAimDirection += new Vector3(-e.X, 0, e.Y);
+            player.PlayerAimDirection += new Vector3(-stick.X, 0, stick.Y);
             
             // If the sum is the zero vector, Normalize yields NaN components. The checks above
             // clear those on the next stick event.
@@ -371,7 +371,7 @@ namespace FENNOMEX.Scene
 
       	}
 
-        private void HandleAimReleased(Vector2 e, int x)
+        private void HandleAimReleased(Vector2 stick, int controllerId)
         {
         }
 

@@ -340,43 +340,43 @@ namespace FENNOMEX.Scene
 			}
 		}
 
-		private void ShowGunNameText(object e, object x)
+		private void ShowGunNameText(object sender, object args)
 		{
-			Player player = (Player)e;
-			Gun gun = (Gun)x;
-			float x2 = GameApp.SmallFont.MeasureString(gun.GunType.DisplayName).X;
+			Player player = (Player)sender;
+			Gun gun = (Gun)args;
+			float width = GameApp.SmallFont.MeasureString(gun.GunType.DisplayName).X;
 			// The text offset is half the measured width of the name. The fixed messages below use
 			// 70 instead.
-			this.ShowPlayerDisplayText(player.Index, gun.GunType.DisplayName, x2 / 2f);
+			this.ShowPlayerDisplayText(player.Index, gun.GunType.DisplayName, width / 2f);
 		}
 
-		private void ShowLowAmmoText(object e, object x)
+		private void ShowLowAmmoText(object sender, object args)
 		{
-			Player player = (Player)e;
+			Player player = (Player)sender;
 			this.ShowPlayerDisplayText(player.Index, TextLookup.Get(184333833), 70f);
 		}
 
-		private void ShowSpecialReadyText(object e, object x)
+		private void ShowSpecialReadyText(object sender, object args)
 		{
-			Player player = (Player)e;
+			Player player = (Player)sender;
 			this.ShowPlayerDisplayText(player.Index, TextLookup.Get(184333848), 70f);
 		}
 
-		private void ShowLowHealthText(object e, object x)
+		private void ShowLowHealthText(object sender, object args)
 		{
-			Player player = (Player)e;
+			Player player = (Player)sender;
 			this.ShowPlayerDisplayText(player.Index, TextLookup.Get(184334060), 70f);
 		}
 
-		private void ShowPlayerHintText(object e, object x)
+		private void ShowPlayerHintText(object sender, object args)
 		{
-			Player player = (Player)e;
+			Player player = (Player)sender;
 			this.ShowPlayerDisplayText(player.Index, TextLookup.Get(184334077), 70f);
 		}
 
-		private void HandlePlayerDeath(object e, object x)
+		private void HandlePlayerDeath(object sender, object args)
 		{
-			Player player = (Player)e;
+			Player player = (Player)sender;
 			this.tempPosition = player.DrawPosition;
 			this.tempPosition.Y = GameUtilities.RandomFloat(18f, 22f);
 			this.tempPosition.X = this.tempPosition.X + GameUtilities.RandomFloat(-4f, 0f);

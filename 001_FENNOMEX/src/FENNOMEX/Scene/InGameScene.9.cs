@@ -13,7 +13,7 @@ namespace FENNOMEX.Scene
         /// Ages per-tile timers and charges for the visible tile window each tick and emits ambient
         /// particles; paused or suspended frames leave every timer untouched.
         /// </summary>
-        private void UpdateMapTileTimers(float e)
+        private void UpdateMapTileTimers(float elapsed)
         {
             if (isPaused || arePlayersSuspended)
             {
@@ -27,7 +27,7 @@ namespace FENNOMEX.Scene
                 {
                     // Cooldown is clamped at zero so the "<= 0" checks below fire on the first
                     // frame the cooldown expires instead of waiting for a refill.
-                    level.GameMap.MapTileTriggerCooldownTimer[i, j] -= e;
+                    level.GameMap.MapTileTriggerCooldownTimer[i, j] -= elapsed;
                     if (level.GameMap.MapTileTriggerCooldownTimer[i, j] < 0f)
                     {
                         level.GameMap.MapTileTriggerCooldownTimer[i, j] = 0f;
@@ -37,7 +37,7 @@ namespace FENNOMEX.Scene
                     // until something else clears them.
                     if (level.GameMap.Marks[i, j] > 6 && level.GameMap.MarksTimer[i, j] > 0f)
                     {
-                        level.GameMap.MarksTimer[i, j] -= e;
+                        level.GameMap.MarksTimer[i, j] -= elapsed;
                         if (level.GameMap.MarksTimer[i, j] < 0f)
                         {
                             // A mark that runs out is reset to -1, which fails every "Marks > 0"
@@ -46,7 +46,7 @@ namespace FENNOMEX.Scene
                         }
                     }
 
-                    level.GameMap.SpawnTimer[i, j] -= e;
+                    level.GameMap.SpawnTimer[i, j] -= elapsed;
                     // Tile 6001 drains charge even outside the fight phase, unlike 6003-6006 which
                     // only drain while fighting.
                     if (level.GameMap.MapTiles[i, j].Id == 6001)
