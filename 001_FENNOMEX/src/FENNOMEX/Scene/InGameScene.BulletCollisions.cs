@@ -132,7 +132,7 @@ namespace FENNOMEX.Scene
                                         // explosive branch at 319 and stay alive.
                                         if (bullet.BulletType == BulletType.RocketLauncher && bullet.Age >= GameAssets.ObjectArmor[(int)BulletType.RocketLauncher])
                                         {
-                                            for (int asdf = 0; asdf < 3; asdf++)
+                                            for (int k = 0; k < 3; k++)
                                             {
                                                 // Y is assigned rather than offset, so the flame
                                                 // particles sit 2 to 4 units above the ground
@@ -144,7 +144,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition.Z += RendaTro.GameUtilities.RandomFloat(-4f, 4f);
                                                 mExplosionParticleSystem.AddNewExplosionParticle(tempPosition, new Vector3(RendaTro.GameUtilities.RandomFloat(-0.25f, 0.25f) * RendaTro.GameUtilities.RandomFloat(0.8f, 1.2f), 0, RendaTro.GameUtilities.RandomFloat(-0.25f, 0.25f) * RendaTro.GameUtilities.RandomFloat(0.8f, 1.2f)));
                                             }
-                                            for (int asdf = 0; asdf < 3; asdf++)
+                                            for (int k = 0; k < 3; k++)
                                             {
                                                 tempPosition = bullet.Position;
                                                 tempPosition.X += RendaTro.GameUtilities.RandomFloat(-4f, 4f);
@@ -163,7 +163,7 @@ namespace FENNOMEX.Scene
                                             // All three iterations convert the same bullet
                                             // position, so they write the same tile. Only the last
                                             // random mark and timer remain.
-                                            for (int asdf = 0; asdf < 3; asdf++)
+                                            for (int k = 0; k < 3; k++)
                                             {
                                                 m_TilePosCalc = ConvertPosToMapTile(bullet.Position);
                                                 if (level.GameMap.IsInsideMapBounds(m_TilePosCalc))
@@ -646,7 +646,7 @@ namespace FENNOMEX.Scene
                                         }
                                         if (bullet.BulletType == BulletType.RocketLauncher)
                                         {
-                                            for (int asdf = 0; asdf < 3; asdf++)
+                                            for (int k = 0; k < 3; k++)
                                             {
                                                 tempPosition = bullet.Position;
                                                 tempPosition.X += RendaTro.GameUtilities.RandomFloat(-4f, 4f);
@@ -654,7 +654,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition.Z += RendaTro.GameUtilities.RandomFloat(-4f, 4f);
                                                 mExplosionParticleSystem.AddNewExplosionParticle(tempPosition, new Vector3(RendaTro.GameUtilities.RandomFloat(-0.25f, 0.25f) * RendaTro.GameUtilities.RandomFloat(0.8f, 1.2f), 0, RendaTro.GameUtilities.RandomFloat(-0.25f, 0.25f) * RendaTro.GameUtilities.RandomFloat(0.8f, 1.2f)));
                                             }
-                                            for (int asdf = 0; asdf < 3; asdf++)
+                                            for (int k = 0; k < 3; k++)
                                             {
                                                 m_TilePosCalc = ConvertPosToMapTile(bullet.Position);
                                                 if (level.GameMap.IsInsideMapBounds(m_TilePosCalc))
@@ -940,7 +940,7 @@ namespace FENNOMEX.Scene
                                     // scan.
                                     if (bullet.BulletType == BulletType.RocketLauncher)
                                     {
-                                        for (int asdf = 0; asdf < 3; asdf++)
+                                        for (int k = 0; k < 3; k++)
                                         {
                                             tempPosition = bullet.Position;
                                             tempPosition.X += RendaTro.GameUtilities.RandomFloat(-4f, 4f);
@@ -1069,7 +1069,7 @@ namespace FENNOMEX.Scene
                 {
                     if (bullet.BulletType == BulletType.RocketLauncher)
                     {
-                        for (int asdf = 0; asdf < 3; asdf++)
+                        for (int k = 0; k < 3; k++)
                         {
                             tempPosition = bullet.Position;
                             tempPosition.X += RendaTro.GameUtilities.RandomFloat(-4f, 4f);
@@ -1089,7 +1089,7 @@ namespace FENNOMEX.Scene
                     else if (bullet.BulletType == BulletType.BlowtorchAmmo)
                     {
                         int impactCount = MainGame.ScaleValue(5);
-                        for (int asdf = 0; asdf < impactCount; asdf++)
+                        for (int k = 0; k < impactCount; k++)
                         {
                             mSmokeFirePoisonParticleSystem.AddNewSmallImpactParticle(bullet.Position);
                         }
@@ -1103,7 +1103,7 @@ namespace FENNOMEX.Scene
                     else if (bullet.BulletType == BulletType.Shuriken)
                     {
                         int impactCount = MainGame.ScaleValue(5);
-                        for (int asdf = 0; asdf < impactCount; asdf++)
+                        for (int k = 0; k < impactCount; k++)
                         {
                             mSmokeFirePoisonParticleSystem.AddNewSmallImpactParticle(bullet.Position);
                         }
@@ -1189,7 +1189,7 @@ namespace FENNOMEX.Scene
                     }
                     if (bullet.BulletType == BulletType.RocketLauncher)
                     {
-                        for (int asdf = 0; asdf < 3; asdf++)
+                        for (int k = 0; k < 3; k++)
                         {
                             tempPosition = bullet.Position;
                             tempPosition.X += RendaTro.GameUtilities.RandomFloat(-4f, 4f);
@@ -1200,7 +1200,7 @@ namespace FENNOMEX.Scene
                         SpawnProjectiles(bullet.Position, RendaTro.GameUtilities.Rand.Next(28, 40), 17f);
 
                         // As in the enemy hit path, all three iterations write the same tile.
-                        for (int asdf = 0; asdf < 3; asdf++)
+                        for (int k = 0; k < 3; k++)
                         {
                             m_TilePosCalc = ConvertPosToMapTile(bullet.Position);
                             if (level.GameMap.IsInsideMapBounds(m_TilePosCalc))
@@ -1259,7 +1259,7 @@ namespace FENNOMEX.Scene
                         // ScaleValue sets how many impact particles to spawn, so the count follows
                         // the same scaling as the other effect counts.
                         int impactCount = MainGame.ScaleValue(5);
-                        for (int asdf = 0; asdf < impactCount; asdf++)
+                        for (int k = 0; k < impactCount; k++)
                         {
                             mSmokeFirePoisonParticleSystem.AddNewSmallImpactParticle(bullet.Position);
                         }
