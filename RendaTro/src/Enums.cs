@@ -24,7 +24,7 @@ namespace RendaTro
         AttackTile = 9,
         StandAndHurtAnyoneInRange,
 
-        // 001_FENNOMEX's names for the same actions.
+        // FENNOMEX's names for the same actions.
         PlayerAttackNormal = FollowPlayer,          // bites its PrimaryTarget
         PlayerAttackHandSlot = StandAndHurtAnyoneInRange, // hurts every player in reach
         PlayerAttackTile = AttackTile,              // with IsAttackTileNear

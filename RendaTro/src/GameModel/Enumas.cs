@@ -32,7 +32,7 @@ namespace RendaTro.GameModel
 
     public enum AreaType
     {
-        // 001_FENNOMEX's names follow each area. Areas 1 to 3 are unlocked on days 4, 13 and 40
+        // FENNOMEX's names follow each area. Areas 1 to 3 are unlocked on days 4, 13 and 40
         // (Desert, Snow, Halloween) and drawn with markers 0 to 2 (Ruins, Forest, SkyBridge); the
         // save list colours all four areas. Keeping the members in value order lets ToString
         // print the first name.
@@ -102,7 +102,7 @@ namespace RendaTro.GameModel
         BallonPurple = 39,
         MiniGun = 40,
         /// <summary>
-        /// 001_FENNOMEX's names. Its per-bullet tables hold these 41 values in this order, so each
+        /// FENNOMEX's names. Its per-bullet tables hold these 41 values in this order, so each
         /// name is one of them; BulletPool's FireType* methods name the value they launch.
         /// </summary>
         SmartBullet = Pistol,
@@ -226,7 +226,7 @@ namespace RendaTro.GameModel
         /// </summary>
         None,
 
-        // 001_FENNOMEX's compass names for the same directions (North is Up).
+        // FENNOMEX's compass names for the same directions (North is Up).
         North = Up,
         NorthEast = UpRight,
         NorthWest = UpLeft,
@@ -239,7 +239,7 @@ namespace RendaTro.GameModel
     /// </summary>
     public enum EnemyClass
     {
-        // 001_FENNOMEX's names follow each class: Enemy's decisions know only these five. The
+        // FENNOMEX's names follow each class: Enemy's decisions know only these five. The
         // members stay in value order, so ToString prints the first name ("Critter", "Static").
         Normal = 0,             // Normal Zombies
         Undead = Normal,        // melee list, spawned as the normal zombies
@@ -266,7 +266,7 @@ namespace RendaTro.GameModel
     /// </summary>
     public enum LevelDifficulty
     {
-        // 001_FENNOMEX's names follow each level: the menu makes only these three, and the value
+        // FENNOMEX's names follow each level: the menu makes only these three, and the value
         // is saved as an int and indexes Level's tables of four. Value order keeps ToString on
         // the first name.
         /// <summary>
@@ -435,7 +435,7 @@ namespace RendaTro.GameModel
         /// it have spare slots.
         /// </summary>
         why,
-        // 001_FENNOMEX's names. Where a member above is the same sound in the same role the name
+        // FENNOMEX's names. Where a member above is the same sound in the same role the name
         // is an alias of it and shares its sound slot (the loader fills each slot under one of the
         // value's names); the others take the free values 35, 68, 70 and 118 to 149, all below
         // the 150 sound slots.
@@ -563,7 +563,7 @@ namespace RendaTro.GameModel
     public enum SpawnDirection
     { West = 0, SouthWest, South, SouthEast, East, Farm, None = -1, Random = -1,
         /// <summary>
-        /// 001_FENNOMEX's names. A dying enemy frees its slot in the five per-direction counters
+        /// FENNOMEX's names. A dying enemy frees its slot in the five per-direction counters
         /// unless it carries NotAvailable, and enemies start at None, so both are -1. Anywhere is
         /// stored on the enemy it spawns too, so it is -1 as well. Middle only skips the distance
         /// check around the house, which fits the mansion area (Farm).
@@ -588,7 +588,7 @@ namespace RendaTro.GameModel
         ToxicGrenade,
         GoldenAk47,
         Balloons,
-        // 001_FENNOMEX's names for the same nine abilities (one switch lists all nine, so each
+        // FENNOMEX's names for the same nine abilities (one switch lists all nine, so each
         // keeps its own value).
         Heal = HolyAura,            // calls DoHolyAura
         MassiveFire = ToxicFarts,   // plays fart1..3 and spreads poison
