@@ -30,18 +30,18 @@ namespace FENNOMEX.Scene
                 mPlayerControlTimes[p] -= elapsed;
                 // All three must hold: the player's repeat timer has run out, their build menu is
                 // open, and their left stick is deflected past the input manager's threshold.
-                if (mPlayerControlTimes[p] <= (float)0 &&
+                if (mPlayerControlTimes[p] <= 0f &&
                     playerTeam.Players[p].IsShowBuildMenu && InputManager.IsLeftStickDeflected(playerTeam.Players[p].ControllerId))
                 {
                     float Y = InputManager.CurrentGamePads[playerTeam.Players[p].ControllerId].ThumbSticks.Left.Y;
 
                     // Stick down (negative Y) steps the menu left and stick up steps it right. A Y
                     // of exactly zero sends nothing but still restarts the repeat delay.
-                    if (Y < (float)0)
+                    if (Y < 0f)
                     {
                         this.OnKeyUp(InputAction.Left, playerTeam.Players[p].ControllerId, true);
                     }
-                    else if (Y > (float)0)
+                    else if (Y > 0f)
                     {
                         this.OnKeyUp(InputAction.Right, playerTeam.Players[p].ControllerId, true);
                     }
@@ -52,7 +52,7 @@ namespace FENNOMEX.Scene
             }
             // The sound cooldown only counts down while positive, so it settles just below zero
             // instead of drifting further negative.
-            if (sfxCooldown > (float)0)
+            if (sfxCooldown > 0f)
             {
                 sfxCooldown -= elapsed;
             }
@@ -61,7 +61,7 @@ namespace FENNOMEX.Scene
             // counter is cleared at the end of each window whether or not a record was set, so the
             // record is "most in one 5 s window".
             KilledEnemiesCheckerTimer -= elapsed;
-            if (KilledEnemiesCheckerTimer <= (float)0)
+            if (KilledEnemiesCheckerTimer <= 0f)
             {
                 KilledEnemiesCheckerTimer = 5.0f;
                 // The record needs a strict improvement; a tie keeps the older date and
@@ -98,7 +98,7 @@ namespace FENNOMEX.Scene
 
             // Same 5 s window record as above, for explosions in record slot 1.
             ExplosionsCheckerTimer -= elapsed;
-            if (ExplosionsCheckerTimer <= (float)0)
+            if (ExplosionsCheckerTimer <= 0f)
             {
                 ExplosionsCheckerTimer = 5.0f;
                 if (ExplosionsChecker > SaveStorage.Data.LeaderBoardScores[1])
@@ -127,7 +127,7 @@ namespace FENNOMEX.Scene
             // Same 5 s window record for bullets in the air, slot 2. The count is read from and
             // reset on Splashes2.
             BulletsInTheAirCheckerTimer -= elapsed;
-            if (BulletsInTheAirCheckerTimer <= (float)0)
+            if (BulletsInTheAirCheckerTimer <= 0f)
             {
                 BulletsInTheAirCheckerTimer = 5.0f;
                 if (Splashes2.BulletInTheAirCount > SaveStorage.Data.LeaderBoardScores[2])
@@ -157,7 +157,7 @@ namespace FENNOMEX.Scene
 
             // Same 5 s window record for splatters, slot 3. The cheer threshold is MaxSplashes.
             SplatterCheckerTimer -= elapsed;
-            if (SplatterCheckerTimer <= (float)0)
+            if (SplatterCheckerTimer <= 0f)
             {
                 SplatterCheckerTimer = 5.0f;
                 if (SplatterChecker > SaveStorage.Data.LeaderBoardScores[3])
@@ -190,15 +190,15 @@ namespace FENNOMEX.Scene
                 // The interval shrinks by 5 s for each MansionExtensionWindWheel level. For
                 // example, level 2 gives 45 − 10 = 35 s. At level 9 or above it is zero or
                 // negative, and a swarm starts every frame.
-                if (mFlyStarterTimer > (float)45 - level.MansionExtensionWindWheel * (float)5)
+                if (mFlyStarterTimer > 45f - level.MansionExtensionWindWheel * 5f)
                 {
                     StartFlyZwarm();
-                    mFlyStarterTimer = (float)0;
+                    mFlyStarterTimer = 0f;
                 }
             }
             else
             {
-                mFlyStarterTimer = (float)0;
+                mFlyStarterTimer = 0f;
             }
 
             // Each pulse flag is true for exactly one frame per period. The slow pulse fires every
@@ -206,7 +206,7 @@ namespace FENNOMEX.Scene
             // sees a single tick.
             mGlobalPulse = false;
             mGlobalPulseTimer -= elapsed;
-            if (mGlobalPulseTimer <= (float)0)
+            if (mGlobalPulseTimer <= 0f)
             {
                 mGlobalPulseTimer = 1.0f;
                 mGlobalPulse = true;
@@ -214,7 +214,7 @@ namespace FENNOMEX.Scene
 
             mGlobalFastPulse = false;
             mGlobalFastPulseTimer -= elapsed;
-            if (mGlobalFastPulseTimer <= (float)0)
+            if (mGlobalFastPulseTimer <= 0f)
             {
                 mGlobalFastPulseTimer = 0.5f;
                 mGlobalFastPulse = true;
@@ -237,7 +237,7 @@ namespace FENNOMEX.Scene
                     FadeAmount = 1;
             }
 
-            if (messageTimer > (float)0)
+            if (messageTimer > 0f)
             {
                 messageTimer -= elapsed;
             }
@@ -273,50 +273,50 @@ namespace FENNOMEX.Scene
                     // these power-ups, raised to 35 by the gun-type power-ups, and raised to
                     // 55 by explo. It is only raised when at or below 25, so a higher speed set
                     // elsewhere is kept.
-                    if (playerTeam.Players[p].IsPowerUpExplo <= (float)0 && playerTeam.Players[p].IsPowerUpGun <= (float)0 &&
-                        playerTeam.Players[p].IsPowerUpFlamer <= (float)0 && playerTeam.Players[p].IsPowerUpNapalm <= (float)0 &&
-                        playerTeam.Players[p].IsPowerUpToxin <= (float)0 && playerTeam.Players[p].IsPowerUpAtom <= (float)0 &&
-                        playerTeam.Players[p].CharacterType.MovementSpeed > (float)25)
+                    if (playerTeam.Players[p].IsPowerUpExplo <= 0f && playerTeam.Players[p].IsPowerUpGun <= 0f &&
+                        playerTeam.Players[p].IsPowerUpFlamer <= 0f && playerTeam.Players[p].IsPowerUpNapalm <= 0f &&
+                        playerTeam.Players[p].IsPowerUpToxin <= 0f && playerTeam.Players[p].IsPowerUpAtom <= 0f &&
+                        playerTeam.Players[p].CharacterType.MovementSpeed > 25f)
                     {
-                        playerTeam.Players[p].CharacterType.MovementSpeed = (float)25;
+                        playerTeam.Players[p].CharacterType.MovementSpeed = 25f;
                     }
-                    else if (playerTeam.Players[p].IsPowerUpGun > (float)0 || playerTeam.Players[p].IsPowerUpFlamer > (float)0 ||
-                        playerTeam.Players[p].IsPowerUpNapalm > (float)0 || playerTeam.Players[p].IsPowerUpToxin > (float)0 || playerTeam.Players[p].IsPowerUpAtom > (float)0)
+                    else if (playerTeam.Players[p].IsPowerUpGun > 0f || playerTeam.Players[p].IsPowerUpFlamer > 0f ||
+                        playerTeam.Players[p].IsPowerUpNapalm > 0f || playerTeam.Players[p].IsPowerUpToxin > 0f || playerTeam.Players[p].IsPowerUpAtom > 0f)
                     {
-                        if (playerTeam.Players[p].CharacterType.MovementSpeed <= (float)25)
+                        if (playerTeam.Players[p].CharacterType.MovementSpeed <= 25f)
                         {
-                            playerTeam.Players[p].CharacterType.MovementSpeed = (float)35;
+                            playerTeam.Players[p].CharacterType.MovementSpeed = 35f;
                         }
                     }
-                    else if (playerTeam.Players[p].IsPowerUpExplo > (float)0 && playerTeam.Players[p].CharacterType.MovementSpeed <= (float)25)
+                    else if (playerTeam.Players[p].IsPowerUpExplo > 0f && playerTeam.Players[p].CharacterType.MovementSpeed <= 25f)
                     {
-                        playerTeam.Players[p].CharacterType.MovementSpeed = (float)55;
+                        playerTeam.Players[p].CharacterType.MovementSpeed = 55f;
                     }
                     // The bullet kinds are checked in a fixed order, so only one bubble colour
                     // shows. Each has about a 1 in 2 chance per second.
-                    if (playerTeam.Players[p].HasDragonBullets > (float)0)
+                    if (playerTeam.Players[p].HasDragonBullets > 0f)
                     {
                         if (GameUtilities.Rand.Next(0, 2) == 0)
                         {
                             Vector3 vecPos = playerTeam.Players[p].DrawPosition;
-                            vecPos.Z += (float)5;
-                            SpawnRedBubbles(vecPos, (float)0, (float)1, (float)4, (float)7, (float)1);
+                            vecPos.Z += 5f;
+                            SpawnRedBubbles(vecPos, 0f, 1f, 4f, 7f, 1f);
                         }
                     }
-                    else if (playerTeam.Players[p].HasYetiBullets > (float)0)
+                    else if (playerTeam.Players[p].HasYetiBullets > 0f)
                     {
                         if (GameUtilities.Rand.Next(0, 2) == 0)
                         {
                             Vector3 vecPos2 = playerTeam.Players[p].DrawPosition;
-                            vecPos2.Z += (float)5;
-                            SpawnBlueBubbles(vecPos2, (float)0, (float)1, (float)4, (float)7, (float)1);
+                            vecPos2.Z += 5f;
+                            SpawnBlueBubbles(vecPos2, 0f, 1f, 4f, 7f, 1f);
                         }
                     }
-                    else if (playerTeam.Players[p].HasCobraBullets > (float)0 && GameUtilities.Rand.Next(0, 2) == 0)
+                    else if (playerTeam.Players[p].HasCobraBullets > 0f && GameUtilities.Rand.Next(0, 2) == 0)
                     {
                         Vector3 vecPos3 = playerTeam.Players[p].DrawPosition;
-                        vecPos3.Z += (float)5;
-                        SpawnPurpleBubbles(vecPos3, (float)0, (float)1, (float)4, (float)7, (float)1);
+                        vecPos3.Z += 5f;
+                        SpawnPurpleBubbles(vecPos3, 0f, 1f, 4f, 7f, 1f);
                     }
                     // A dead player cannot keep the build menu or placement mode open.
                     if (playerTeam.Players[p].IsDead)
@@ -369,7 +369,7 @@ namespace FENNOMEX.Scene
                 bool bSoundLaughFound = false;
                 mForceInventorHoleSmokeParticleTimer -= elapsed;
                 // Red bubbles are spawned beside the flag position every 1.2 s.
-                if (mForceInventorHoleSmokeParticleTimer <= (float)0)
+                if (mForceInventorHoleSmokeParticleTimer <= 0f)
                 {
                     SpawnRedBubbles(level.GameMap.FlagRealPos.X - 26f,
                         10f, level.GameMap.FlagRealPos.Z - 1f,
@@ -818,7 +818,7 @@ namespace FENNOMEX.Scene
                     // 3000 chance to spawn enemy 24 near it. Only one counted type 24 is allowed
                     // at a time, and the count is reset when a fight starts.
                     mGunAttackTimer -= elapsed;
-                    if (mGunAttackTimer < (float)0)
+                    if (mGunAttackTimer < 0f)
                     {
                         for (int i = 0; i < Splashes2.Bullets.Count; i++)
                         {
@@ -833,7 +833,7 @@ namespace FENNOMEX.Scene
                                 }
                             }
                         }
-                        mGunAttackTimer = (float)1;
+                        mGunAttackTimer = 1f;
                     }
 
                     UpdateBullets();
@@ -849,7 +849,7 @@ namespace FENNOMEX.Scene
                     {
                         Player player;
                         player = playerTeam.Players[p];
-                        if (player.IsPowerUpMini > (float)0 && player.IsFireGun && player.GunCoolDown <= (float)0)
+                        if (player.IsPowerUpMini > 0f && player.IsFireGun && player.GunCoolDown <= 0f)
                         {
                             tempPosition = player.DrawPosition;
                             // Shots start at height 1 from the player, with a random sideways
@@ -862,7 +862,7 @@ namespace FENNOMEX.Scene
                             Bullet bullet = Splashes2.AddTommyBullet(tempPosition, player.CurrentFreeAimDirection, 0.1f, playerTeam.Players[p]);
                             // The gun power-up adds bounces. Here it gives 2 ricochets instead of
                             // 1.
-                            bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                            bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                             if (bullet != null)
                             {
                                 bullet.SetBulletCreator(player);
@@ -898,7 +898,7 @@ namespace FENNOMEX.Scene
                                 mSmokeFirePoisonParticleSystem.AddNewSmokeParticle(tempPosition);
                             }
                         }
-                        else if (player.IsPowerUpGoldenAk47 > (float)0 && player.IsFireGun && player.GunCoolDown <= (float)0)
+                        else if (player.IsPowerUpGoldenAk47 > 0f && player.IsFireGun && player.GunCoolDown <= 0f)
                         {
                             tempPosition = player.DrawPosition;
                             tempPosition.Y = 1;
@@ -909,7 +909,7 @@ namespace FENNOMEX.Scene
                             Bullet bullet = Splashes2.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection, playerTeam.Players[p].CurrentGun.GunType.Unprecision, playerTeam.Players[p]);
                             // The golden AK-47 gets 7 ricochets under the gun power-up, where the
                             // others get 2.
-                            bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 7 : 1;
+                            bullet.Ricochets = player.IsPowerUpGun > 0f ? 7 : 1;
                             if (bullet != null)
                             {
                                 bullet.SetBulletCreator(player);
@@ -931,7 +931,7 @@ namespace FENNOMEX.Scene
                             }
                             player.GunCoolDown = 0.065f;
                         }
-                        else if (player.IsPowerUpAtom > (float)0 && player.IsFireGun && player.GunCoolDown <= (float)0)
+                        else if (player.IsPowerUpAtom > 0f && player.IsFireGun && player.GunCoolDown <= 0f)
                         {
                             tempPosition = player.DrawPosition;
                             tempPosition.Y = 1;
@@ -944,7 +944,7 @@ namespace FENNOMEX.Scene
                             {
                                 bullet.SetBulletCreator(player);
                             }
-                            bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                            bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                             // The atom shot also fires 8 extra bullets. The aim's X and Z are
                             // packed into the X and Y of drawPosition for that call.
                             for (int j = 0; j < 8; j++)
@@ -952,7 +952,7 @@ namespace FENNOMEX.Scene
                                 drawPosition.X = player.CurrentFreeAimDirection.X;
                                 drawPosition.Y = player.CurrentFreeAimDirection.Z;
                                 bullet = Splashes2.AddGowlZwarmBullet(tempPosition, drawPosition, 0.3f, player);
-                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                 if (bullet != null)
                                 {
                                     bullet.SetBulletCreator(player);
@@ -976,7 +976,7 @@ namespace FENNOMEX.Scene
                             // The atom power-up fires every 1.25 s.
                             player.GunCoolDown = 1.25f;
                         }
-                        else if (player.IsPowerUpNapalm > (float)0 && player.IsFireGun && player.GunCoolDown <= (float)0)
+                        else if (player.IsPowerUpNapalm > 0f && player.IsFireGun && player.GunCoolDown <= 0f)
                         {
                             tempPosition = player.DrawPosition;
                             tempPosition.Y = 1;
@@ -988,7 +988,7 @@ namespace FENNOMEX.Scene
                             // the others.
                             Bullet bullet = Splashes2.AddIceCreamBullet(tempPosition, playerTeam.Players[p].CurrentFreeAimDirection * 12, 
                                 playerTeam.Players[p].CurrentGun.GunType.Unprecision, playerTeam.Players[p]);
-                            bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                            bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                             if (bullet != null)
                             {
                                 bullet.SetBulletCreator(player);
@@ -1010,7 +1010,7 @@ namespace FENNOMEX.Scene
                             }
                             player.GunCoolDown = 0.08f;
                         }
-                        else if (player.IsPowerUpToxin > (float)0 && player.IsFireGun && player.GunCoolDown <= (float)0)
+                        else if (player.IsPowerUpToxin > 0f && player.IsFireGun && player.GunCoolDown <= 0f)
                         {
                             tempPosition = player.DrawPosition;
                             tempPosition.Y = 1;
@@ -1034,16 +1034,16 @@ namespace FENNOMEX.Scene
                                 Bullet bullet = Splashes2.AddPoisonBullet(tempPosition, player.CurrentFreeAimDirection, 
                                     player.CurrentGun.GunType.Unprecision, player, 1.0f, 
                                     0.4f);
-                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                             }
 
                             player.GunCoolDown = 0.1f;
                         }
-                        else if (!(player.IsPowerUpExplo > (float)0 && player.IsFireGun && player.GunCoolDown <= (float)0))
+                        else if (!(player.IsPowerUpExplo > 0f && player.IsFireGun && player.GunCoolDown <= 0f))
                         {
                             // The flamer uses the same 3-bullet spread as toxin, with a 0.1 s
                             // cooldown.
-                            if (player.IsPowerUpFlamer > (float)0 && player.IsFireGun && player.GunCoolDown <= (float)0)
+                            if (player.IsPowerUpFlamer > 0f && player.IsFireGun && player.GunCoolDown <= 0f)
                             {
                                 tempPosition = player.DrawPosition;
                                 tempPosition.Y = 1;
@@ -1064,12 +1064,12 @@ namespace FENNOMEX.Scene
                                     Bullet bullet = Splashes2.AddFireBullet(tempPosition, player.CurrentFreeAimDirection, 
                                         player.CurrentGun.GunType.Unprecision, player, 1.0f, 
                                         0.4f);
-                                    bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                    bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                 }
 
                                 player.GunCoolDown = 0.1f;
                             }
-                            else if (playerTeam.Players[p].IsFireGun && playerTeam.Players[p].GunCoolDown <= (float)0)
+                            else if (playerTeam.Players[p].IsFireGun && playerTeam.Players[p].GunCoolDown <= 0f)
                             {
                                 // Gun id 0 never uses ammo. Any other gun fires only while its
                                 // ammo count is not zero.
@@ -1120,7 +1120,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition.X -= gunShiftX;
                                                 Bullet bullet = Splashes2.AddRifleBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
                                                 SoundPlayer.Play(player.CurrentGun.GunType.GunSfx);
                                                 break;
@@ -1130,7 +1130,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition.X -= gunShiftX;
                                                 bullet = Splashes2.AddShotgunBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
                                                 tempPosition.Z -= 0.1f;
 
@@ -1149,7 +1149,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition.X -= gunShiftX;
                                                 bullet = Splashes2.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
 
                                                 tempPosition.Z -= 0.1f;
@@ -1180,7 +1180,7 @@ namespace FENNOMEX.Scene
                                                 {
                                                     bullet = Splashes2.AddShotgun2Bullet(tempPosition, player.CurrentFreeAimDirection,
                                                         player.CurrentGun.GunType.Unprecision, player);
-                                                    bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                    bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                     bullet.SetBulletCreator(player);
                                                 }
 
@@ -1194,7 +1194,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition.X -= gunShiftX;
                                                 bullet = Splashes2.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection,
                                                     player.CurrentGun.GunType.Unprecision, player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
                                                 tempPosition.Z -= 0.1f;
 
@@ -1222,7 +1222,7 @@ namespace FENNOMEX.Scene
                                                 {
                                                     bullet = Splashes2.AddShotgun2Bullet(tempPosition, player.CurrentFreeAimDirection,
                                                         player.CurrentGun.GunType.Unprecision, player);
-                                                    bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                    bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                     bullet.SetBulletCreator(player);
                                                 }
 
@@ -1236,7 +1236,7 @@ namespace FENNOMEX.Scene
                                                 bullet = Splashes2.AddLaserGunBullet(player.DrawPosition, player.CurrentFreeAimDirection, player.CurrentGun.GunType.Unprecision,
                                                     player);
                                                 bullet.SetBulletCreator(player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 break;
                                             case 7:
                                                 tempPosition = player.DrawPosition;
@@ -1244,7 +1244,7 @@ namespace FENNOMEX.Scene
                                                 bullet = Splashes2.AddHeavyBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.SetBulletCreator(player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
 
                                                 tempPosition.Z -= 0.1f;
 
@@ -1267,7 +1267,7 @@ namespace FENNOMEX.Scene
                                                 bullet = Splashes2.AddHeavyBullet(tempPosition, player.CurrentFreeAimDirection, player.CurrentGun.GunType.Unprecision,
                                                     player);
                                                 bullet.SetBulletCreator(player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
 
                                                 tempPosition.Z -= 0.1f;
 
@@ -1288,7 +1288,7 @@ namespace FENNOMEX.Scene
                                                 bullet = Splashes2.AddRifleBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.SetBulletCreator(player);
-                                                bullet.Ricochets = player.IsPowerUpGun > (float)0 ? 2 : 1;
+                                                bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 SoundPlayer.Play(player.CurrentGun.GunType.GunSfx);
                                                 break;
                                         }

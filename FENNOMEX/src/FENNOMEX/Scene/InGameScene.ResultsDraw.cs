@@ -644,10 +644,10 @@ namespace FENNOMEX.Scene
             {
                 flashPhase -= pElapsedTime * 5f;
 
-                if (flashPhase < (float)0)
+                if (flashPhase < 0f)
                 {
                     flashingUp = true;
-                    flashPhase = (float)0;
+                    flashPhase = 0f;
 
                 }
             }
