@@ -133,10 +133,10 @@ public sealed class ExplosionEffects
             // Charges left over max charges gives the broken fraction, times the tile's stored
             // cash. Example: cash 100 with 2 of 4 charges left gives 100 * (1 - 0.5) = 50, and the
             // next line makes that 45.
-            int costToFix = (int)((float)level.GameMap.MapTilesCash[x, y] * (1f - level.GameMap.MapTilesCharges[x, y] / level.GameMap.MapTiles[x, y].Charges));
+            int costToFix = (int)(level.GameMap.MapTilesCash[x, y] * (1f - level.GameMap.MapTilesCharges[x, y] / level.GameMap.MapTiles[x, y].Charges));
             // The team pays 90% of the broken fraction of the tile's value. The int casts drop the
             // fractions, so a very cheap repair can round down to 0.
-            costToFix = (int)((float)costToFix * 0.9f);
+            costToFix = (int)(costToFix * 0.9f);
             // A tile at full charges costs 0, so this returns false and nothing is charged. Cash
             // is only taken when the team can pay the whole amount.
             if (team.Cash >= costToFix && costToFix > 0)

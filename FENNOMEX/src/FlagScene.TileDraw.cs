@@ -130,7 +130,7 @@ public sealed partial class FlagScene
             // the tile bounds test in DrawMapTile, which also skips index 0.
             if (item.TilePosition.X > 0 && item.TilePosition.Y > 0 && item.TilePosition.X < level.GameMap.WidthInTiles && item.TilePosition.Y < level.GameMap.HeightInTiles)
             {
-                lightValue = level.GameMap.LightValues[(int)item.TilePosition.X, (int)item.TilePosition.Y];
+                lightValue = level.GameMap.LightValues[item.TilePosition.X, item.TilePosition.Y];
             }
             effect.SetDiffuseColor(new Color(lightValue, lightValue, lightValue).ToVector3());
 

@@ -233,7 +233,7 @@ public static class GameAssets {
 					SoundEffects[(int)sfx_type]=LoadSoundEffect("Sounds/"+s);
 					// Progress is the enum position over 150. For example, name index 30 gives
 					// 0.2.
-					soundLoadProgress=(float)i/150f;
+					soundLoadProgress= i / 150f;
 				}
 			}
 		}

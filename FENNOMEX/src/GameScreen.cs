@@ -247,7 +247,7 @@ public class GameScreen
 			i = h;
 			var j = (ProgressHandler)System.Delegate.Combine(i, value);
 			h = System.Threading.Interlocked.CompareExchange<ProgressHandler>(ref textInputHandler, j, i);
-		} while ((object)h != (object)i);
+		} while (h != (object)i);
 	}
 	public void RemoveTextInputHandler(ProgressHandler value)
 	{
@@ -258,7 +258,7 @@ public class GameScreen
 			i = h;
 			var j = (ProgressHandler)System.Delegate.Remove(i, value);
 			h = System.Threading.Interlocked.CompareExchange<ProgressHandler>(ref textInputHandler, j, i);
-		} while ((object)h != (object)i);
+		} while (h != (object)i);
 	}
 	public void AddKeyHandler(ProgressHandler value)
 	{
@@ -269,7 +269,7 @@ public class GameScreen
 			i = h;
 			var j = (ProgressHandler)System.Delegate.Combine(i, value);
 			h = System.Threading.Interlocked.CompareExchange<ProgressHandler>(ref keyHandler, j, i);
-		} while ((object)h != (object)i);
+		} while (h != (object)i);
 	}
 	public void RemoveKeyHandler(ProgressHandler value)
 	{
@@ -280,7 +280,7 @@ public class GameScreen
 			i = h;
 			var j = (ProgressHandler)System.Delegate.Remove(i, value);
 			h = System.Threading.Interlocked.CompareExchange<ProgressHandler>(ref keyHandler, j, i);
-		} while ((object)h != (object)i);
+		} while (h != (object)i);
 	}
 	/// <summary>
 	/// Called when the parent dispatches text input to the item.

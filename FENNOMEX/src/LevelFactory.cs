@@ -39,7 +39,7 @@ public static class LevelFactory
     /// </summary>
     public static Level CreateLevel(GraphicsDevice device, ContentManager content)
     {
-        return CreateLevel(LevelDifficulty.Normal, (AreaType)0, device, content);
+        return CreateLevel(LevelDifficulty.Normal, 0, device, content);
     }
 
     /// <summary>

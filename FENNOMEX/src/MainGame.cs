@@ -70,8 +70,8 @@ public sealed class MainGame : Game
 		// The title-safe area is taken as a fraction of the real viewport and mapped onto the
 		// 1280x720 design space. For example, a safe width at 90% of the viewport gives xPadding =
 		// (1280 - 1152) / 2 = 64, so SafeLeft is 64 and SafeRight is 1216.
-		float studioWidthRatio = ((float)tdsContainer.TitleSafeArea.Width / (float)this.graphics.GraphicsDevice.Viewport.Width);
-		float studioHeightRatio = ((float)this.graphics.GraphicsDevice.Viewport.TitleSafeArea.Height / (float)this.graphics.GraphicsDevice.Viewport.Height);
+		float studioWidthRatio = (tdsContainer.TitleSafeArea.Width / (float)this.graphics.GraphicsDevice.Viewport.Width);
+		float studioHeightRatio = (graphics.GraphicsDevice.Viewport.TitleSafeArea.Height / (float)this.graphics.GraphicsDevice.Viewport.Height);
 
 		int xPadding = (int)((MainGame.DesignResolution.X - MainGame.DesignResolution.X * studioWidthRatio) / 2f);
 		int yPadding = (int)((MainGame.DesignResolution.Y - MainGame.DesignResolution.Y * studioHeightRatio) / 2f);
@@ -104,7 +104,7 @@ public sealed class MainGame : Game
 	public static readonly string FooterText = LocalizedText.Get(184339008);
 
 	public static Point DesignResolution = new Point(1280, 720);
-	public static float DesignAspectRatio = (float)MainGame.DesignResolution.X / (float)MainGame.DesignResolution.Y;
+	public static float DesignAspectRatio = DesignResolution.X / (float)MainGame.DesignResolution.Y;
 
 	public static string StartDirectory = Path.GetDirectoryName(typeof(MainGame).Assembly.EntryPoint.Module.FullyQualifiedName);
 	public static string ContentDirectory = Path.Combine(MainGame.StartDirectory, LocalizedText.Get(184338984));
@@ -228,7 +228,7 @@ public sealed class MainGame : Game
 
 	public static int ScaleValue(int value)
 	{
-		MainGame.ScaledValue = (int)((float)value * MainGame.FrameScale);
+		MainGame.ScaledValue = (int)(value * MainGame.FrameScale);
 
 		// The result is at least 1, so scaled values never fall to zero even at a FrameScale of
 		// 0.2.
@@ -314,7 +314,7 @@ public sealed class MainGame : Game
 		// Back-buffer aspect above 1.399 counts as widescreen, so 16:10 (1.6) and 16:9 (1.78)
 		// qualify while 4:3 (1.33) and 5:4 (1.25) do not. This choice picks a 1280x720 or a
 		// 1280x1024 scene target.
-		if (((float) GraphicsDevice.PresentationParameters.BackBufferWidth / (float) GraphicsDevice.PresentationParameters.BackBufferHeight) > 1.399f)
+		if ((GraphicsDevice.PresentationParameters.BackBufferWidth / (float) GraphicsDevice.PresentationParameters.BackBufferHeight) > 1.399f)
 		{
 			return true;
 		}
@@ -486,7 +486,7 @@ public sealed class MainGame : Game
 				// Only the Milliseconds component is used, so a frame of 1 second or longer reads
 				// as its remainder. A zero-millisecond frame gives elapsedSeconds = 0, which makes
 				// the rate below infinity, and the int cast of that is not meaningful.
-				float elapsedSeconds = (float)gameTime.ElapsedGameTime.Milliseconds / 1000f;
+				float elapsedSeconds = gameTime.ElapsedGameTime.Milliseconds / 1000f;
 
 				// Calculate frame rate.
 				MainGame.UpdateRate = (int)(1f / elapsedSeconds);
@@ -550,7 +550,7 @@ public sealed class MainGame : Game
 				}
 
 				// Calculate frames per second.
-				MainGame.FrameRate = (int)(1.0f / ((float)gameTime.ElapsedGameTime.Milliseconds / 1000.0f));
+				MainGame.FrameRate = (int)(1.0f / (gameTime.ElapsedGameTime.Milliseconds / 1000.0f));
 
 				// Scale down effects when the frame rate drops.
 				if (MainGame.FrameRate < 40)
@@ -885,12 +885,12 @@ public sealed class MainGame : Game
 	{
 		// The ratio converts window client pixels into scene-target pixels, for example 1280 / 640
 		// = 2 for a half-size window. A minimized window with a client width of 0 gives infinity.
-		return (float)this.sceneTarget.Width / (float)this.wForm.ClientBounds.Width;
+		return sceneTarget.Width / (float)this.wForm.ClientBounds.Width;
 	}
 
 	public float GetHeightRatio()
 	{
-		return (float)this.sceneTarget.Height / (float)this.wForm.ClientBounds.Height;
+		return sceneTarget.Height / (float)this.wForm.ClientBounds.Height;
 	}
 
 	// Other names the scenes use for the members above.
@@ -1029,7 +1029,7 @@ public sealed class ScreenManager
 
 	public void DrawScreens(GameTime gameTime)
 	{
-		float elapsedSeconds = (float)gameTime.ElapsedGameTime.Milliseconds / 1000f;
+		float elapsedSeconds = gameTime.ElapsedGameTime.Milliseconds / 1000f;
 		foreach (GameScreen element in this.elementMenu)
 		{
 			if (element.IsVisible())
@@ -1041,7 +1041,7 @@ public sealed class ScreenManager
 
 	public void UpdateScreens(GameTime gameTime)
 	{
-		float elapsedSeconds = (float)gameTime.ElapsedGameTime.Milliseconds / 1000f;
+		float elapsedSeconds = gameTime.ElapsedGameTime.Milliseconds / 1000f;
 		foreach (GameScreen element in this.elementMenu)
 		{
 			if (element.IsVisible())

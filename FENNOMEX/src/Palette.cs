@@ -178,7 +178,7 @@ public static class Palette {
         Byte red = (Byte)((Byte)(from.R * (1.0f - amount)) + (Byte)(to.R * (Single)(amount))) ;
         Byte green = (Byte)((Byte)(from.G * (1.0f - amount)) + (Byte)(to.G * (Single)(amount))) ;
         Byte blue = (Byte)((Byte)(from.B * (1.0f - amount)) + (Byte)(to.B * (Single)(amount))) ;
-        return new Color((Int32)red, (Int32)green, (Int32)blue) ;
+        return new Color(red, green, blue) ;
     }
 
     /// <summary>
@@ -199,7 +199,7 @@ public static class Palette {
         Byte green = (Byte)((Byte)(from.G * (1.0f - amount)) + (Byte)(to.G * (Single)(amount))) ;
         Byte blue = (Byte)((Byte)(from.B * (1.0f - amount)) + (Byte)(to.B * (Single)(amount))) ;
         Byte alpha = (Byte)((Byte)(from.A * (1.0f - amount)) + (Byte)(to.A * (Single)(amount)));
-        return new Color((Int32)red, (Int32)green, (Int32)blue, (Int32)alpha);
+        return new Color(red, green, blue, (Int32)alpha);
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ public static class Palette {
     /// </summary>
     public static Color WithAlpha(Color color, Single alpha) {
         if (alpha > 1.0) alpha = 1.0f; if (alpha < 0f) alpha = 0f;
-        return new Color((Int32)color.R, (Int32)color.G, (Int32)color.B,
+        return new Color(color.R, color.G, color.B,
         (Int32)((Byte)(alpha * 255)));
     }
 
@@ -222,7 +222,7 @@ public static class Palette {
             alpha = max;
         }
 
-        return new Color((Int32)color.R, (Int32)color.G, (Int32)color.B, (Int32)((Byte)(alpha * 255)));
+        return new Color(color.R, color.G, color.B, (Int32)((Byte)(alpha * 255)));
     }
 
     /// <summary>

@@ -80,7 +80,7 @@ public sealed class SceneRequest : IDisposable
 			i = h;
 			var j = (ErrorHandler)Delegate.Combine(i, handler);
 			h = System.Threading.Interlocked.CompareExchange<ErrorHandler>(ref progressHandler, j, i);
-		} while ((object)h != (object)i);
+		} while (h != (object)i);
 	}
 
 	/// <summary>
@@ -96,7 +96,7 @@ public sealed class SceneRequest : IDisposable
 			i = h;
 			var j = (ErrorHandler)Delegate.Remove(i, handler);
 			h = System.Threading.Interlocked.CompareExchange<ErrorHandler>(ref progressHandler, j, i);
-		} while ((object)h != (object)i);
+		} while (h != (object)i);
 	}
 
 	protected void OnEntryProcessed(ArchiveEntry entry, string info)

@@ -268,11 +268,11 @@ public sealed class TeamSelectScene : Screen2
         // the texture starting at x across the screen; the block below fills the gap on the left
         // with the rest of the texture. With x = 0.25 and width 1000, the first slice covers
         // 250-1000 and the second covers 0-250.
-        this.scrollingOverlayCloudsRect.X = (int)(this.scrollingBackgroundX * (float)this.scrollingOverlayCurvyRect.Width);
+        this.scrollingOverlayCloudsRect.X = (int)(this.scrollingBackgroundX * scrollingOverlayCurvyRect.Width);
         this.scrollingOverlayCloudsRect.Width = this.scrollingOverlayCurvyRect.Width - this.scrollingOverlayCloudsRect.X;
         this.scrollingBackgroundSourceRect.X = this.scrollingBackgroundSourceRect.Y = 0;
         this.scrollingBackgroundSourceRect.Height = this.plankWoodTexture.Height;
-        this.scrollingBackgroundSourceRect.Width = (int)((float)this.plankWoodTexture.Width * (1f - this.scrollingBackgroundX));
+        this.scrollingBackgroundSourceRect.Width = (int)(plankWoodTexture.Width * (1f - this.scrollingBackgroundX));
         game.GetBatch().Draw(this.plankWoodTexture, this.scrollingOverlayCloudsRect, this.scrollingBackgroundSourceRect, Palette.Opaque);
 
         if (this.scrollingOverlayCloudsRect.X > 0)
@@ -293,11 +293,11 @@ public sealed class TeamSelectScene : Screen2
         this.scrollingOverlayDestRect.Y = this.scrollingOverlayRabbitsRect.Y;
         this.scrollingOverlayDestRect.Height = this.scrollingOverlayRabbitsRect.Height;
         // Uses the same two-slice wrap as the background, with scrollingOverlayX as the fraction.
-        this.scrollingOverlayDestRect.X = (int)(this.scrollingOverlayX * (float)this.scrollingOverlayRabbitsRect.Width);
+        this.scrollingOverlayDestRect.X = (int)(this.scrollingOverlayX * scrollingOverlayRabbitsRect.Width);
         this.scrollingOverlayDestRect.Width = this.scrollingOverlayRabbitsRect.Width - this.scrollingOverlayDestRect.X;
         this.scrollingOverlaySourceRect.X = this.scrollingOverlaySourceRect.Y = 0;
         this.scrollingOverlaySourceRect.Height = this.nineGrassTexture.Height;
-        this.scrollingOverlaySourceRect.Width = (int)((((float)this.nineGrassTexture.Width) * (1f - this.scrollingOverlayX)));
+        this.scrollingOverlaySourceRect.Width = (int)((nineGrassTexture.Width * (1f - this.scrollingOverlayX)));
         game.GetBatch().Draw(this.nineGrassTexture, this.scrollingOverlayDestRect, this.scrollingOverlaySourceRect, ColorScheme.WindowFrameColor2);
 
         if (this.scrollingOverlayDestRect.X > 0)
@@ -319,7 +319,7 @@ public sealed class TeamSelectScene : Screen2
         
         this.scrollingOverlayDestRect.X = 0;
         this.scrollingOverlayDestRect.Y = 0;
-        this.scrollingOverlayDestRect.Width = ((Texture2D)game.GetSceneTarget()).Width;
+        this.scrollingOverlayDestRect.Width = game.GetSceneTarget().Width;
         this.scrollingOverlayDestRect.Height = game.GetTargetHeight();
 
         game.GetBatch().Draw(this.scrollingOverlayTexture, this.scrollingOverlayDestRect, ColorScheme.WindowFrameColor2);

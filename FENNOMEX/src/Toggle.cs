@@ -35,7 +35,7 @@ public sealed class Toggle : GameScreen
 		: base(manager, position, size)
 	{
 		this.activeSprite = new SpriteEntity(activeSprite);
-		SetSpriteEntity((SpriteEntity)null);
+		SetSpriteEntity(null);
 		this.texture = texture;
 		this.active = active;
 		RecalculateInternalSizePosition();
@@ -50,7 +50,7 @@ public sealed class Toggle : GameScreen
 		: base(manager, position, size)
 	{
 		this.activeTexture = activeTexture;
-		SetSpriteEntity((SpriteEntity)null);
+		SetSpriteEntity(null);
 		this.texture = texture;
 		this.pressedTexture = pressedTexture;
 		this.active = active;
@@ -65,7 +65,7 @@ public sealed class Toggle : GameScreen
 		: base(manager, position, size)
 	{
 		this.activeSprite = new SpriteEntity(activeSprite);
-		SetSpriteEntity((SpriteEntity)null);
+		SetSpriteEntity(null);
 		this.texture = texture;
 		this.overlayTexture = overlayTexture;
 		this.active = active;
@@ -77,7 +77,7 @@ public sealed class Toggle : GameScreen
 		: base(manager, position, size)
 	{
 		this.activeSprite = new SpriteEntity(activeSprite);
-		SetSpriteEntity((SpriteEntity)null);
+		SetSpriteEntity(null);
 		this.texture = texture;
 		this.overlayTexture = overlayTexture;
 		this.active = active;
@@ -110,10 +110,10 @@ public sealed class Toggle : GameScreen
 		do
 		{
 			previous = current;
-			ObjectHandler combined = (ObjectHandler)System.Delegate.Combine((System.Delegate)previous, (System.Delegate)handler);
+			ObjectHandler combined = (ObjectHandler)System.Delegate.Combine(previous, handler);
 			current = System.Threading.Interlocked.CompareExchange(ref activeChanged, combined, previous);
 		}
-		while ((object)current != (object)previous);
+		while (current != (object)previous);
 	}
 
 	public void UnsubscribeActiveChanged(ObjectHandler handler)
@@ -123,10 +123,10 @@ public sealed class Toggle : GameScreen
 		do
 		{
 			previous = current;
-			ObjectHandler removed = (ObjectHandler)System.Delegate.Remove((System.Delegate)previous, (System.Delegate)handler);
+			ObjectHandler removed = (ObjectHandler)System.Delegate.Remove(previous, handler);
 			current = System.Threading.Interlocked.CompareExchange(ref activeChanged, removed, previous);
 		}
-		while ((object)current != (object)previous);
+		while (current != (object)previous);
 	}
 
 	public bool GetCenterText()
@@ -166,13 +166,13 @@ public sealed class Toggle : GameScreen
 	/// </summary>
 	private void UpdateTextLayout()
 	{
-		if (text != null && (object)font != null && !GetCenterText())
+		if (text != null && font != null && !GetCenterText())
 		{
 			textSize = font.MeasureString(text);
 			textPosition.X = bounds.X - (textSize.X + 15f);
 			textPosition.Y = bounds.Y;
 		}
-		else if (text != null && (object)font != null && GetCenterText())
+		else if (text != null && font != null && GetCenterText())
 		{
 			textSize = font.MeasureString(text);
 			textPosition.X = bounds.X + (size.X - textSize.X) / 2f;
@@ -189,35 +189,35 @@ public sealed class Toggle : GameScreen
 	{
 		// Immediate mode draws layers in call order, each over the last.
 		screen.GetGame().GetSpriteBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
-		if ((object)spriteEntity != null)
+		if (spriteEntity != null)
 		{
 			screen.GetGame().GetSpriteBatch().Draw(spriteEntity.Sprite.Texture, bounds, spriteEntity.GetCurrentSpriteRect(), fadeState.GetColor());
 		}
-		else if ((object)texture != null)
+		else if (texture != null)
 		{
 			screen.GetGame().GetSpriteBatch().Draw(texture, bounds, fadeState.GetColor());
-			if ((object)overlayTexture != null)
+			if (overlayTexture != null)
 			{
 				screen.GetGame().GetSpriteBatch().Draw(overlayTexture, bounds, fadeState.GetColor());
 			}
 		}
 		if (active)
 		{
-			if ((object)activeSprite != null)
+			if (activeSprite != null)
 			{
 				// This draws the whole texture of activeSprite, not a source rect.
 				screen.GetGame().GetSpriteBatch().Draw(activeSprite.Sprite.Texture, bounds, fadeState.GetColor());
 			}
-			else if ((object)activeTexture != null)
+			else if (activeTexture != null)
 			{
 				screen.GetGame().GetSpriteBatch().Draw(activeTexture, bounds, fadeState.GetColor());
 			}
 		}
-		if ((object)pressedTexture != null && IsFocused())
+		if (pressedTexture != null && IsFocused())
 		{
 			screen.GetGame().GetSpriteBatch().Draw(pressedTexture, bounds, fadeState.GetColor());
 		}
-		if (text != null && (object)font != null)
+		if (text != null && font != null)
 		{
 			// The label is drawn in plain white, without the fade color.
 			screen.GetGame().GetSpriteBatch().DrawString(font, text, textPosition, Color.White);

@@ -698,11 +698,11 @@ namespace RendaTro
             // We need to set our Near-plane and far-plane anywhere along the z-axis to find our position in World Space
             // Our camera's z-axis is looking directly into the screen, while our y-axis (up and down) is the same as computer graphics, where positive 
             // y is up rather than down.
-            Microsoft.Xna.Framework.Vector3 nearSource = new Microsoft.Xna.Framework.Vector3((float)x, (float)y, 0f);
+            Microsoft.Xna.Framework.Vector3 nearSource = new Microsoft.Xna.Framework.Vector3(x, y, 0f);
             // The far point uses FarClippingPlane as its screen z value. UnprojectD maps z through
             // the viewport MinDepth and MaxDepth range, so the value passed here must be chosen
             // with that depth range in mind.
-            Microsoft.Xna.Framework.Vector3 farSource = new Microsoft.Xna.Framework.Vector3((float)x, (float)y, (float)FarClippingPlane * 1f);
+            Microsoft.Xna.Framework.Vector3 farSource = new Microsoft.Xna.Framework.Vector3(x, y, (float)FarClippingPlane * 1f);
 
             //Calculate Unproject
             Microsoft.Xna.Framework.Vector3 nearPoint = UnprojectD(port, ProjectionMatrixInverse, ViewMatrixInverse, nearSource);
@@ -1059,7 +1059,7 @@ namespace RendaTro
         {
             mTmpV2 = spriteFont.MeasureString(mBuildPhaseText);
             // Only X is centred. Y is used exactly as given.
-            return new XVector2((availableWidth - mTmpV2.X) / 2, (float)yPos);
+            return new XVector2((availableWidth - mTmpV2.X) / 2, yPos);
         }
 
         /// <summary>

@@ -777,22 +777,22 @@ namespace RendaTro.GameModel
 					// Only the tile Id is stored for the tile type. The rest of MapTileType is not
 					// part of the stream.
 					bw.Write( MapTiles[x, y].Id );
-					bw.Write( (float)MapTilesCharges[x, y] );
+					bw.Write(MapTilesCharges[x, y]);
 					bw.Write( MapTilesCash[x, y] );
 					bw.Write( BuildByPlayerIndex[x, y] );
 					bw.Write( (int)MapTileDirection[x, y] );
 					bw.Write( ReplaceMapTileIds[x, y] );
 					bw.Write( SpawnCount[x, y] );
 					bw.Write( Marks[x, y] );
-					bw.Write( (float)MarksTimer[x, y] );
+					bw.Write(MarksTimer[x, y]);
 					// The bullet hit box is stored as its six corner floats: min x, y, z, then max
 					// x, y, z.
-					bw.Write( (float)BulletHitBox[x, y].Min.X );
-					bw.Write( (float)BulletHitBox[x, y].Min.Y );
-					bw.Write( (float)BulletHitBox[x, y].Min.Z );
-					bw.Write( (float)BulletHitBox[x, y].Max.X );
-					bw.Write( (float)BulletHitBox[x, y].Max.Y );
-					bw.Write( (float)BulletHitBox[x, y].Max.Z );
+					bw.Write(BulletHitBox[x, y].Min.X);
+					bw.Write(BulletHitBox[x, y].Min.Y);
+					bw.Write(BulletHitBox[x, y].Min.Z);
+					bw.Write(BulletHitBox[x, y].Max.X);
+					bw.Write(BulletHitBox[x, y].Max.Y);
+					bw.Write(BulletHitBox[x, y].Max.Z);
 					bw.Write( MapTilesTriggerCounter[x, y] );
 				}
 			}

@@ -409,12 +409,12 @@ namespace RendaTro.GameModel
         {
             // For example, 100 brains + 200 cash + 300 kills + day 3 * 100 = 900; on Normal the
             // score is 900, on Hard 1350. The cast to int truncates the result.
-            return (int)((float)(BrainsCollectedTotal + CashCollectedTotal + KilledEnemiesTotal + ((CurrentDay) * Level.MaxLandmines)) * LevelDifficultyScoreFactor);
+            return (int)((BrainsCollectedTotal + CashCollectedTotal + KilledEnemiesTotal + ((CurrentDay) * Level.MaxLandmines)) * LevelDifficultyScoreFactor);
         }
         public int CalculateTotalScoreLastDay(int playercount)
         {
             // Same as above but counts one day fewer, so on day 1 no day bonus is added.
-            return (int)((float)(BrainsCollectedTotal + CashCollectedTotal + KilledEnemiesTotal + ((CurrentDay - 1) * Level.MaxLandmines)) * LevelDifficultyScoreFactor);
+            return (int)((BrainsCollectedTotal + CashCollectedTotal + KilledEnemiesTotal + ((CurrentDay - 1) * Level.MaxLandmines)) * LevelDifficultyScoreFactor);
         }
         public GameMap GameMap
         {

@@ -2569,7 +2569,7 @@ namespace RendaTro.GameModel
           if (CurrentHealth>0f)
           {
               Vector2 planeDIr = GameUtilities.DirectionFirstToSecond(new Vector2(from.X, from.Z), new Vector2(DrawPosition.X, DrawPosition.Z));
-              planeDIr *= (1f- distance / damageRadius) * (float)DefaultReviveTime;
+              planeDIr *= (1f- distance / damageRadius) * DefaultReviveTime;
 
               mPositionForce.X += planeDIr.X / 60f;
 
@@ -3051,7 +3051,7 @@ namespace RendaTro.GameModel
             }
             else
             {
-              bw.Write((int)-1);
+              bw.Write(-1);
             }
           }
 

@@ -322,7 +322,7 @@ namespace RendaTro.GameModel
                     // Dead players get float.MaxValue, which can never be strictly less than the
                     // start value, so they are never picked. If all players are dead the result is
                     // null.
-                    tmpdist[i] = (float)Math.Abs(Vector3.Distance(Players[i].DrawPosition, referencePos));
+                    tmpdist[i] = Math.Abs(Vector3.Distance(Players[i].DrawPosition, referencePos));
                 }
                 else
                 {

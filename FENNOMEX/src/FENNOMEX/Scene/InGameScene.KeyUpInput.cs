@@ -1354,30 +1354,30 @@ namespace FENNOMEX.Scene
                             if (i <= 4)
                             {
                                 TempVector = new Vector3(
-                                    0.0f - ((float)i) * 0.25f,
+                                    0.0f - i * 0.25f,
                                     0,
-                                    0.99f - ((float)i) * 0.25f);
+                                    0.99f - i * 0.25f);
                             }
                             else if (i <= 8)
                             {
                                 TempVector = new Vector3(
-                                    -1.0f + ((float)(i - 4)) * 0.25f,
+                                    -1.0f + (i - 4) * 0.25f,
                                     0,
-                                    0.0f - ((float)(i - 4)) * 0.25f);
+                                    0.0f - (i - 4) * 0.25f);
                             }
                             else if (i <= 12)
                             {
                                 TempVector = new Vector3(
-                                    0.0f + ((float)(i - 8)) * 0.25f,
+                                    0.0f + (i - 8) * 0.25f,
                                     0,
-                                    -1.0f + ((float)(i - 8)) * 0.25f);
+                                    -1.0f + (i - 8) * 0.25f);
                             }
                             else if (i <= 16)
                             {
                                 TempVector = new Vector3(
-                                    1.0f - ((float)(i - 12)) * 0.25f,
+                                    1.0f - (i - 12) * 0.25f,
                                     0,
-                                    0.0f + ((float)(i - 12)) * 0.25f);
+                                    0.0f + (i - 12) * 0.25f);
                             }
 
                             Splashes2.AddNewBoomStickStray(tempPosition, TempVector, curPlayer);

@@ -14,7 +14,7 @@ namespace FENNOMEX.Scene
         public override void Draw(GameTime gameTime)
         {
             // Header sits 300 px in from the right edge of the game.GetSceneTarget() texture.
-            headerPosition.X = ((Texture2D) game.GetSceneTarget()).Width - 300;
+            headerPosition.X = game.GetSceneTarget().Width - 300;
             // Only the Milliseconds part of ElapsedGameTime is used, so whole seconds are dropped:
             // a 1.25 s frame gives dt = 0.25.
             float dt = gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
@@ -410,7 +410,7 @@ namespace FENNOMEX.Scene
                 var barXPos = game.SafeLeft + 40;
                 var barYPos = game.GetTargetHeight() - (game.SafeTop + 60);
                 game.DrawLabel(LocalizedText.byx(184331979),
-                                                  WaveTexture, GameAssets.TileOverlays[9], (Texture2D) null, barXPos,
+                                                  WaveTexture, GameAssets.TileOverlays[9], null, barXPos,
                                                   barYPos, Palette.ShadowBlack);
             }
 
@@ -476,8 +476,8 @@ namespace FENNOMEX.Scene
                 // text shows 3.
                 msg = LocalizedText.byx(184331996) + (int) (5.0f - fadeTimer) + LocalizedText.byx(184331938);
                 textSize = game.TitleFont.MeasureString(msg);
-                drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
-                drawPosition.Y = (((Texture2D) game.GetSceneTarget()).Height - textSize.Y) / 2;
+                drawPosition.X = (game.GetSceneTarget().Width - textSize.X) / 2;
+                drawPosition.Y = (game.GetSceneTarget().Height - textSize.Y) / 2;
                 float falpha = fogRenderer.GetProgress();
                 // In the last two seconds the fog-driven alpha is scaled down linearly. With 1
                 // second left it is halved.
@@ -535,7 +535,7 @@ namespace FENNOMEX.Scene
                     msg = LocalizedText.byx(184331918);
 
                     textSize = game.TitleFont.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
+                    drawPosition.X = (game.GetSceneTarget().Width - textSize.X) / 2;
                     drawPosition.Y = 300;
 
                     game.GetBatch().DrawString(game.TitleFont, msg, drawPosition,
@@ -556,7 +556,7 @@ namespace FENNOMEX.Scene
                     msg = LocalizedText.byx(184328549);
 
                     textSize = game.BodyFont.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
+                    drawPosition.X = (game.GetSceneTarget().Width - textSize.X) / 2;
                     drawPosition.Y = 300;
 
                     game.GetBatch().DrawString(game.BodyFont, msg, drawPosition,
@@ -583,7 +583,7 @@ namespace FENNOMEX.Scene
                     msg = LocalizedText.byx(184328483);
 
                     textSize = game.BodyFont.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X)/2;
+                    drawPosition.X = (game.GetSceneTarget().Width - textSize.X)/2;
                     drawPosition.Y = 300;
 
                     game.GetBatch().DrawString(game.BodyFont, msg, drawPosition,
@@ -614,7 +614,7 @@ namespace FENNOMEX.Scene
 
                     msg = LocalizedText.byx(184328681);
                     textSize = game.TitleFont.MeasureString(msg);
-                    drawPosition.X = (((Texture2D) game.GetSceneTarget()).Width - textSize.X) / 2;
+                    drawPosition.X = (game.GetSceneTarget().Width - textSize.X) / 2;
                     drawPosition.Y = HeaderLine;
 
                     game.GetBatch().DrawString(game.TitleFont, msg, drawPosition,

@@ -384,7 +384,7 @@ namespace FENNOMEX.Scene
                     if (playerTeam.Players[player].CurrentGun != null && playerTeam.Players[player].CurrentGun.GunType != null &&
                         playerTeam.Players[player].CurrentGun.GunType.Id == 6)
                     {
-                        if (SoundInstance1 == (SoundEffectInstance)null)
+                        if (SoundInstance1 == null)
                         {
                             SoundInstance1 = SoundPlayer.PlayInstance(SfxType.MinigunShot, 0.3f);
                         }
@@ -408,7 +408,7 @@ namespace FENNOMEX.Scene
                 // be resumed later.
                 if (!bSoundLaughFound)
                 {
-                    if (SoundInstance1 != (SoundEffectInstance)null)
+                    if (SoundInstance1 != null)
                     {
                         if (!SoundInstance1.IsDisposed)
                         {

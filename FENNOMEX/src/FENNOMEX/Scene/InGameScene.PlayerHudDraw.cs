@@ -111,7 +111,7 @@ namespace FENNOMEX.Scene
             // The result is the percentage of brains collected toward the next power-up. For
             // example, 45 of 60 gives 75. If BrainsNextPowerUp is zero, the float division yields
             // infinity or NaN before the cast, so the clamps below set the range that is shown.
-            int splashes = (int)(((float)playerTeam.Brains / (float) level.BrainsNextPowerUp) * 100.0f);
+            int splashes = (int)((playerTeam.Brains / (float) level.BrainsNextPowerUp) * 100.0f);
             if (splashes < 0)
                 splashes = 0;
 

@@ -156,7 +156,7 @@ namespace FENNOMEX.Scene
                 // the card.
                 if (RendaTro.GameUtilities.Rand.Next(0, 3) == 0)
                 {
-                    ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat((float)BarRect.X, (float)BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
+                    ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(BarRect.X, BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
                         new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(-1f, 1f), RendaTro.GameUtilities.RandomFloat(0f, -1f)), LaneTexture, 2f, null, 1f * alpha,
                         0.5f * alpha, 0.1f * alpha, RendaTro.GameUtilities.RandomFloat(0.5f, 2f));
                 }
@@ -237,7 +237,7 @@ namespace FENNOMEX.Scene
 
                     if (RendaTro.GameUtilities.Rand.Next(0, 3) == 0)
                     {
-                        ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat((float)BarRect.X, (float)BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
+                        ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(BarRect.X, BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
                             new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(-1f, 1f), RendaTro.GameUtilities.RandomFloat(0f, -1f)),
                             this.LaneTexture, 2f, null, 1f * alpha, 0.5f * alpha, 0.1f * alpha, RendaTro.GameUtilities.RandomFloat(0.5f, 2f));
                     }
@@ -399,7 +399,7 @@ namespace FENNOMEX.Scene
 
             if (RendaTro.GameUtilities.Rand.Next(0, 3) == 0)
             {
-                ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat((float)BarRect.X, (float)BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
+                ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(BarRect.X, BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
                     new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(-1f, 1f), RendaTro.GameUtilities.RandomFloat(0f, -1f)),
                     this.LaneTexture, 2f, null, 1f * alpha, 0.5f * alpha, 0.1f * alpha, RendaTro.GameUtilities.RandomFloat(0.5f, 2f));
             }
@@ -461,7 +461,7 @@ namespace FENNOMEX.Scene
 
             if (RendaTro.GameUtilities.Rand.Next(0, 3) == 0)
             {
-                ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat((float)BarRect.X, (float)BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
+                ParticleManager.AddParticle(new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(BarRect.X, BarRect.Right), RendaTro.GameUtilities.RandomFloat(BarRect.Top, BarRect.Bottom)),
                     new Microsoft.Xna.Framework.Vector2(RendaTro.GameUtilities.RandomFloat(-1f, 1f), RendaTro.GameUtilities.RandomFloat(0f, -1f)),
                     this.LaneTexture, 2f, null, 1f * alpha, 0.5f * alpha, 0.1f * alpha, RendaTro.GameUtilities.RandomFloat(0.5f, 2f));
             }

@@ -599,7 +599,7 @@ namespace FENNOMEX.Scene
             {
                 // The colour swings between light gray and yellow as the cosine of animationTimer
                 // changes.
-                game.GetBatch().Draw(GroundTexture, BarRect, FaceRect, Palette.LerpColor(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
+                game.GetBatch().Draw(GroundTexture, BarRect, FaceRect, Palette.LerpColor(Color.LightGray, Color.Yellow, (float)Math.Cos(animationTimer)));
 
                 // A 25x25 logo sits 15 pixels above the top of the fill, so it rises with the
                 // value.
@@ -607,7 +607,7 @@ namespace FENNOMEX.Scene
                 BarRect.Width = 25;
                 BarRect.Height = 25;
 
-                game.GetBatch().Draw(pLogoT2D, BarRect, null, Palette.LerpColor(Color.LightGray, Color.Yellow, (float)Math.Cos((float)animationTimer)));
+                game.GetBatch().Draw(pLogoT2D, BarRect, null, Palette.LerpColor(Color.LightGray, Color.Yellow, (float)Math.Cos(animationTimer)));
 
             }
             else

@@ -289,7 +289,7 @@ namespace FENNOMEX.Scene
                 position.Y = 0.2f;
                 GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0f, 360f)), ref drawPosition);
                 // A null player means the projectile has no owner.
-                bullet = Splashes2.FireFromPointRange(position, drawPosition, 0.1f, (Player)null, 0.1f, 0.4f);
+                bullet = Splashes2.FireFromPointRange(position, drawPosition, 0.1f, null, 0.1f, 0.4f);
                 bullet.Damage = damage;
             }
         }
@@ -477,7 +477,7 @@ namespace FENNOMEX.Scene
                      SoundPlayer.PlaySfx(SfxType.sndDayDynamic);
 
                 // DayNight sfx
-                if (SoundPlayer.MakeShuffle((Single)(GameUtilities.Rand.Next(20, 30) + hackFix)))
+                if (SoundPlayer.MakeShuffle(GameUtilities.Rand.Next(20, 30) + hackFix))
                 {
                     // Next(0, 9) returns 0 to 8. Cases 5 to 8 repeat 1 to 4, which doubles their
                     // odds compared with breaking glass.
@@ -538,7 +538,7 @@ namespace FENNOMEX.Scene
                 if (SoundPlayer.UpdateDynamicTrack(false, 95.0f))
                     SoundPlayer.PlaySfx(SfxType.sndNightDynamic);
 
-                if (SoundPlayer.MakeNightShuffle((Single)GameUtilities.Rand.Next(10, 15)))
+                if (SoundPlayer.MakeNightShuffle(GameUtilities.Rand.Next(10, 15)))
                 {
                     // Next(0, 4) returns 0 to 3, so case 4 never runs. Wolf and owl are equally
                     // likely.

@@ -177,7 +177,7 @@ namespace FENNOMEX.Scene
         {
             // Milliseconds is only the millisecond part of the span, so any frame of a second or
             // more loses its whole seconds.
-            float elapsedSec = (float)gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
+            float elapsedSec = gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
             // Loads one more stage of the basic assets per frame, so GetLoadProgress climbs over
             // several frames while the splash keeps drawing.
             GameAssets.LoadNextStage(game.Content);
@@ -304,7 +304,7 @@ namespace FENNOMEX.Scene
 
         public override void DrawAfterBloom(GameTime gameTime)
         {
-            float elapsedSec = (float)gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
+            float elapsedSec = gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
 
             float currentTime = m_StartStoryTime;
 
@@ -438,7 +438,7 @@ namespace FENNOMEX.Scene
 
         public override void Update(GameTime gameTime)
         {
-            float elapsedSec = (float)gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
+            float elapsedSec = gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
 
             // The first update that sees the scene loaded starts the story, resets the blend timer
             // and builds the page emitter, then skips the rest of that frame.

@@ -120,7 +120,7 @@ namespace RendaTro.Engine2D.ParticleEngine
         /// </summary>
         public Texture2D GetCurrentTexture()
         {
-            int texturNr = (int)((float)mTexture.Length * (mLifeTime / mMaxLifeTime));
+            int texturNr = (int)(mTexture.Length * (mLifeTime / mMaxLifeTime));
 
             if (texturNr >= mTexture.Length)
             {

@@ -198,15 +198,15 @@ namespace RendaTro.Engine2D.ParticleEngine
                 Vector3 velo = Vector3.Zero;
                 // Random.Next has an exclusive upper bound and needs min <= max, so a negative
                 // radius throws and a radius under 2 may give the centre only.
-                pos.X = (float)mRand.Next((int)(this.mPosition.X - (this.mParticleStartRadius / 2)), (int)(this.mPosition.X + (this.mParticleStartRadius / 2)));
-                pos.Y = (float) mRand.Next((int) (this.mPosition.Y - (this.mParticleStartRadius / 2)), (int) (this.mPosition.Y + (this.mParticleStartRadius / 2)));
-                pos.Z = (float) mRand.Next((int) (this.mPosition.Z - (this.mParticleStartRadius / 2)), (int) (this.mPosition.Z + (this.mParticleStartRadius / 2)));
+                pos.X = mRand.Next((int)(this.mPosition.X - (this.mParticleStartRadius / 2)), (int)(this.mPosition.X + (this.mParticleStartRadius / 2)));
+                pos.Y = mRand.Next((int)(this.mPosition.Y - (this.mParticleStartRadius / 2)), (int)(this.mPosition.Y + (this.mParticleStartRadius / 2)));
+                pos.Z = mRand.Next((int)(this.mPosition.Z - (this.mParticleStartRadius / 2)), (int)(this.mPosition.Z + (this.mParticleStartRadius / 2)));
 
                 // The +1 makes the maximum velocity reachable; fractional velocities are truncated
                 // to whole numbers.
-                velo.X = (float) mRand.Next((int) this.mParticleStartMinVelocity.X, (int) this.mParticleStartMaxVelocity.X+1);
-                velo.Y = (float) mRand.Next((int) this.mParticleStartMinVelocity.Y, (int) this.mParticleStartMaxVelocity.Y+1);
-                velo.Z = (float) mRand.Next((int) this.mParticleStartMinVelocity.Z, (int) this.mParticleStartMaxVelocity.Z+1);
+                velo.X = mRand.Next((int)this.mParticleStartMinVelocity.X, (int)this.mParticleStartMaxVelocity.X + 1);
+                velo.Y = mRand.Next((int)this.mParticleStartMinVelocity.Y, (int)this.mParticleStartMaxVelocity.Y + 1);
+                velo.Z = mRand.Next((int)this.mParticleStartMinVelocity.Z, (int)this.mParticleStartMaxVelocity.Z + 1);
 
                 // The max lifetime is always used; the min lifetime is not applied. A full pool
                 // silently drops the particle.

@@ -194,12 +194,12 @@ namespace RendaTro.Engine2D.ParticleEngine
                 Vector2 velo = Vector2.Zero;
                 // Random.Next excludes the upper bound and throws when min exceeds max, so the
                 // radius must be non-negative.
-                pos.X = (float)mRand.Next((int)(this.mPosition.X - (this.mParticleStartRadius / 2)), (int)(this.mPosition.X + (this.mParticleStartRadius / 2)));
-                pos.Y = (float) mRand.Next((int) (this.mPosition.Y - (this.mParticleStartRadius / 2)), (int) (this.mPosition.Y + (this.mParticleStartRadius / 2)));
+                pos.X = mRand.Next((int)(this.mPosition.X - (this.mParticleStartRadius / 2)), (int)(this.mPosition.X + (this.mParticleStartRadius / 2)));
+                pos.Y = mRand.Next((int)(this.mPosition.Y - (this.mParticleStartRadius / 2)), (int)(this.mPosition.Y + (this.mParticleStartRadius / 2)));
 
                 // The +1 lets the maximum whole velocity be chosen; fractions are truncated.
-                velo.X = (float) mRand.Next((int) this.mParticleStartMinVelocity.X, (int) this.mParticleStartMaxVelocity.X+1);
-                velo.Y = (float) mRand.Next((int) this.mParticleStartMinVelocity.Y, (int) this.mParticleStartMaxVelocity.Y+1);
+                velo.X = mRand.Next((int)this.mParticleStartMinVelocity.X, (int)this.mParticleStartMaxVelocity.X + 1);
+                velo.Y = mRand.Next((int)this.mParticleStartMinVelocity.Y, (int)this.mParticleStartMaxVelocity.Y + 1);
 
                 // Always uses the max lifetime; the particle is dropped without notice when the
                 // pool is full.
