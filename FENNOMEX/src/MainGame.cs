@@ -49,10 +49,10 @@ public sealed class MainGame : Game
 		this.Window.Title = LocalizedText.Get(184338684);
 
 		// Sets the window form reference.
-		this.wForm = this.Window;
+		this.window = this.Window;
 		// Resizing can push the form past the top-left corner, so every size change clamps its
 		// location back to the screen.
-		this.wForm.ClientSizeChanged += new EventHandler<EventArgs>(this.EnsureWindowOnScreen);
+		this.window.ClientSizeChanged += new EventHandler<EventArgs>(this.EnsureWindowOnScreen);
 
 		SaveStorage.Load();
 
@@ -184,7 +184,7 @@ public sealed class MainGame : Game
 	public bool HasFailed;
 	public Exception FailureException;
 
-	private GameWindow wForm;
+	private GameWindow window;
 	private RenderTarget2D sceneTarget;
 	public new ContentLoader Content;
 	private static StreamWriter logWriter;
@@ -280,7 +280,7 @@ public sealed class MainGame : Game
 
 	public GameWindow GetWinForm()
 	{
-		return this.wForm;
+		return this.window;
 	}
 
 	public static string GetDebugLabel()
@@ -370,9 +370,9 @@ public sealed class MainGame : Game
 	// Keeps the window from moving past the top left of the screen.
 	private void EnsureWindowOnScreen(object o, EventArgs e)
 	{
-		int x = this.wForm.Position.X >= 0 ? this.wForm.Position.X : 0;
-		int y = this.wForm.Position.Y < 0 ? 0 : this.wForm.Position.Y;
-		this.wForm.Position = new Point(x, y);
+		int x = this.window.Position.X >= 0 ? this.window.Position.X : 0;
+		int y = this.window.Position.Y < 0 ? 0 : this.window.Position.Y;
+		this.window.Position = new Point(x, y);
 	}
 
 	private void MainGame_OnKeyPressed(InputAction key, int modifier, bool isPressed)
@@ -885,12 +885,12 @@ public sealed class MainGame : Game
 	{
 		// The ratio converts window client pixels into scene-target pixels, for example 1280 / 640
 		// = 2 for a half-size window. A minimized window with a client width of 0 gives infinity.
-		return sceneTarget.Width / (float)this.wForm.ClientBounds.Width;
+		return sceneTarget.Width / (float)this.window.ClientBounds.Width;
 	}
 
 	public float GetHeightRatio()
 	{
-		return sceneTarget.Height / (float)this.wForm.ClientBounds.Height;
+		return sceneTarget.Height / (float)this.window.ClientBounds.Height;
 	}
 
 	// Other names the scenes use for the members above.

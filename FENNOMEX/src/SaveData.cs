@@ -27,7 +27,7 @@ public sealed class SaveData
 	public Boolean Fullscreen;
 	public CursorKind DifficultyLevel = CursorKind.Direction;
 	public Int32 ResolutionIndex = 2;
-	private String deviceStorage = "Player1";
+	private String playerName = "Player1";
 	public Boolean HintsEnabled = true;
 
 	/// <summary>
@@ -75,14 +75,14 @@ public sealed class SaveData
 	/// The player name, stored in the file's name slot. It starts as the name SaveStorage falls
 	/// back to, because the writer cannot write a null string.
 	/// </summary>
-	public String DeviceStorage()
+	public String GetPlayerName()
 	{
-		return deviceStorage;
+		return playerName;
 	}
 
-	public void DeviceStorage(String value)
+	public void SetPlayerName(String value)
 	{
-		deviceStorage = value;
+		playerName = value;
 	}
 
 	/// <summary>
@@ -125,10 +125,8 @@ public sealed class SaveData
 
 	// Other names the game uses for the values above.
 	public SaveData Settings => this;
-	public String GetPlayerName() => DeviceStorage();
-	public void SetPlayerName(String value) => DeviceStorage(value);
-	public String GetResolution() => DeviceStorage();
-	public void SetResolution(String value) => DeviceStorage(value);
+	public String GetResolution() => GetPlayerName();
+	public void SetResolution(String value) => SetPlayerName(value);
 	public Boolean AudioEnabled { get { return MusicOn; } set { MusicOn = value; } }
 	public Single MusicVolume { get { return MaxMusicLevel; } set { MaxMusicLevel = value; } }
 	public Single SfxVolume { get { return MaxSoundLevel; } set { MaxSoundLevel = value; } }

@@ -65,8 +65,8 @@ static class SaveStorage
 		}
 
 		// Guarantees a storage name after every load path, including the default one.
-		if (Data.DeviceStorage() == null)
-			Data.DeviceStorage("Player1");
+		if (Data.GetPlayerName() == null)
+			Data.SetPlayerName("Player1");
 
 	}
 
@@ -153,7 +153,7 @@ static class SaveStorage
 		o.Write(Data.Fullscreen);
 		o.Write((int)Data.DifficultyLevel);
 		o.Write(Data.ResolutionIndex);
-		o.Write(Data.DeviceStorage());
+		o.Write(Data.GetPlayerName());
 		o.Write(Data.HintsEnabled);
 		o.Write(Data.UnlockDesert);
 		o.Write(Data.UnlockPirate);
@@ -199,7 +199,7 @@ static class SaveStorage
 		// unchanged.
 		Data.DifficultyLevel = (CursorKind)i.ReadInt32();
 		Data.ResolutionIndex = i.ReadInt32();
-		Data.DeviceStorage(i.ReadString());
+		Data.SetPlayerName(i.ReadString());
 		Data.HintsEnabled = i.ReadBoolean();
 		Data.UnlockDesert = i.ReadBoolean();
 		Data.UnlockPirate = i.ReadBoolean();

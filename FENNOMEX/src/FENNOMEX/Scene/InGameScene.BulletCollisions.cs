@@ -15,9 +15,9 @@ namespace FENNOMEX.Scene
             // The count is read once, so bullets added during this call by SpawnProjectiles or by
             // explosions sit past numBullets and are not checked until the next frame. All three
             // passes below reuse this count.
-            int numBullets = Splashes2.Bullets.Count;
+            int numBullets = bulletPool.Bullets.Count;
 
-            // mBulletsToRemove holds indices into Splashes2.Bullets, not bullet references. One
+            // mBulletsToRemove holds indices into bulletPool.Bullets, not bullet references. One
             // index can be added more than once in a frame, for example once per player it
             // touches. Deactivating an already inactive bullet again has no extra effect, so
             // duplicates do no harm.
@@ -29,7 +29,7 @@ namespace FENNOMEX.Scene
             {
                 bool collisionWithSomething = false;
 
-                bullet = Splashes2.Bullets[i];
+                bullet = bulletPool.Bullets[i];
 
                 // A positive GenerationProgress means the bullet is still in its wait after a hit
                 // (set at the end of this block), so it cannot collide at all until the value
@@ -1055,14 +1055,14 @@ namespace FENNOMEX.Scene
             // one target can still finish this frame's other checks.
             for (int i = 0; i < mBulletsToRemove.Count; i++)
             {
-                Splashes2.Bullets[mBulletsToRemove[i]].IsActive = false;
+                bulletPool.Bullets[mBulletsToRemove[i]].IsActive = false;
             }
             mBulletsToRemove.Clear();
 
             // Check if bullets fall to the ground
             for (int i = 0; i < numBullets; i++)
             {
-                bullet = Splashes2.Bullets[i];
+                bullet = bulletPool.Bullets[i];
                 // A bullet below Y = 0 has reached the ground and is removed whatever its
                 // remaining Range.
                 if (bullet.IsActive && bullet.Position.Y < 0)
@@ -1118,14 +1118,14 @@ namespace FENNOMEX.Scene
             // in this same frame.
             for (int i = 0; i < mBulletsToRemove.Count; i++)
             {
-                Splashes2.Bullets[mBulletsToRemove[i]].IsActive = false;
+                bulletPool.Bullets[mBulletsToRemove[i]].IsActive = false;
             }
             mBulletsToRemove.Clear();
 
             // Impact effects of bullets that were removed
             for (int i = 0; i < numBullets; i++)
             {
-                bullet = Splashes2.Bullets[i];
+                bullet = bulletPool.Bullets[i];
                 // The impact effects play only for bullets flagged with IsInputtedInEnemyAdd, and
                 // the flag is cleared at 1074. Each bullet therefore plays its effects once, even
                 // if it stays in the list inactive.
@@ -1275,7 +1275,7 @@ namespace FENNOMEX.Scene
 
             for (int i = 0; i < mBulletsToRemove.Count; i++)
             {
-                Splashes2.Bullets[mBulletsToRemove[i]].IsActive = false;
+                bulletPool.Bullets[mBulletsToRemove[i]].IsActive = false;
             }
             mBulletsToRemove.Clear();
         }

@@ -818,7 +818,7 @@ namespace FENNOMEX.Scene
                     player.IsHolyAuraSpawnTime -= elapsed;
                     if (player.IsHolyAuraSpawnTime <= 0)
                     {
-                        Splashes2.FireRandomDirectionTypeTwenty(player.DrawPosition, player);
+                        bulletPool.FireRandomDirectionTypeTwenty(player.DrawPosition, player);
                         // While the aura lasts, one projectile is fired every 0.05 seconds at
                         // most. A long frame still fires only one.
                         player.IsHolyAuraSpawnTime = 0.05f;

@@ -1271,14 +1271,14 @@ namespace FENNOMEX.Scene
                         break;
 
                         case SpecialAbility.FireBlast:
-                        Splashes2.AddNewFireBlast(curPlayer.DrawPosition, curPlayer.CurrentFreeAimDirection,
+                        bulletPool.AddNewFireBlast(curPlayer.DrawPosition, curPlayer.CurrentFreeAimDirection,
                                                   curPlayer);
                         SoundPlayer.play_soundfx(SfxType.Gun_reload);
                         ZombieHitSounds(5);
                         break;
 
                         case SpecialAbility.Surround:
-                        Splashes2.AddNewFireSurround(curPlayer.DrawPosition, curPlayer.CurrentFreeAimDirection,
+                        bulletPool.AddNewFireSurround(curPlayer.DrawPosition, curPlayer.CurrentFreeAimDirection,
                                                      curPlayer);
                         SoundPlayer.play_soundfx(SfxType.Gun_reload);
                         break;
@@ -1292,14 +1292,14 @@ namespace FENNOMEX.Scene
                             tempPosition.X += RendaTro.GameUtilities.RandomFloat(-0.4f, 0.4f);
                             tempPosition.Z += RendaTro.GameUtilities.RandomFloat(-0.4f, 0.4f);
 
-                            Splashes2.AddNewPoisonSurround(curPlayer.DrawPosition, tempPosition, curPlayer);
+                            bulletPool.AddNewPoisonSurround(curPlayer.DrawPosition, tempPosition, curPlayer);
                         }
 
                         SoundPlayer.play_soundfx(SfxType.Gun_reload);
                         break;
 
                         case SpecialAbility.ImplosionPoison:
-                        Splashes2.AddNewImplosionSurround(curPlayer.DrawPosition, curPlayer.CurrentFreeAimDirection,
+                        bulletPool.AddNewImplosionSurround(curPlayer.DrawPosition, curPlayer.CurrentFreeAimDirection,
                                                           curPlayer);
                         SoundPlayer.play_soundfx(SfxType.Gun_reload);
                         break;
@@ -1314,7 +1314,7 @@ namespace FENNOMEX.Scene
                             tempPosition.Z += RendaTro.GameUtilities.RandomFloat(-4.0f, 4.0f);
 
                             Vector3 direction = -curPlayer.CurrentFreeAimDirection;
-                            Splashes2.AddNewBoomStickStrayUnSoundComplete(tempPosition, direction, curPlayer);
+                            bulletPool.AddNewBoomStickStrayUnSoundComplete(tempPosition, direction, curPlayer);
                         }
                         break;
 
@@ -1380,7 +1380,7 @@ namespace FENNOMEX.Scene
                                     0.0f + (i - 12) * 0.25f);
                             }
 
-                            Splashes2.AddNewBoomStickStray(tempPosition, TempVector, curPlayer);
+                            bulletPool.AddNewBoomStickStray(tempPosition, TempVector, curPlayer);
                         }
 
                         // Rand.Next(25, 28) picks 25, 26 or 27, cast straight to SfxType.

@@ -106,7 +106,7 @@ namespace FENNOMEX.Scene
 		{
 			get
 			{
-				return this.Splashes2;
+				return this.bulletPool;
 			}
 		}
 
@@ -213,9 +213,9 @@ namespace FENNOMEX.Scene
 			// before this runs, unlike the lists guarded above.
 			this.PlacedUnits.Clear();
 			this.BuildOrders.Clear();
-			if (this.Splashes2 != null)
+			if (this.bulletPool != null)
 			{
-				this.Splashes2.ResetAll();
+				this.bulletPool.ResetAll();
 			}
 			// This reads the map's tile bounding boxes, so it has to run after the level's GameMap
 			// is in place.

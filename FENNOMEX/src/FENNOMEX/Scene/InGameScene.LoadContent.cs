@@ -218,11 +218,11 @@ namespace FENNOMEX.Scene
             //
             //	Create the particle systems for the scene
             //
-            Splashes2 = new BulletPool(MaxSplashes);
+            bulletPool = new BulletPool(MaxSplashes);
             // Each pooled bullet gets the splash callback once, here. Bullets added to the pool
             // later would not get it.
-            for (int i = 0; i < Splashes2.Bullets.Count; ++i)
-                Splashes2.Bullets[i].SetOnSplashTrigger(OnSplashUpdate);
+            for (int i = 0; i < bulletPool.Bullets.Count; ++i)
+                bulletPool.Bullets[i].SetOnSplashTrigger(OnSplashUpdate);
 
 
             // Preallocated capacity to avoid early regrowth. The list still grows past 250 if
@@ -249,7 +249,7 @@ namespace FENNOMEX.Scene
             //
             // Game State
             //
-            Controller = new FlagScene(game, this, level, playerTeam, Splashes2, enemies, GameObjects, TileSize, DroppedItems, BuildOrders, camera, aTileSizes, PlacedUnits);
+            Controller = new FlagScene(game, this, level, playerTeam, bulletPool, enemies, GameObjects, TileSize, DroppedItems, BuildOrders, camera, aTileSizes, PlacedUnits);
 
             // Uses the Controller's map size, so it must run after the Controller exists.
             WorldBounds = new Rectangle((int)(-Controller.GetMapSize() * level.GameMap.WidthInTiles),

@@ -125,14 +125,14 @@ namespace FENNOMEX.Scene
             }
 
             // Same 5 s window record for bullets in the air, slot 2. The count is read from and
-            // reset on Splashes2.
+            // reset on bulletPool.
             BulletsInTheAirCheckerTimer -= elapsed;
             if (BulletsInTheAirCheckerTimer <= 0f)
             {
                 BulletsInTheAirCheckerTimer = 5.0f;
-                if (Splashes2.BulletInTheAirCount > SaveStorage.Data.LeaderBoardScores[2])
+                if (bulletPool.BulletInTheAirCount > SaveStorage.Data.LeaderBoardScores[2])
                 {
-                    SaveStorage.Data.LeaderBoardScores[2] = Splashes2.BulletInTheAirCount;
+                    SaveStorage.Data.LeaderBoardScores[2] = bulletPool.BulletInTheAirCount;
                     SaveStorage.Data.LeaderBoardDates[2] = DateTime.Now;
                     SaveStorage.Data.LeaderBoardScreenShots[2] = new Texture2D(GameApp.GraphicsDevice,
                         MainGame.BloomTarget.Width, MainGame.BloomTarget.Height);
@@ -140,19 +140,19 @@ namespace FENNOMEX.Scene
                         MainGame.BloomTarget.Height];
                     MainGame.BloomTarget.GetData<Microsoft.Xna.Framework.Color>(clrMap3);
                     SaveStorage.Data.LeaderBoardScreenShots[2].SetData<Microsoft.Xna.Framework.Color>(clrMap3);
-                    popupText = TextLookup.Get(184332178) + Splashes2.BulletInTheAirCount;
+                    popupText = TextLookup.Get(184332178) + bulletPool.BulletInTheAirCount;
 
                     // The cheer for bullets needs more than 30 in one window.
-                    if (Splashes2.BulletInTheAirCount > 30)
+                    if (bulletPool.BulletInTheAirCount > 30)
                     {
                         SoundPlayer.Play(SfxType.CrowdsManiac);
                         explosionTimer = 8f;
                     }
 
                 }
-                // The bullet counter is cleared on Splashes2 itself, so whatever increments it
+                // The bullet counter is cleared on bulletPool itself, so whatever increments it
                 // starts again from zero.
-                Splashes2.BulletInTheAirCount = 0;
+                bulletPool.BulletInTheAirCount = 0;
             }
 
             // Same 5 s window record for splatters, slot 3. The cheer threshold is MaxSplashes.
@@ -812,7 +812,7 @@ namespace FENNOMEX.Scene
                     UpdateCameraPosition();
 
                     // This recomputes the same value as elapsed from the frame time.
-                    Splashes2.Update(gameTime.ElapsedGameTime.Milliseconds / 1000.0f);
+                    bulletPool.Update(gameTime.ElapsedGameTime.Milliseconds / 1000.0f);
 
                     // Once per second, each bullet whose type equals Max_EnemyHandSlots has a 1 in
                     // 3000 chance to spawn enemy 24 near it. Only one counted type 24 is allowed
@@ -820,9 +820,9 @@ namespace FENNOMEX.Scene
                     mGunAttackTimer -= elapsed;
                     if (mGunAttackTimer < 0f)
                     {
-                        for (int i = 0; i < Splashes2.Bullets.Count; i++)
+                        for (int i = 0; i < bulletPool.Bullets.Count; i++)
                         {
-                            Bullet bullet = Splashes2.Bullets[i];
+                            Bullet bullet = bulletPool.Bullets[i];
                             if (gameStatus == InGameStatus.FightStatus && bullet.Type == (BulletType)Max_EnemyHandSlots)
                             {
                                 tempPosition = bullet.Position;
@@ -859,7 +859,7 @@ namespace FENNOMEX.Scene
                             tempPosition.X += GameUtilities.RandomFloat(-3.5f, 3.5f);
                             tempPosition.Z += GameUtilities.RandomFloat(-3.5f, 3.5f);
 
-                            Bullet bullet = Splashes2.AddTommyBullet(tempPosition, player.CurrentFreeAimDirection, 0.1f, playerTeam.Players[p]);
+                            Bullet bullet = bulletPool.AddTommyBullet(tempPosition, player.CurrentFreeAimDirection, 0.1f, playerTeam.Players[p]);
                             // The gun power-up adds bounces. Here it gives 2 ricochets instead of
                             // 1.
                             bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
@@ -906,7 +906,7 @@ namespace FENNOMEX.Scene
                             tempPosition.X += GameUtilities.RandomFloat(-0.5f, 0.5f);
                             tempPosition.Z += GameUtilities.RandomFloat(-0.5f, 0.5f);
 
-                            Bullet bullet = Splashes2.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection, playerTeam.Players[p].CurrentGun.GunType.Unprecision, playerTeam.Players[p]);
+                            Bullet bullet = bulletPool.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection, playerTeam.Players[p].CurrentGun.GunType.Unprecision, playerTeam.Players[p]);
                             // The golden AK-47 gets 7 ricochets under the gun power-up, where the
                             // others get 2.
                             bullet.Ricochets = player.IsPowerUpGun > 0f ? 7 : 1;
@@ -939,7 +939,7 @@ namespace FENNOMEX.Scene
                             tempPosition.X += GameUtilities.RandomFloat(-0.5f, 0.5f);
                             tempPosition.Z += GameUtilities.RandomFloat(-0.5f, 0.5f);
 
-                            Bullet bullet = Splashes2.AddAtomicBullet(tempPosition, player.CurrentFreeAimDirection, playerTeam.Players[p].CurrentGun.GunType.Unprecision, playerTeam.Players[p]);
+                            Bullet bullet = bulletPool.AddAtomicBullet(tempPosition, player.CurrentFreeAimDirection, playerTeam.Players[p].CurrentGun.GunType.Unprecision, playerTeam.Players[p]);
                             if (bullet != null)
                             {
                                 bullet.SetBulletCreator(player);
@@ -951,7 +951,7 @@ namespace FENNOMEX.Scene
                             {
                                 drawPosition.X = player.CurrentFreeAimDirection.X;
                                 drawPosition.Y = player.CurrentFreeAimDirection.Z;
-                                bullet = Splashes2.AddGowlZwarmBullet(tempPosition, drawPosition, 0.3f, player);
+                                bullet = bulletPool.AddGowlZwarmBullet(tempPosition, drawPosition, 0.3f, player);
                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                 if (bullet != null)
                                 {
@@ -986,7 +986,7 @@ namespace FENNOMEX.Scene
 
                             // The napalm bullet is given the aim direction scaled by 12, unlike
                             // the others.
-                            Bullet bullet = Splashes2.AddIceCreamBullet(tempPosition, playerTeam.Players[p].CurrentFreeAimDirection * 12, 
+                            Bullet bullet = bulletPool.AddIceCreamBullet(tempPosition, playerTeam.Players[p].CurrentFreeAimDirection * 12, 
                                 playerTeam.Players[p].CurrentGun.GunType.Unprecision, playerTeam.Players[p]);
                             bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                             if (bullet != null)
@@ -1031,7 +1031,7 @@ namespace FENNOMEX.Scene
     
                                 tempPosition.Z -= i * 0.3f + GameUtilities.RandomFloat(-1f, 1f);
 
-                                Bullet bullet = Splashes2.AddPoisonBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                Bullet bullet = bulletPool.AddPoisonBullet(tempPosition, player.CurrentFreeAimDirection, 
                                     player.CurrentGun.GunType.Unprecision, player, 1.0f, 
                                     0.4f);
                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
@@ -1061,7 +1061,7 @@ namespace FENNOMEX.Scene
     
                                     tempPosition.Z -= i * 0.3f + GameUtilities.RandomFloat(-1f, 1f);
 
-                                    Bullet bullet = Splashes2.AddFireBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                    Bullet bullet = bulletPool.AddFireBullet(tempPosition, player.CurrentFreeAimDirection, 
                                         player.CurrentGun.GunType.Unprecision, player, 1.0f, 
                                         0.4f);
                                     bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
@@ -1118,7 +1118,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition = player.DrawPosition;
                                                 tempPosition.Y = 1;
                                                 tempPosition.X -= gunShiftX;
-                                                Bullet bullet = Splashes2.AddRifleBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                                Bullet bullet = bulletPool.AddRifleBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
@@ -1128,7 +1128,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition = player.DrawPosition;
                                                 tempPosition.Y = 1;
                                                 tempPosition.X -= gunShiftX;
-                                                bullet = Splashes2.AddShotgunBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                                bullet = bulletPool.AddShotgunBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
@@ -1147,7 +1147,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition = player.DrawPosition;
                                                 tempPosition.Y = 1;
                                                 tempPosition.X -= gunShiftX;
-                                                bullet = Splashes2.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection, 
+                                                bullet = bulletPool.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
@@ -1178,7 +1178,7 @@ namespace FENNOMEX.Scene
                                                 // the same point.
                                                 for (int i = 0; i < 3; i++)
                                                 {
-                                                    bullet = Splashes2.AddShotgun2Bullet(tempPosition, player.CurrentFreeAimDirection,
+                                                    bullet = bulletPool.AddShotgun2Bullet(tempPosition, player.CurrentFreeAimDirection,
                                                         player.CurrentGun.GunType.Unprecision, player);
                                                     bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                     bullet.SetBulletCreator(player);
@@ -1192,7 +1192,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition = player.DrawPosition;
                                                 tempPosition.Y = 1;
                                                 tempPosition.X -= gunShiftX;
-                                                bullet = Splashes2.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection,
+                                                bullet = bulletPool.AddAk47Bullet(tempPosition, player.CurrentFreeAimDirection,
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                 bullet.SetBulletCreator(player);
@@ -1220,7 +1220,7 @@ namespace FENNOMEX.Scene
                                                 mFastSplashParticleSystem.AddNewCartridgeSplashParticle(tempPosition, SplashOffset);
                                                 for (int i = 0; i < 6; i++)
                                                 {
-                                                    bullet = Splashes2.AddShotgun2Bullet(tempPosition, player.CurrentFreeAimDirection,
+                                                    bullet = bulletPool.AddShotgun2Bullet(tempPosition, player.CurrentFreeAimDirection,
                                                         player.CurrentGun.GunType.Unprecision, player);
                                                     bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
                                                     bullet.SetBulletCreator(player);
@@ -1233,7 +1233,7 @@ namespace FENNOMEX.Scene
                                             case 6:
                                                 // The laser starts at the player's draw position,
                                                 // without the height or left offset.
-                                                bullet = Splashes2.AddLaserGunBullet(player.DrawPosition, player.CurrentFreeAimDirection, player.CurrentGun.GunType.Unprecision,
+                                                bullet = bulletPool.AddLaserGunBullet(player.DrawPosition, player.CurrentFreeAimDirection, player.CurrentGun.GunType.Unprecision,
                                                     player);
                                                 bullet.SetBulletCreator(player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
@@ -1241,7 +1241,7 @@ namespace FENNOMEX.Scene
                                             case 7:
                                                 tempPosition = player.DrawPosition;
                                                 tempPosition.Y = 1;
-                                                bullet = Splashes2.AddHeavyBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                                bullet = bulletPool.AddHeavyBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.SetBulletCreator(player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
@@ -1264,7 +1264,7 @@ namespace FENNOMEX.Scene
                                             case 8:
                                                 tempPosition = player.DrawPosition;
                                                 tempPosition.Y = 1;
-                                                bullet = Splashes2.AddHeavyBullet(tempPosition, player.CurrentFreeAimDirection, player.CurrentGun.GunType.Unprecision,
+                                                bullet = bulletPool.AddHeavyBullet(tempPosition, player.CurrentFreeAimDirection, player.CurrentGun.GunType.Unprecision,
                                                     player);
                                                 bullet.SetBulletCreator(player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;
@@ -1285,7 +1285,7 @@ namespace FENNOMEX.Scene
                                                 tempPosition = player.DrawPosition;
                                                 tempPosition.Y = 1;
                                                 tempPosition.X -= gunShiftX;
-                                                bullet = Splashes2.AddRifleBullet(tempPosition, player.CurrentFreeAimDirection, 
+                                                bullet = bulletPool.AddRifleBullet(tempPosition, player.CurrentFreeAimDirection, 
                                                     player.CurrentGun.GunType.Unprecision, player);
                                                 bullet.SetBulletCreator(player);
                                                 bullet.Ricochets = player.IsPowerUpGun > 0f ? 2 : 1;

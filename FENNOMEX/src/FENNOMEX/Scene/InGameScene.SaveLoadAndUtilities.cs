@@ -289,7 +289,7 @@ namespace FENNOMEX.Scene
                 position.Y = 0.2f;
                 GameUtilities.Vector2FromAngle(MathHelper.ToRadians(GameUtilities.RandomFloat(0f, 360f)), ref drawPosition);
                 // A null player means the projectile has no owner.
-                bullet = Splashes2.FireFromPointRange(position, drawPosition, 0.1f, null, 0.1f, 0.4f);
+                bullet = bulletPool.FireFromPointRange(position, drawPosition, 0.1f, null, 0.1f, 0.4f);
                 bullet.Damage = damage;
             }
         }

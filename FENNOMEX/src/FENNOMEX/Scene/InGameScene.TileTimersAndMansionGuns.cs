@@ -342,7 +342,7 @@ namespace FENNOMEX.Scene
                         // the enemy.
                         aimDirection.X *= -1f;
                         aimDirection.Z *= -1f;
-                        Bullet newBullet = Splashes2.FireTypeThree(originPos, aimDirection, 0.18f, null);
+                        Bullet newBullet = bulletPool.FireTypeThree(originPos, aimDirection, 0.18f, null);
                         newBullet.IsAffectedByGravity = false;
 
                         SoundPlayer.PlaySFXOnce(SfxType.Shotgun, 0.2f);
@@ -409,7 +409,7 @@ namespace FENNOMEX.Scene
                         shootDir *= -1f;
                         for (int j = 0; j < bullets; ++j)
                         {
-                            Bullet newBullet = Splashes2.FireTypeTwoWithRadius(originPos, shootDir, 0.18f, null, 90f, 29);
+                            Bullet newBullet = bulletPool.FireTypeTwoWithRadius(originPos, shootDir, 0.18f, null, 90f, 29);
                             newBullet.IsAffectedByGravity = false;
                         }
 
@@ -466,7 +466,7 @@ namespace FENNOMEX.Scene
                         shootDir *= -1f;
                         for (int j = 0; j < bullets; ++j)
                         {
-                            Bullet newBullet = Splashes2.FireTypeTwoWithRadius(originPos, shootDir, 0.18f, null, 90f, 29);
+                            Bullet newBullet = bulletPool.FireTypeTwoWithRadius(originPos, shootDir, 0.18f, null, 90f, 29);
                             newBullet.IsAffectedByGravity = false;
                         }
                         SoundPlayer.PlaySFXOnce(SfxType.Fireworks);

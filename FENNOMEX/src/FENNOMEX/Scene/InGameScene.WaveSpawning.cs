@@ -765,7 +765,7 @@ namespace FENNOMEX.Scene
 				if (Vector3.Distance(tPlayer.DrawPosition, tEnemy.DrawPosition) < 40.0f)
 				{
 					// Shoot and return
-					Splashes2.FireEnemyBullet(
+					bulletPool.FireEnemyBullet(
 						tEnemy,
 						tPlayer, tEnemy.EnemyType.BulletTypes[GameUtilities.Rand.Next(0, tEnemy.EnemyType.BulletTypes.Length)]
 						);

@@ -106,7 +106,7 @@ namespace FENNOMEX.Scene
         /// </summary>
         private List<Enemy> enemies;
         private List<InGameObject> GameObjects;
-        private BulletPool Splashes2;
+        private BulletPool bulletPool;
         private List<ActiveSpawn> SpawnEventList;
         /// <summary>
         /// These three public timers share one declaration, so all three are float and all start at
