@@ -16,8 +16,8 @@ public sealed class DirectoryWalker
 	public ItemHandler DirectoryFound;
 	public PacketHandler FileError;
 	public ValueHandler DirectoryError;
-	private IKeyState fileSearchPredicate;
-	private IKeyState dirSearchPredicate;
+	private IScanFilter fileSearchPredicate;
+	private IScanFilter dirSearchPredicate;
 	private bool passCheck;
 
 	/// <summary>
@@ -25,21 +25,21 @@ public sealed class DirectoryWalker
 	/// </summary>
 	public DirectoryWalker(string s)
 	{
-		fileSearchPredicate = new PathPatternFilter(s);
+		fileSearchPredicate = new PathFilter(s);
 	}
 
 	public DirectoryWalker(string s, string s2)
 	{
-		fileSearchPredicate = new PathPatternFilter(s);
-		dirSearchPredicate = new PathPatternFilter(s2);
+		fileSearchPredicate = new PathFilter(s);
+		dirSearchPredicate = new PathFilter(s2);
 	}
 
-	public DirectoryWalker(IKeyState predicate)
+	public DirectoryWalker(IScanFilter predicate)
 	{
 		fileSearchPredicate = predicate;
 	}
 
-	public DirectoryWalker(IKeyState fileSearchPredicate, IKeyState dirSearchPredicate)
+	public DirectoryWalker(IScanFilter fileSearchPredicate, IScanFilter dirSearchPredicate)
 	{
 		this.fileSearchPredicate = fileSearchPredicate;
 		this.dirSearchPredicate = dirSearchPredicate;
@@ -139,7 +139,7 @@ public sealed class DirectoryWalker
 			{
 				// Rejected files are nulled in place so the second pass can skip them without a
 				// second list.
-				if(!fileSearchPredicate.IsBound(files[ctr]))
+				if(!fileSearchPredicate.IsMatch(files[ctr]))
 					files[ctr] = null;
 				else
 					hasFile = true;
@@ -189,7 +189,7 @@ public sealed class DirectoryWalker
 
 					foreach(string s in dirs)
 					{
-						if(dirSearchPredicate == null || dirSearchPredicate.IsBound(s))
+						if(dirSearchPredicate == null || dirSearchPredicate.IsMatch(s))
 						{
 							scan(s, true);
 

@@ -59,8 +59,3 @@ public interface IContentSource
     ILocalizer Localizer();
     void Localizer(ILocalizer localizer);
 }
-
-public interface IKeyState
-{
-    bool IsBound(string name);
-}
