@@ -25,7 +25,7 @@ public sealed class SaveData
 	public Single MaxMusicLevel = 1f;
 	public Single MaxSoundLevel = 1f;
 	public Boolean Fullscreen;
-	public CursorKind DifficultyLevel = CursorKind.Direction;
+	public CursorKind AimCursor = CursorKind.Direction;
 	public Int32 ResolutionIndex = 2;
 	private String playerName = "Player1";
 	public Boolean HintsEnabled = true;
@@ -132,8 +132,7 @@ public sealed class SaveData
 	public Single SfxVolume { get { return MaxSoundLevel; } set { MaxSoundLevel = value; } }
 	public Single SoundVolume { get { return MaxSoundLevel; } set { MaxSoundLevel = value; } }
 	public Boolean FullScreen { get { return Fullscreen; } set { Fullscreen = value; } }
-	public CursorKind Cursor { get { return DifficultyLevel; } set { DifficultyLevel = value; } }
-	public CursorKind AimCursor { get { return DifficultyLevel; } set { DifficultyLevel = value; } }
+	public CursorKind Cursor { get { return AimCursor; } set { AimCursor = value; } }
 	public Int32 ResolutionStep { get { return ResolutionIndex; } set { ResolutionIndex = value; } }
 	public String[,] HighScoreNames => HSName;
 	public DateTime[,] HighScoreDates => UTC;

@@ -151,7 +151,7 @@ static class SaveStorage
 		o.Write(Data.MaxMusicLevel);
 		o.Write(Data.MaxSoundLevel);
 		o.Write(Data.Fullscreen);
-		o.Write((int)Data.DifficultyLevel);
+		o.Write((int)Data.AimCursor);
 		o.Write(Data.ResolutionIndex);
 		o.Write(Data.GetPlayerName());
 		o.Write(Data.HintsEnabled);
@@ -197,7 +197,7 @@ static class SaveStorage
 		Data.Fullscreen = i.ReadBoolean();
 		// The stored int is cast without a range check, so an unknown value passes through
 		// unchanged.
-		Data.DifficultyLevel = (CursorKind)i.ReadInt32();
+		Data.AimCursor = (CursorKind)i.ReadInt32();
 		Data.ResolutionIndex = i.ReadInt32();
 		Data.SetPlayerName(i.ReadString());
 		Data.HintsEnabled = i.ReadBoolean();

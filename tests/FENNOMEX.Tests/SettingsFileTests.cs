@@ -26,7 +26,7 @@ namespace FENNOMEX.Tests
         [Fact]
         public void SettingsAndHighScoreTablesSurviveSaveAndLoad()
         {
-            SaveData saved = new SaveData { MusicOn = false, MaxMusicLevel = 0.3f, MaxSoundLevel = 0.6f, Fullscreen = true, DifficultyLevel = CursorKind.Line, ResolutionIndex = 7, HintsEnabled = false, UnlockPirate = false, UnlockHalloween = false };
+            SaveData saved = new SaveData { MusicOn = false, MaxMusicLevel = 0.3f, MaxSoundLevel = 0.6f, Fullscreen = true, AimCursor = CursorKind.Line, ResolutionIndex = 7, HintsEnabled = false, UnlockPirate = false, UnlockHalloween = false };
             saved.SetPlayerName("Anna");
             saved.HSName[3, 0] = "Bo";
             saved.HSScore[3, 0] = 900;
@@ -44,7 +44,7 @@ namespace FENNOMEX.Tests
             SaveData loaded = SaveStorage.Data;
             Assert.NotSame(saved, loaded);
             Assert.Equal((false, true, 0.3f, 0.6f, true, CursorKind.Line, 7, "Anna"),
-                (loaded.MusicOn, loaded.SoundOn, loaded.MaxMusicLevel, loaded.MaxSoundLevel, loaded.Fullscreen, loaded.DifficultyLevel, loaded.ResolutionIndex, loaded.GetPlayerName()));
+                (loaded.MusicOn, loaded.SoundOn, loaded.MaxMusicLevel, loaded.MaxSoundLevel, loaded.Fullscreen, loaded.AimCursor, loaded.ResolutionIndex, loaded.GetPlayerName()));
             Assert.Equal((false, true, false, true, false), (loaded.HintsEnabled, loaded.UnlockDesert, loaded.UnlockPirate, loaded.UnlockSoldier, loaded.UnlockHalloween));
             Assert.Equal(saved.HSName, loaded.HSName);
             Assert.Equal(saved.HSScore, loaded.HSScore);
