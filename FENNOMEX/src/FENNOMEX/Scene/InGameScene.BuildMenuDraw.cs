@@ -568,31 +568,28 @@ namespace FENNOMEX.Scene
                 return;
             }
 
-            int mapId;
             // CurrentItemId holds the id of the last slot drawn, slot 7, not the selected one, so
             // the selected slot is looked up again and only a real item gets its tooltip card.
-            if (BuildButtonIndices[player.CurrentBuildCategoryId, player.BuildButSelIndex] > -1) {
-                mapId = BuildButtonIndices[player.CurrentBuildCategoryId, player.BuildButSelIndex];
-                if (mapId > -1)
-                {
-                    buildMenuTitle = GameAssets.BuildStuffTypesById[mapId].ToolTipLine1;
-                    buildMenuInfoLine0 = GameAssets.BuildStuffTypesById[mapId].ToolTipLine2;
-                    buildMenuInfoLine1 = GameAssets.BuildStuffTypesById[mapId].ToolTipLine3;
-                    buildMenuInfoLine2 = GameAssets.BuildStuffTypesById[mapId].ToolTipLine4;
-                    buildMenuInfoColor0 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor1;
-                    buildMenuInfoColor1 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor2;
-                    buildMenuInfoColor2 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor3;
-                    buildMenuInfoColor3 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor4;
-                    DrawInfoCard(this.TooltipPosition,
-                        buildMenuTitle,
-                        buildMenuInfoLine0,
-                        buildMenuInfoLine1,
-                        buildMenuInfoLine2,
-                        buildMenuInfoColor0,
-                        buildMenuInfoColor1,
-                        buildMenuInfoColor2,
-                        buildMenuInfoColor3);
-                }
+            int mapId = BuildButtonIndices[player.CurrentBuildCategoryId, player.BuildButSelIndex];
+            if (mapId > -1)
+            {
+                buildMenuTitle = GameAssets.BuildStuffTypesById[mapId].ToolTipLine1;
+                buildMenuInfoLine0 = GameAssets.BuildStuffTypesById[mapId].ToolTipLine2;
+                buildMenuInfoLine1 = GameAssets.BuildStuffTypesById[mapId].ToolTipLine3;
+                buildMenuInfoLine2 = GameAssets.BuildStuffTypesById[mapId].ToolTipLine4;
+                buildMenuInfoColor0 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor1;
+                buildMenuInfoColor1 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor2;
+                buildMenuInfoColor2 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor3;
+                buildMenuInfoColor3 = GameAssets.BuildStuffTypesById[mapId].ToolTipColor4;
+                DrawInfoCard(this.TooltipPosition,
+                    buildMenuTitle,
+                    buildMenuInfoLine0,
+                    buildMenuInfoLine1,
+                    buildMenuInfoLine2,
+                    buildMenuInfoColor0,
+                    buildMenuInfoColor1,
+                    buildMenuInfoColor2,
+                    buildMenuInfoColor3);
             }
         }
 
