@@ -46,8 +46,9 @@ namespace RendaTro.Engine2D.ParticleEngine
         {
             this.mLifeTime += elapsedGameTimeInSec;
 
-            // Expiry decrements the emitter counter; the gravity path below does the same.
-            if (this.mLifeTime >= this.mMaxLifeTime)
+            // Expiry and, for falling particles, dropping below -1 on Y both end the particle and
+            // decrement the emitter counter.
+            if (this.mLifeTime >= this.mMaxLifeTime || (mIsEarthGravity && mPos.Y < -1))
             {
                 this.mIsAlive = false;
 
@@ -61,19 +62,6 @@ namespace RendaTro.Engine2D.ParticleEngine
                 if (mIsEarthGravity)
                 {
                     this.mVelo.Y += GameUtilities.EarthGravity * elapsedGameTimeInSec;
-
-                    // Falling particles die once below -1 on Y.
-                    if (mPos.Y < -1)
-                    {
-                        mIsAlive = false;
-
-                        if (this.mParticleEmitter != null)
-                        {
-                            mParticleEmitter.CurrentSimultaneousParticles--;
-                        }
-                        return;
-                    }
-                    
                 }
 
                 

@@ -142,8 +142,9 @@ namespace RendaTro.Engine2D.ParticleEngine
         {
             this.mLifeTime += elapsedGameTimeInSec;
 
-            // Expiry decrements the emitter count; dying from gravity below does the same.
-            if (this.mLifeTime >= this.mMaxLifeTime)
+            // Expiry and, for falling particles, dropping below -1 on Y both end the particle and
+            // decrement the emitter count.
+            if (this.mLifeTime >= this.mMaxLifeTime || (mIsEarthGravity && Pos.Y < -1))
             {
                 this.mIsAlive = false;
 
@@ -157,19 +158,6 @@ namespace RendaTro.Engine2D.ParticleEngine
                 if (mIsEarthGravity)
                 {
                     this.mVelo.Y += GameUtilities.EarthGravity * elapsedGameTimeInSec;
-
-                    // A falling particle dies once Pos.Y drops below -1.
-                    if (Pos.Y < -1)
-                    {
-                        IsAlive = false;
-
-                        if (this.mParticleEmitter != null)
-                        {
-                            mParticleEmitter.CurrentSimultaneousParticles--;
-                        }
-                        return;
-                    }
-                    
                 }
 
                 
