@@ -6,8 +6,8 @@ using Microsoft.Xna.Framework.Graphics;
 /// <summary>
 /// The models' effect: texture, fog, ambient and diffuse colour, a point light, clipping and
 /// distortion, over a model shader from content. Every mesh part of a model carries one (see
-/// ApplyToModel(Model, EffectSource)); Model.Draw sets the matrices through IEffectMatrices, and the values
-/// reach the shader whenever a pass is applied.
+/// ApplyToModel(Model, EffectSource)); Model.Draw sets the matrices through IEffectMatrices, and
+/// the values reach the shader whenever a pass is applied.
 /// </summary>
 public class EffectSource : Effect, IEffectFog, IEffectMatrices
 {

@@ -215,9 +215,9 @@ namespace FENNOMEX.Scene
                             SplashOffset.Z = Controller.uvCoordinates[currPlayer.Index].Y;
                             Viewport viewPort = game.GraphicsDevice.Viewport;
                             // Viewport.Project takes (source, projection, view, world), so
-                            // camera.GetProjection() fills the projection slot and camera.GetView() the view
-                            // slot here. This is the reverse of the order passed to the Draw
-                            // calls.
+                            // camera.GetProjection() fills the projection slot and
+                            // camera.GetView() the view slot here. This is the reverse of the
+                            // order passed to the Draw calls.
                             tempPosition = viewPort.Project(SplashOffset, camera.GetProjection(),
                                                                             camera.GetView(), Matrix.Identity);
                             int x = Controller.playerTilePositions[currPlayer.Index].X;
@@ -630,8 +630,8 @@ namespace FENNOMEX.Scene
                     }
                     else if (fadeTimer > 8.0f)
                     {
-                        // After fadeTimer 8 the header slides from HudOffset.X toward game.GetTargetWidth()
-                        // over two seconds. At fadeTimer 9 it is halfway.
+                        // After fadeTimer 8 the header slides from HudOffset.X toward
+                        // game.GetTargetWidth() over two seconds. At fadeTimer 9 it is halfway.
                         headerPosition2.X = MathHelper.Lerp(HudOffset.X,
                                                              game.GetTargetWidth(),
                                                              (fadeTimer - 8.0f)/2);
@@ -695,8 +695,8 @@ namespace FENNOMEX.Scene
 
         private void DrawDayHeader(float dt)
         {
-            // Anchored from the bottom right: 360 + game.SafeLeft in from the right and 74 + game.SafeTop
-            // up from the bottom.
+            // Anchored from the bottom right: 360 + game.SafeLeft in from the right and
+            // 74 + game.SafeTop up from the bottom.
             headerPosition2.X = game.GetTargetWidth() - (360 + game.SafeLeft);
             headerPosition2.Y = game.GetTargetHeight() - (74 + game.SafeTop);
             drawPosition = headerPosition2;

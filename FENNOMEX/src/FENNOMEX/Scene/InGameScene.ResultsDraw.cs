@@ -32,8 +32,8 @@ namespace FENNOMEX.Scene
 
             transparency = transparency < 0.2f ? 0.2f : transparency;
 
-            // A full-screen fill with Palette.BlackColor, drawn first so the tiles and frame that follow
-            // sit on top of it.
+            // A full-screen fill with Palette.BlackColor, drawn first so the tiles and frame that
+            // follow sit on top of it.
             game.GetBatch().Draw(game.WhiteTexture, new Rectangle(0, 0, game.GetTargetWidth(), game.GetTargetHeight()), Palette.BlackColor);
 
             FaceRect.Y = 0;
@@ -169,8 +169,8 @@ namespace FENNOMEX.Scene
                     FaceRect.Width = 160;
                     FaceRect.Height = 85;
 
-                    // Each slot is tinted with Palette.TeamColorsFaded[playerIndex], so Palette.TeamColorsFaded needs at
-                    // least four entries.
+                    // Each slot is tinted with Palette.TeamColorsFaded[playerIndex], so
+                    // Palette.TeamColorsFaded needs at least four entries.
                     Color lStarScoreOverlayColor = Palette.ClampAlpha(Palette.TeamColorsFaded[playerIndex], lScaleSq, 0, .50f);
 
                     game.GetBatch().Draw(game.WhiteTexture, FaceRect, lScoreTextShadowColor);
