@@ -443,14 +443,14 @@ public static class InputManager {
         // that read PreviousKeyboard or PreviousGamePads during an event therefore still see last
         // poll's state.
         PreviousKeyboard = CurrentKeyboard;
-        PreviousGamePads[0] = CurrentGamePads[0];
-        PreviousGamePads[1] = CurrentGamePads[1];
-        PreviousGamePads[2] = CurrentGamePads[2];
-        PreviousGamePads[3] = CurrentGamePads[3];
         OlderGamePads[0] = PreviousGamePads[0];
         OlderGamePads[1] = PreviousGamePads[1];
         OlderGamePads[2] = PreviousGamePads[2];
         OlderGamePads[3] = PreviousGamePads[3];
+        PreviousGamePads[0] = CurrentGamePads[0];
+        PreviousGamePads[1] = CurrentGamePads[1];
+        PreviousGamePads[2] = CurrentGamePads[2];
+        PreviousGamePads[3] = CurrentGamePads[3];
         
         // Mouse movement is raised after the keyboard and gamepad history has advanced but before
         // PreviousMouse does. The move is detected from the last poll's mouse position.

@@ -39,5 +39,17 @@ namespace FENNOMEX.Tests
                 "any MouseLeft 0 False", "released MouseLeft 0 False",
             }, events);
         }
+
+        [Fact]
+        public void AfterAPollTheTwoFramesAgoStickQueryReadsTheStateThePollBeforeSaw()
+        {
+            // The last poll saw pad 1's left stick pushed; this poll reads the pads, at rest.
+            InputManager.PreviousGamePads[0] = new GamePadState(new GamePadThumbSticks(new Vector2(0.5f, 0f), Vector2.Zero), new GamePadTriggers(), new GamePadButtons(), new GamePadDPad());
+
+            InputManager.PollInput(null);
+
+            Assert.True(InputManager.WasLeftStickActiveTwoFramesAgo(0));
+            Assert.False(InputManager.WasLeftStickActive(0));
+        }
     }
 }
