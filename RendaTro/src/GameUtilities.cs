@@ -302,24 +302,24 @@ namespace RendaTro
             float randomY = RandomFloat(0, 0.01f);
             float randomZ = RandomFloat(center.Z - radius, center.Z + radius);
 
-            // X is clamped into the bounds after it is drawn, so points near an edge pile up on
-            // that edge instead of being drawn again.
+            // X and Z are clamped into the bounds after they are drawn, so points near an edge
+            // pile up on that edge instead of being drawn again.
             if (randomX < bounds.Left)
                 randomX = bounds.Left;
-            if (randomY < bounds.Top)
-                randomY = bounds.Top;
+            if (randomZ < bounds.Top)
+                randomZ = bounds.Top;
             if (randomX > bounds.Right)
                 randomX = bounds.Right;
-            if (randomY > bounds.Bottom)
-                randomY = bounds.Bottom;
+            if (randomZ > bounds.Bottom)
+                randomZ = bounds.Bottom;
 
             return new XVector3(randomX, randomY, randomZ);
         }
 
         /// <summary>
-        /// Rejection sampling: positions are drawn until one is at least minDistanceToCenter away.
-        /// The loop never ends if minDistanceToCenter exceeds the farthest reachable point, which
-        /// is about radius times the square root of 2 on XZ.
+        /// Rejection sampling: positions are drawn, with X and Z clamped into the bounds, until one
+        /// is at least minDistanceToCenter away. The loop never ends if minDistanceToCenter exceeds
+        /// the farthest reachable point, at most about radius times the square root of 2 on XZ.
         /// </summary>
         public static XVector3 RandomPosAroundPoint_InsideBounds_MinDistance(XVector3 center, float radius, XRectangle bounds, float minDistanceToCenter)
         {
@@ -329,6 +329,8 @@ namespace RendaTro
                 pos.X = RandomFloat(center.X - radius, center.X + radius);
                 pos.Y = RandomFloat(0, 0.01f);
                 pos.Z = RandomFloat(center.Z - radius, center.Z + radius);
+                pos.X = XMathHelper.Clamp(pos.X, bounds.Left, bounds.Right);
+                pos.Z = XMathHelper.Clamp(pos.Z, bounds.Top, bounds.Bottom);
             } while (XVector3.Distance(pos, center) < minDistanceToCenter);
 
             return pos;
@@ -792,9 +794,7 @@ namespace RendaTro
             float VectorsDot = XVector2.Dot(FromVector, DestVector);
             float RightVectorDot = XVector2.Dot(FromVector, DestVectorsRight);
 
-            // A dot product below 0, meaning an angle over 90 degrees, is clamped to 0, so the
-            // magnitude returned never exceeds pi / 2.
-            VectorsDot = XMathHelper.Clamp(VectorsDot, 0f, 1f);
+            VectorsDot = XMathHelper.Clamp(VectorsDot, -1f, 1f);
 
             // Calculate the angle
             double AngleBetweenVectors = Math.Acos( (float) VectorsDot);
