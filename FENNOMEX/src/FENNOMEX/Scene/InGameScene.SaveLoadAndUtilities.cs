@@ -865,9 +865,10 @@ namespace FENNOMEX.Scene
         public void Restart(int checkController)
         {
             enemies.Clear();
-            // The team snapshot itself becomes the live team, not a copy. Restarting again without
-            // a fresh capture or load reuses the already-played object.
+            // The team snapshot becomes the live team and a clone of it stays the snapshot, so
+            // restarting again without a fresh capture or load brings back the same state.
             playerTeam = PlayerTeam;
+            PlayerTeam = playerTeam.MakeClone();
 
             // When -1 is passed, the controller check is skipped.
             if (checkController != -1)
@@ -894,6 +895,7 @@ namespace FENNOMEX.Scene
 
             // The map is assigned before PickSpawnPositions, which runs on the new map.
             level.GameMap = CurrentMap;
+            CurrentMap = CurrentMap.MakeClone();
 
             PickSpawnPositions();
 
